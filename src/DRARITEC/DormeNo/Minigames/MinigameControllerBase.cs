@@ -1,0 +1,11 @@
+using UnityDI.SceneObjectBinding;
+
+namespace DRARITEC.DormeNo.Minigames
+{
+    /// <summary>
+    /// Common base that the tutorial takes as its controller type.
+    /// </summary>
+    public class MinigameControllerBase : SceneObject
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace DRARITEC.Unity.ObjectPool
+{
+    /// <summary>
+    /// Runs synchronously, unlike IAsyncPoolPreloader.
+    /// </summary>
+    public interface IPoolPreloader
+    {
+        void Preload();
+    }
+}

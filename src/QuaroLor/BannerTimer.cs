@@ -1,0 +1,26 @@
+using System;
+
+namespace QuaroLor
+{
+    class BannerTimer
+    {
+        private DateTime _nextShowTime = DateTime.Now;
+
+        public BannerTimer()
+        {
+            Timeout = TimeSpan.MaxValue;
+        }
+
+        public TimeSpan Timeout { get; set; }
+
+        public bool TimeToShow()
+        {
+            return DateTime.Now >= _nextShowTime;
+        }
+
+        public void Reset()
+        {
+            _nextShowTime = DateTime.Now + Timeout;
+        }
+    }
+}

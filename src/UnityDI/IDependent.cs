@@ -1,0 +1,10 @@
+namespace UnityDI
+{
+    public interface IDependent
+    {
+        /// <summary>
+        /// Called after the container has injected dependencies.
+        /// </summary>
+        void OnInjected();
+    }
+}

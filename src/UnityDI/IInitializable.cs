@@ -1,0 +1,10 @@
+namespace UnityDI
+{
+    public interface IInitializable
+    {
+        /// <summary>
+        /// Called by the container to run setup.
+        /// </summary>
+        void Initialize();
+    }
+}
