@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public static class EngineHost
+    public static partial class EngineHost
     {
         private static string _root;
         private static string _dataFolder;

@@ -26,6 +26,7 @@ namespace UnityEngine
             Deferred = 0;
             BuildingTemplate = false;
             QuitRequested = false;
+            Modules.Reset();
         }
 
         internal static void Register(GameObject go)
@@ -152,6 +153,7 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
 
+            Modules.BeginFrame();
             foreach (var op in Operations.ToArray()) op.Step();
             foreach (var c in Live())
                 if (!c._started && c._live && Object.Alive(c))
@@ -163,11 +165,13 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 foreach (var c in Live()) if (c._started && c._live) c.DoFixedUpdate();
+                Modules.FixedStep();
                 Coroutines.Resume("fixed");
             }
             foreach (var c in Live()) if (c._started && c._live) c.DoUpdate();
             Invoker.Run();
             Coroutines.Resume("update");
+            Modules.AfterUpdate();
             foreach (var c in Live()) if (c._started && c._live) c.DoLateUpdate();
             Coroutines.Resume("end");
 
