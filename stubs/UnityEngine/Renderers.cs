@@ -1,4 +1,4 @@
-// Engine stand-in: renderers, mesh filter, projector, particle system and canvas group as plain data (no drawing).
+// Engine stand-in: renderers, mesh filter, projector and particle system as plain data (no drawing).
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -78,12 +78,5 @@ namespace UnityEngine
             _played += Time.deltaTime;
             if (_played >= duration) isPlaying = false;
         }
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
