@@ -81,8 +81,32 @@ namespace AOT
     }
 }
 
-namespace UnityEngine.Assertions { }
-namespace UnityEngine.Audio { }
-namespace UnityEngine.U2D { }
-namespace UnityEngine.iOS { }
-namespace UnityEngine.Serialization { }
+// Namespaces that src imports without using a type from them; a type each so that the namespace exists.
+namespace UnityEngine.Assertions
+{
+    public static class Assert { }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object { }
+}
+
+namespace UnityEngine.U2D
+{
+    public class SpriteAtlas : Object { }
+}
+
+namespace UnityEngine.iOS
+{
+    public static class Device { }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { }
+    }
+}
