@@ -40,6 +40,12 @@ namespace UnityEngine
         private static readonly Dictionary<string, float> _globals = new Dictionary<string, float>();
         private static readonly HashSet<string> _keywords = new HashSet<string>();
 
+        internal static void Reset()
+        {
+            _globals.Clear();
+            _keywords.Clear();
+        }
+
         public static float GetGlobalFloat(string name) => _globals.TryGetValue(name, out var v) ? v : 0f;
         public static void SetGlobalFloat(string name, float value) => _globals[name] = value;
         public static void EnableKeyword(string keyword) => _keywords.Add(keyword);

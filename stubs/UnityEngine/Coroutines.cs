@@ -129,8 +129,11 @@ namespace UnityEngine
                 if (!moved)
                 {
                     c.Stack.Pop();
-                    if (c.Stack.Count == 0) { Finish(c); return; }
-                    continue;
+                    if (c.Stack.Count > 0) continue;
+                    Finish(c);
+                    // what waits on this coroutine goes on in the same frame
+                    foreach (var waiter in All.ToArray()) if (waiter.Waiting == c) Step(waiter);
+                    return;
                 }
                 var y = e.Current;
                 if (y is IEnumerator nested && !(y is CustomYieldInstruction))

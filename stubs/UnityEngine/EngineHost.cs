@@ -45,6 +45,7 @@ namespace UnityEngine
             Invoker.Reset();
             Time.Reset();
             Random.Reset();
+            Shader.Reset();
             SceneManager.Reset();
             Resources.Reset();
             AssetBundle.Reset();

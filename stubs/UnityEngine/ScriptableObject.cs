@@ -49,8 +49,30 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
+                var t = p.PropertyType;
+                var item = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : null;
+                if (typeof(Object).IsAssignableFrom(t)) p.Converter = AssetReference.Instance;
+                else if (item != null && typeof(Object).IsAssignableFrom(item)) p.ItemConverter = AssetReference.Instance;
                 return p;
             }
+        }
+
+        // An engine object in asset JSON is written as its Resources path.
+        private sealed class AssetReference : JsonConverter
+        {
+            internal static readonly AssetReference Instance = new AssetReference();
+
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.Value is string path) return Resources.Load(path, objectType);
+                reader.Skip();
+                return null;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
+                writer.WriteValue(((Object)value)?.name);
         }
     }
 }
