@@ -8,6 +8,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, System.IDisposable
     {
         private byte[] _bytes;
+        private Texture2D _texture;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -28,6 +29,8 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1f : 0f; } }
         public byte[] bytes { get { return _bytes ?? new byte[0]; } }
         public string text { get { return _bytes == null ? "" : Encoding.UTF8.GetString(_bytes); } }
+        /// <summary>A blank placeholder texture: no image is decoded.</summary>
+        public Texture2D texture { get { return _texture ?? (_texture = new Texture2D(2, 2)); } }
         public override bool keepWaiting { get { return !isDone; } }
 
         public void Dispose() { }

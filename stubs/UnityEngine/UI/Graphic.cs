@@ -5,8 +5,16 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
+        private Material _material;
+
         public Color color = Color.white;
         public bool raycastTarget = true;
+
+        public virtual Material material
+        {
+            get { return _material ?? (_material = new Material()); }
+            set { _material = value; }
+        }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
@@ -17,6 +25,8 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
+        public Sprite sprite;
+        public Sprite overrideSprite;
         public float fillAmount = 1f;
     }
 
