@@ -15,8 +15,6 @@ namespace UnityEngine
         public Transform transform => _gameObject?.transform;
         public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
 
-        public bool CompareTag(string t) => _gameObject.tag == t;
-
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();

@@ -34,11 +34,9 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => _activeSelf;
-        public bool activeInHierarchy => Alive(this) && !_template && _activeSelf &&
-            (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
-
-        public bool CompareTag(string t) => tag == t;
+        public bool activeInHierarchy => Alive(this) && !_template && ActiveChain;
+        // active along the parent chain; for a prefab template too (its children are searched like the engine's)
+        internal bool ActiveChain => _activeSelf && (_transform.parent == null || _transform.parent.gameObject.ActiveChain);
 
         public void SetActive(bool value)
         {
@@ -91,17 +89,17 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false) =>
-            Parents().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(type)).ToArray();
+            Parents().Where(g => includeInactive || g.ActiveChain).SelectMany(g => g.GetComponents(type)).ToArray();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) =>
             GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component GetComponentInParent(Type type) =>
-            Parents().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
+            Parents().Where(g => g.ActiveChain).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
         // this object and its descendants, depth first; inactive branches only when asked
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!includeInactive && !ActiveChain) yield break;
             yield return this;
             foreach (var child in _transform._children.ToArray())
                 foreach (var g in child.gameObject.Walk(includeInactive)) yield return g;

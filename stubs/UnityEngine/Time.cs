@@ -11,17 +11,14 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static float smoothDeltaTime => deltaTime;
-        public static float timeSinceLevelLoad => time - LevelLoadTime;
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
-        internal static float LevelLoadTime;
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = LevelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;

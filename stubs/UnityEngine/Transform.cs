@@ -68,17 +68,6 @@ namespace UnityEngine
             _parent = null;
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t._parent) if (t == parent) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in _children.ToArray()) c.SetParent(null);
-        }
-
         public Transform Find(string n)
         {
             var t = this;
@@ -89,8 +78,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform FindChild(string n) => Find(n);
 
         public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
         public void SetSiblingIndex(int index)
@@ -136,8 +123,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo) =>
@@ -156,12 +141,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void LookAt(Transform target) => LookAt(target.position);

@@ -7,17 +7,8 @@ namespace UnityEngine
 
         internal static void Reset() => _random = new System.Random(0);
 
-        public static void InitState(int seed) => _random = new System.Random(seed);
         public static float value => (float)_random.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * (float)_random.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
     }
 }

@@ -18,12 +18,6 @@ namespace UnityEngine
         public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
-        public float this[int i]
-        {
-            get => i == 0 ? x : y;
-            set { if (i == 0) x = value; else y = value; }
-        }
-
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
         public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
@@ -33,25 +27,11 @@ namespace UnityEngine
             float m = magnitude;
             this = m > 1E-05f ? this / m : zero;
         }
-        public void Set(float newX, float newY) { x = newX; y = newY; }
 
         public static float SqrMagnitude(Vector2 a) => a.sqrMagnitude;
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            var d = target - current;
-            float m = d.magnitude;
-            return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-        }
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            return den < 1E-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
-        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);

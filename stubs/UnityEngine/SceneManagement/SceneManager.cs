@@ -49,7 +49,6 @@ namespace UnityEngine.SceneManagement
             {
                 Engine.ClearScene();
                 _active = new Scene { name = sceneName };
-                Time.LevelLoadTime = Time.time;
             }
             Engine.Deferred++;
             try { Builders[sceneName](); }
