@@ -43,20 +43,6 @@ namespace UnityEngine
         public override bool keepWaiting => Time.realtimeSinceStartup < _until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => _predicate();
-    }
-
     internal static class Coroutines
     {
         internal static List<Coroutine> All = new List<Coroutine>();
