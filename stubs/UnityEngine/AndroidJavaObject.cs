@@ -30,6 +30,7 @@ namespace UnityEngine
         {
             _classes.Clear();
             RegisterClass("com.unity3d.player.UnityPlayer", new UnityPlayer());
+            Type.GetType("AndroidJavaPlugins.JavaClasses, Plugins")?.GetMethod("Register")?.Invoke(null, null); // plug-in stand-ins (stubs/AndroidJavaPlugins)
         }
 
         static AndroidJavaObject() => Reset();
