@@ -116,7 +116,7 @@ namespace DRARITEC.DormeNo
             _gameresult.OnCancel -= GameClose;
             OnMinigameReplied(this);
             ClearParameters();
-            RelocationController.GoToMiniGame();
+            RelocationController.GoToMinigame(currentGame);
         }
 
         private void GameClose()

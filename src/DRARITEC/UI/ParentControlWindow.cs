@@ -13,7 +13,7 @@ namespace DRARITEC.UI {
     /// Parental check: the adult must hold the shape named in the question for more than TIME_HOLD
     /// seconds; any other press or an early release closes it as failed.
     /// </summary>
-    public class ParentControlWindow : Window {
+    public class ParentControlWindow : Window, QuaroLor.IParentalControl {
         public event Action AgeConfirmed;
         public event Action AgeFaild;
         public bool IsAgeConfirmed { get; private set; }

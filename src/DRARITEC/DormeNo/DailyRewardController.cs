@@ -1,0 +1,9 @@
+namespace DRARITEC.DormeNo
+{
+    /// <summary>
+    /// Daily reward service; NotificationsDormeNo only holds it.
+    /// </summary>
+    public class DailyRewardController
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DRARITEC.DormeNo.Model
+{
+    public class ComicsModel
+    {
+        public Comics ComicsType;
+    }
+}
