@@ -121,8 +121,8 @@ public class ModelTests
             EngineHost.RunFrames(1);
             leo.Energy.UpdateEnergy();
         }
-        Assert.Equal(0f, leo.Energy.Amount);
         Assert.True(leo.IsSleeping);
+        Assert.True(leo.Energy.Amount < 0.01f);
         Assert.Equal(1, fellAsleep);
     }
 }

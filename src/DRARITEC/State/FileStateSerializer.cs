@@ -1,14 +1,21 @@
 using System.IO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace DRARITEC.State
 {
     /// <summary>
-    /// Keeps the GameState as JSON in persistentDataPath/GameState.json.
+    /// Keeps the GameState as JSON in persistentDataPath/GameState.json. [Serializable] structs such
+    /// as Vector3 are written as their fields.
     /// </summary>
     public class FileStateSerializer : IStateSerializer
     {
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new DefaultContractResolver { IgnoreSerializableAttribute = false }
+        };
+
         private static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, "GameState.json"); }
@@ -22,7 +29,7 @@ namespace DRARITEC.State
         public void Save(GameState state)
         {
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(state, Formatting.Indented));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(state, Formatting.Indented, Settings));
         }
 
         /// <summary>
@@ -30,7 +37,7 @@ namespace DRARITEC.State
         /// </summary>
         public GameState Load()
         {
-            return IsClear ? null : JsonConvert.DeserializeObject<GameState>(File.ReadAllText(FilePath));
+            return IsClear ? null : JsonConvert.DeserializeObject<GameState>(File.ReadAllText(FilePath), Settings);
         }
 
         public void Reset()
