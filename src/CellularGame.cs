@@ -229,7 +229,7 @@ public class CellularGame : MinigameBase
     /// <param name="cell">Ячейка, которую используем для получения позиции объекта</param>
     /// <param name="insideCell">Положить объек в ячейку, или сделать её родителем</param>
     /// <returns>Ссылку на созданный объект</returns>
-    public GameObject SpawnObjectOnGameField(GameObject objectPrefab, CellularGameCell cell, bool insideCell)
+    public GameObject SpawnObjectOnGameField(GameObject objectPrefab, CellularGameCell cell, bool insideCell = false)
     {
         GameObject go = Instantiate(objectPrefab);
         // With insideCell the object becomes a child of the cell and moves with it; otherwise it

@@ -1,5 +1,6 @@
 using DRARITEC.DormeNo;
 using DRARITEC.Model;
+using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using DRARITEC.DormeNo;
+using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.UI;

@@ -54,7 +54,7 @@ namespace DRARITEC.Album
 
         #region Properties
         [Dependency]
-        public InAppPurchase.PurchaseProcessor PurchaseProcessor { get; set; }
+        public DormeNo.InAppPurchase.PurchaseProcessor PurchaseProcessor { get; set; }
 
         [Dependency]
         public Container Container { get; set; }

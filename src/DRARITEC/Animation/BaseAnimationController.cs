@@ -29,6 +29,8 @@ namespace DRARITEC.Animation
 
         public AnimatorStateHandler Handler { get; set; }
 
+        public string SceneObjectName { get { return gameObject.name; } }
+
         protected Animator Animator
         {
             get

@@ -8,12 +8,10 @@ using DRARITEC.Album;
 using DRARITEC.Extensions.Animator;
 using DRARITEC.GameLogic.Controllers;
 using DRARITEC.Generic.Monads;
-using DRARITEC.Localization;
 using DRARITEC.LogToFile.Controllers;
 using DRARITEC.Statistics;
 using DRARITEC.UI;
 using DRARITEC.UI.Extensions;
-using Localization;
 using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -256,13 +254,13 @@ namespace DRARITEC.DormeNo
             // No chest earned selects the fail path, any chest selects the reward path.
             if (_chestsCount < 1)
             {
-                SoundExtensions.Play(Audio.Sound.MiniGameEnd);
+                SoundExtensions.Play(DRARITEC.Audio.Sound.MiniGameEnd);
                 _trigger = "FailReplay";
                 _character.sprite = _minigame.StartBriefSadCharacterImg;
             }
             else
             {
-                SoundExtensions.Play(Audio.Sound.MiniGameEndHighScore);
+                SoundExtensions.Play(DRARITEC.Audio.Sound.MiniGameEndHighScore);
                 _fastEnd = true;
                 _character.sprite = _minigame.StartBriefCharacterImg;
                 _trigger = "GetOne";

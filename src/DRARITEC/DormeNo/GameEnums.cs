@@ -51,7 +51,9 @@ namespace DRARITEC.DormeNo {
         OnLocationChar,
         RelocationChar,
         SelectCharSleep,
-        GuestCharacter
+        GuestCharacter,
+        FromCharacterSelection,
+        FromCharacterSelectionWhenAnyCharPurchased
     }
 
     /// <summary>
@@ -187,6 +189,8 @@ namespace DRARITEC.DormeNo {
         char_select_sleep,
         find_secret_chest,
         guest_npc,
+        LogVals_chests_noTrigger,
+        LogVals_chests_trigger,
     }
 
     public enum IAPGroups {

@@ -1,6 +1,7 @@
 using System;
 using DRARITEC.DormeNo.View;
 using DRARITEC.Model;
+using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.Events;

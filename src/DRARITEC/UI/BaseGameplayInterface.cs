@@ -42,7 +42,7 @@ namespace DRARITEC.UI
             var center = new Vector2(Screen.width / 2, Screen.height / 2);
             var direction = (pos - center).normalized;
             PlayerAgent.MoveDirection(direction);
-            PlayerAgent.Move(isMoving: true);
+            PlayerAgent.Move(move: true);
         }
 
         private void InputOnPressDown(Vector2 pos)
@@ -59,7 +59,7 @@ namespace DRARITEC.UI
             var center = new Vector2(Screen.width / 2, Screen.height / 2);
             var direction = (pos - center).normalized;
             PlayerAgent.MoveDirection(direction);
-            PlayerAgent.Move(isMoving: true);
+            PlayerAgent.Move(move: true);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace DRARITEC.UI
             {
                 return;
             }
-            PlayerAgent.Move(isMoving: false);
+            PlayerAgent.Move(move: false);
         }
 
     }

@@ -10,6 +10,7 @@ using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using UniRx;
 using UnityDI;
+using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
@@ -387,7 +388,7 @@ namespace DRARITEC.UI
         }
 
         // ReSharper disable Unity.PerformanceAnalysis
-        protected void ShowOpeningInterface(Action callback)
+        protected void ShowOpeningInterface(Action callback = null)
         {
             // Starts hiding the previous fader before the new interface appears beneath it.
             HideFader();

@@ -1,4 +1,5 @@
 using UnityDI;
+using UnityDI.SceneObjectBinding;
 using UnityEngine;
 
 namespace DRARITEC.UI

@@ -2,6 +2,7 @@ using System.Collections;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.UI;
+using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 

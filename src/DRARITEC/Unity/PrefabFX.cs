@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace DRARITEC.Unity
 {
+	using Animation = UnityEngine.Animation;
 	/// <summary>
 	/// Plays all particle systems, legacy animations, animators and IControlableFX under this
 	/// object and reports when all have finished.

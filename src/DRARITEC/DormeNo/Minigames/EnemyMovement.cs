@@ -2,6 +2,7 @@ namespace DRARITEC.DormeNo.Minigames
 {
     using DG.Tweening;
     using DRARITEC.Audio;
+    using UnityDI;
     using UnityDI.SceneObjectBinding;
     using UnityEngine;
 

@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using UniRx;
 using UnityDI;

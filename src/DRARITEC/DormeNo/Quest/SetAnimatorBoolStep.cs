@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace DRARITEC.DormeNo.Quest
 {

@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using UniRx;
 using UnityDI;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace DRARITEC.DormeNo.Quest
 {

@@ -1,3 +1,4 @@
+using System;
 using DRARITEC.Generic.Dialogs;
 using DRARITEC.Generic.Extensions;
 using DRARITEC.DormeNo.UI;

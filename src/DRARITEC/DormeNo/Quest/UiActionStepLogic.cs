@@ -1,3 +1,4 @@
+using System;
 using DRARITEC.UI;
 using UniRx;
 using UnityDI;

@@ -1,3 +1,4 @@
+using System;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.UI;
 using UniRx;

@@ -1,6 +1,7 @@
 using DRARITEC.DormeNo.UI;
 using DRARITEC.Model;
 using DRARITEC.UI;
+using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;

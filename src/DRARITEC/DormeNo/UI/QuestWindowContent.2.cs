@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using DarkTonic.MasterAudio;
 using UniRx;
 using UnityUi.Localization;
+using DRARITEC.UI;
 
 namespace DRARITEC.DormeNo.UI
 {

@@ -112,7 +112,7 @@ namespace DRARITEC.DormeNo.UI
                 {
                     SceneManager.LoadSceneAsync(sceneName).AsObservable().DoOnCompleted(() =>
                     {
-                        ShowOpeningInterface(x =>
+                        ShowOpeningInterface(() =>
                         {
                             obs.OnCompleted();
                         });

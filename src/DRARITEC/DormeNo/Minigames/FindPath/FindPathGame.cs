@@ -304,25 +304,25 @@ namespace DRARITEC.DormeNo.Minigames.FindPath
 
                 // An edge is followed only when both tiles are open toward each other, and the
                 // flag is set before recursing so the same edge is not walked again.
-                if (cell.CanGoLeft && !cell.WasThereLeft && cell.CellLeft != null && cell.CellLeft.CanGoRight)
+                if (cell.CanGoLeft && !cell.WasThereLeft && cell.CellLeft != null && ((FindPathCell) cell.CellLeft).CanGoRight)
                 {
                     cell.WasThereLeft = true;
-                    RecursevlyFindExit(cell.CellLeft, ref pathToExit);
+                    RecursevlyFindExit((FindPathCell) cell.CellLeft, ref pathToExit);
                 }
-                if (cell.CanGoTop && !cell.WasThereTop && cell.CellTop != null && cell.CellTop.CanGoBottom)
+                if (cell.CanGoTop && !cell.WasThereTop && cell.CellTop != null && ((FindPathCell) cell.CellTop).CanGoBottom)
                 {
                     cell.WasThereTop = true;
-                    RecursevlyFindExit(cell.CellTop, ref pathToExit);
+                    RecursevlyFindExit((FindPathCell) cell.CellTop, ref pathToExit);
                 }
-                if (cell.CanGoRight && !cell.WasThereRight && cell.CellRight != null && cell.CellRight.CanGoLeft)
+                if (cell.CanGoRight && !cell.WasThereRight && cell.CellRight != null && ((FindPathCell) cell.CellRight).CanGoLeft)
                 {
                     cell.WasThereRight = true;
-                    RecursevlyFindExit(cell.CellRight, ref pathToExit);
+                    RecursevlyFindExit((FindPathCell) cell.CellRight, ref pathToExit);
                 }
-                if (cell.CanGoBottom && !cell.WasThereBottom && cell.CellBottom != null && cell.CellBottom.CanGoTop)
+                if (cell.CanGoBottom && !cell.WasThereBottom && cell.CellBottom != null && ((FindPathCell) cell.CellBottom).CanGoTop)
                 {
                     cell.WasThereBottom = true;
-                    RecursevlyFindExit(cell.CellBottom, ref pathToExit);
+                    RecursevlyFindExit((FindPathCell) cell.CellBottom, ref pathToExit);
                 }
 
                 // The entry and other cells are added only if at least one edge was walked from

@@ -110,7 +110,7 @@ namespace DRARITEC.DormeNo.Minigames.Rafting
                     {
                         _animator.SetBool("GameOver", true);
                         _animator.SetTrigger("Hit");
-                        MasterAudio.PlaySoundResult ps = MasterAudio.PlaySound(GetHit2.ToString());
+                        PlaySoundResult ps = MasterAudio.PlaySound(GetHit2.ToString());
                         if (ps != null)
                         {
                             ps.ActingVariation.SoundFinished += () =>
@@ -129,7 +129,7 @@ namespace DRARITEC.DormeNo.Minigames.Rafting
                         _animator.SetTrigger("Hit");
                         _animator.SetBool("IsStuned", true);
                         _animator.SetBool("GameOver", false);
-                        MasterAudio.PlaySoundResult ps = MasterAudio.PlaySound(GetHit1.ToString());
+                        PlaySoundResult ps = MasterAudio.PlaySound(GetHit1.ToString());
                         if (ps != null)
                         {
                             ps.ActingVariation.SoundFinished += () =>

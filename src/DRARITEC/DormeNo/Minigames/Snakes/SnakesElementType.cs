@@ -10,5 +10,6 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
         Finish,
         Obstacle,
         Bridge,
+        Simple = Empty,
     }
 }

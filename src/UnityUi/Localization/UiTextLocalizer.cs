@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UnityUi.Localization
+{
+    /// <summary>
+    /// Shows the text of Key in the Text on the same object, when enabled and when Key changes.
+    /// </summary>
+    public class UiTextLocalizer : MonoBehaviour
+    {
+        [SerializeField] private string _key;
+
+        public string Key
+        {
+            get { return _key; }
+            set
+            {
+                _key = value;
+                Refresh();
+            }
+        }
+
+        private void OnEnable()
+        {
+            Refresh();
+        }
+
+        private void Refresh()
+        {
+            var text = GetComponent<Text>();
+            if (text != null && !string.IsNullOrEmpty(_key))
+            {
+                text.text = Localization.Get(_key.Trim());
+            }
+        }
+    }
+}
