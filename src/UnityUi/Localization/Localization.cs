@@ -44,9 +44,10 @@ namespace UnityUi.Localization
         private static Dictionary<string, string> GetTable()
         {
             var path = Application.persistentDataPath + FileName;
-            if (_table == null || _loadedFrom != path)
+            var source = path + "|" + Application.systemLanguage;
+            if (_table == null || _loadedFrom != source)
             {
-                _loadedFrom = path;
+                _loadedFrom = source;
                 _table = Load(path);
             }
             return _table;
