@@ -224,7 +224,7 @@ namespace DRARITEC.DormeNo.Quest
         {
           step = Container.Resolve<PressInteractableStepLogic>();
         }
-        else if (q is DroopInteractableStep)
+        else if (q is DropInteractableStep)
         {
           step = Container.Resolve<DropInteractableStepLogic>();
         }
