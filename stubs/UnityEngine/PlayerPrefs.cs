@@ -47,6 +47,8 @@ namespace UnityEngine
             Data.strings.Remove(key);
         }
 
+        public static void DeleteAll() => _store = new Store();
+
         public static void SetInt(string key, int value) { DeleteKey(key); Data.ints[key] = value; }
         public static void SetString(string key, string value) { DeleteKey(key); Data.strings[key] = value ?? ""; }
 
