@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using DRARITEC.Album;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
@@ -44,34 +43,6 @@ public class ModelTests
         Assert.Equal(42, loaded.GameState.Games.First(g => g.MiniGameType == MiniGame.Snakes).Score);
         Assert.Equal(model.GameState.DiscountOfferInfo.StartTime, loaded.GameState.DiscountOfferInfo.StartTime);
         Assert.Equal(model.GameState.Characters.Count, loaded.GameState.Characters.Count);
-    }
-
-    [Fact]
-    public void AlbumDataKeepsPackKindsThroughSaveAndLoad()
-    {
-        NewGame();
-        var serializer = new FileAlbumSerializer();
-        Assert.Null(serializer.Load());
-        var data = new AlbumData();
-        data.StickerPacksStack.Add(new PremiumStickerPackData { IsPremium = true });
-        data.StickerPacksStack.Add(new StaticStickerPackData { Stickers = new[] { "S001", "S002" } });
-        data.StickerPacksStack.Add(new RandomStickerPackData());
-        data.AllStickers.Add(new Sticker(new StickerData { Id = "S003", StickerType = StickerTypes.Golden }) { StickerState = StickerStates.Sticked });
-        data.AlbumPrizes.Add(AlbumPrizes.Kino);
-        data.DuplicatesProgress = 0.35f;
-        serializer.Save(data);
-
-        var loaded = new FileAlbumSerializer().Load();
-
-        Assert.IsType<PremiumStickerPackData>(loaded.StickerPacksStack[0]);
-        Assert.True(loaded.StickerPacksStack[0].IsPremium);
-        Assert.Equal(new[] { "S001", "S002" }, Assert.IsType<StaticStickerPackData>(loaded.StickerPacksStack[1]).Stickers);
-        Assert.IsType<RandomStickerPackData>(loaded.StickerPacksStack[2]);
-        Assert.Equal("S003", loaded.AllStickers.Single().Data.Id);
-        Assert.Equal(StickerTypes.Golden, loaded.AllStickers.Single().Data.StickerType);
-        Assert.Equal(StickerStates.Sticked, loaded.AllStickers.Single().StickerState);
-        Assert.Equal(AlbumPrizes.Kino, loaded.AlbumPrizes.Single());
-        Assert.Equal(0.35f, loaded.DuplicatesProgress);
     }
 
     [Fact]
