@@ -85,7 +85,7 @@ namespace DRARITEC.DormeNo.Quest
       }
       else
       {
-        var lastCompletedStep = _questsData.Last(q => q.IsCompleted);
+        var lastCompletedStep = _questsData.LastOrDefault(q => q.IsCompleted);
         if(lastCompletedStep is WaitForInterfaceIsLoaded)
         {
           QuestSequenceCompleted += PreviousLocationQuestsCompleted;
