@@ -35,7 +35,10 @@ namespace Game.Tests
             _model.OnInjected();
             _model.GameState.Characters[0].IsActive = true;
             _builder.RegisterInstance(_model);
-            _builder.RegisterInstance(Resources.Load<BaseMinigameConfig>("Settings/BaseMinigameConfig"));
+            var config = Resources.Load<BaseMinigameConfig>("Settings/BaseMinigameConfig");
+            // No chest is earned in these runs.
+            config.MinigameList.SelectMany(m => m.ScoreList).ToList().ForEach(chest => chest.Score += 1000);
+            _builder.RegisterInstance(config);
             _builder.RegisterInstance<RelocationController>(null);
             _builder.RegisterInstance<IInAppPurchases>(null);
             _builder.RegisterInstance<BannerManager>(null);
@@ -220,6 +223,106 @@ namespace Game.Tests
 
             Assert.Equal(1, _done);
             Assert.Equal(1, SavedScore(MiniGame.Labyrinth_Leo));
+        }
+        private static GameObject Obstacle(string name, float height) => EngineHost.BuildPrefab(name, go =>
+        {
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(2, height, 2);
+            box.center = new Vector3(0, height / 2, 0);
+        });
+
+        [Fact]
+        public void Runner_CollectsCoinsUntilItHitsAnObstacle()
+        {
+            Services(MiniGame.Runner_Tig);
+            _builder.RegisterInstance<Camera>(null);
+            var segmentPrefab = EngineHost.BuildPrefab("Segment", go =>
+            {
+                var segment = go.AddComponent<DRARITEC.DormeNo.Minigames.TRC.Segment>();
+                segment.decorController = new GameObject("Decor").AddComponent<DecorController>();
+                segment.decorController.transform.SetParent(go.transform);
+                segment.obstacles = new GameObject("Obstacles");
+                segment.obstacles.transform.SetParent(go.transform);
+                segment.coins = new GameObject("Coins");
+                segment.coins.transform.SetParent(go.transform);
+            });
+            var coinPrefab = EngineHost.BuildPrefab("Coin", go =>
+            {
+                var coin = go.AddComponent<DRARITEC.DormeNo.Minigames.Runner.Coin>();
+                Set(coin, "_colider", go.AddComponent<SphereCollider>());
+                var graphics = new GameObject("Graphics");
+                graphics.transform.SetParent(go.transform);
+                Set(coin, "_graphics", graphics);
+            });
+            var curve = ScriptableObject.CreateInstance<StorableAnimationCurve>();
+            curve.Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+
+            var root = new GameObject("Runner");
+            root.SetActive(false);
+            var runner = root.AddComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerController>();
+            var difficulty = root.AddComponent<DifficultyRunner>();
+            var parser = Child<DRARITEC.DormeNo.Minigames.Runner.ParserRunner>(root, "Track");
+            Set(parser, "_countLoadSegment", 3);
+            Set(parser, "_runnerController", runner);
+            Set(parser, "_difficultyRunner", difficulty);
+            Set(parser, "_segmentPrefab", segmentPrefab);
+            Set(parser, "_coinPrefab", coinPrefab);
+            Set(parser, "_obstaclesGO", new List<GameObject> { Obstacle("Block", 3), Obstacle("Barrier", 1.2f) });
+            Set(parser, "_segmentsGO", new List<GameObject> { EngineHost.BuildPrefab("DecorCave1", go => { }) });
+            Set(parser, "_moneyCurve", curve);
+
+            var moved = new GameObject("Moved");
+            moved.transform.SetParent(root.transform);
+            var mover = moved.AddComponent<DRARITEC.DormeNo.Minigames.Runner.ControllerMovedObjects>();
+            Set(mover, "_rb", moved.AddComponent<Rigidbody>());
+            Set(mover, "_difficultyRunner", difficulty);
+            var player = Runner(moved, "Player", runner);
+            var capsule = player.gameObject.AddComponent<CapsuleCollider>();
+            capsule.isTrigger = true;
+            capsule.center = new Vector3(0, 1, 0);
+            var collision = player.gameObject.AddComponent<CollisionChar>();
+            var ai = Runner(moved, "Opponent", runner).gameObject.AddComponent<DRARITEC.DormeNo.Minigames.Runner.AIRunner>();
+            Set(ai, "_playerAgent", ai.GetComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent>());
+            var input = Child<DRARITEC.UserInput.TouchGameInput>(root, "Input");
+
+            Set(runner, "currentGame", MiniGame.Runner_Tig);
+            Set(runner, "_parserRunner", parser);
+            Set(runner, "_movedObjects", mover);
+            Set(runner, "_difficultyRunner", difficulty);
+            Set(runner, "_playerAgent", player);
+            Set(runner, "_collisionChar", collision);
+            Set(runner, "_aiRunner", ai);
+            Set(runner, "_input", input);
+            Set(runner, "_scorePanel", ScorePanel(root));
+            Watch(runner);
+            root.SetActive(true);
+            // The start segment: three coins along the middle lane.
+            EngineHost.RunSeconds(4.5f);
+            var scoreText = Get<Text>(Get<ScorePanel>(runner, "_scorePanel"), "_scoreText");
+            Assert.Equal("3", scoreText.text);
+
+            // A swipe to the left takes the runner to lane 0, at +Z.
+            EngineHost.Drag(input.gameObject, new Vector2(600, 500), new Vector2(400, 500), 3);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(runner.SizeCell.y, player.transform.position.z, 3);
+
+            for (int i = 0; i < 120 && _done == 0; i++)
+            {
+                EngineHost.RunSeconds(1);
+            }
+
+            Assert.Equal(1, _done);
+            Assert.Equal(int.Parse(scoreText.text), SavedScore(MiniGame.Runner_Tig));
+        }
+
+        private static DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent Runner(GameObject parent, string name, DRARITEC.DormeNo.Minigames.Runner.RunnerController controller)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            var agent = go.AddComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent>();
+            Set(agent, "_runnerController", controller);
+            Set(agent, "_animator", go.AddComponent<Animator>());
+            return agent;
         }
     }
 }
