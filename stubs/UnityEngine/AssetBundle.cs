@@ -15,7 +15,7 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            var entry = _registered.FirstOrDefault(r => path.Replace('\\', '/').EndsWith(r.Key, StringComparison.Ordinal));
+            var entry = _registered.FirstOrDefault(r => System.IO.Path.GetFileName(path.Replace('\\', '/')) == r.Key);
             if (entry.Key == null)
             {
                 Debug.LogError("Unable to open archive file: " + path);

@@ -43,10 +43,13 @@ namespace DRARITEC.DormeNo
 
         public void Awake()
         {
+            // Kept across scene loads, so it is still there to save on pause and on quit.
+            DontDestroyOnLoad(gameObject);
             _container = new SceneObjectBuilder();
             _container.RegisterSceneObject<BaseUiController>("UIController");
             _container.RegisterSceneObject<QuestSystem>("UIController");
             _container.RegisterSceneObject<OfferController>("UIController");
+            _container.RegisterSceneObject<PrefabManager>("UIController");
             _container.RegisterSceneObject<NotificationManager>("NotificationManager");
             _container.RegisterSceneObject<SceneController>("SceneController");
             _container.RegisterSceneObject<MediaPlayerFullScreenCtrl>("MediaPlayerFullScreenCtrl");

@@ -118,7 +118,6 @@ namespace DRARITEC.DormeNo.UI
                         });
                     }).Subscribe();
                 });
-                _loadingInterfacePrefab = null;
                 return Disposable.Empty;
             });
         }

@@ -1,0 +1,149 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using DRARITEC.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The engine's part: registers the scenes and bundles, loads the boot scene, runs frames, and
+    /// reads commands from standard input (tap, hold, drag, back, wait, show, quit).
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            Start();
+            string line;
+            while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
+            {
+                try
+                {
+                    Run(line.Trim());
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("! " + e.Message);
+                }
+            }
+            EngineHost.Quit();
+        }
+
+        /// <summary>
+        /// Resets the engine, registers what the game loads by name, loads the boot scene and runs
+        /// one frame.
+        /// </summary>
+        public static void Start()
+        {
+            EngineHost.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.Boot);
+            EngineHost.RunFrames(1);
+        }
+
+        public static void Run(string line)
+        {
+            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return;
+            }
+            switch (words[0])
+            {
+                case "tap":
+                    EngineHost.Tap(Find(words[1]));
+                    break;
+                case "hold":
+                    EngineHost.Tap(Find(words[1]), Number(words[2]));
+                    break;
+                case "drag":
+                    var go = Find(words[1]);
+                    var from = (Vector2)go.transform.position;
+                    EngineHost.Drag(go, from, from + new Vector2(Number(words[2]), Number(words[3])), 10);
+                    break;
+                case "back":
+                    EngineHost.PressKey(KeyCode.Escape);
+                    EngineHost.RunFrames(1);
+                    break;
+                case "wait":
+                    EngineHost.RunSeconds(Number(words[1]));
+                    break;
+                case "show":
+                    Console.Write(Show());
+                    break;
+                case "quit":
+                    EngineHost.Quit();
+                    break;
+                default:
+                    Console.WriteLine("! commands: tap <path>, hold <path> <seconds>, drag <path> <dx> <dy>, back, wait <seconds>, show, quit");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The open interface and windows, each with its active texts and buttons (by path).
+        /// </summary>
+        public static string Show()
+        {
+            var ui = UnityEngine.Object.FindObjectOfType<BaseUiController>();
+            var text = "scene " + SceneManager.GetActiveScene().name + "\n";
+            var screens = new Component[] { ui == null ? null : ui.OpenedInterface }
+                .Concat(UnityEngine.Object.FindObjectsOfType<Window>())
+                .Where(c => c != null && c.gameObject.activeInHierarchy);
+            foreach (var screen in screens)
+            {
+                text += (screen is Window ? "window " : "interface ") + Path(screen.transform) + "\n";
+                foreach (var label in screen.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                {
+                    text += "  text " + Path(label.transform) + ": " + label.text + "\n";
+                }
+                foreach (var button in screen.GetComponentsInChildren<Button>())
+                {
+                    text += "  button " + Path(button.transform) + "\n";
+                }
+            }
+            return text;
+        }
+
+        private static float Number(string word)
+        {
+            return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+
+        private static string Path(Transform t)
+        {
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>
+        /// An object by its path from a root ("UIController/GameplayInterface/NpcButton"; "(Clone)"
+        /// may be left out), or by its name alone.
+        /// </summary>
+        private static GameObject Find(string path)
+        {
+            var found = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .Where(t => t.gameObject.activeInHierarchy)
+                .FirstOrDefault(t => Matches(t, path.Split('/')));
+            if (found == null)
+            {
+                throw new ArgumentException("no object " + path);
+            }
+            return found.gameObject;
+        }
+
+        private static bool Matches(Transform t, string[] names)
+        {
+            for (var i = names.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (t == null || (t.name != names[i] && t.name != names[i] + "(Clone)"))
+                {
+                    return false;
+                }
+            }
+            return names.Length > 1 ? t == null : true;
+        }
+    }
+}
