@@ -7,8 +7,9 @@ using System.Text;
 using System.Threading.Tasks;
 using AndroidJavaPlugins;
 using DRARITEC.IAP;
-using DRARITEC.NotificationAndroid;
+using DRARITEC.Notifications;
 using Newtonsoft.Json;
+using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -116,25 +117,47 @@ namespace Game.Tests
             }
         }
 
+        private class KeyLocalization : INotificationLocalization
+        {
+            public string Localize(string key) => "text of " + key;
+        }
+
         [Fact]
-        public void AndroidNotificationsAreScheduledAtTheirTimeAndCancelledById()
+        public void RemindersAreScheduledOutsideTheNightOnPauseAndCancelledOnResume()
         {
             Engine.Start();
-            NotificationAndroidService.Init();
-            var time = new DateTime(2030, 1, 2, 10, 0, 0, DateTimeKind.Utc);
+            new SceneObjectBuilder();
+            var manager = new GameObject("Notifications").AddComponent<NotificationManager>();
+            manager.SetLocalizationMethod(new KeyLocalization());
+            manager.CreateNotification(new NotificationItem("APP_NAME_BASE", "PUSH_ENERGY_RESTORED", 60f));
+            manager.CreateNotification(new NotificationItem("APP_NAME_BASE", "PUSH_RETENTION", 1440f, IosInterval.None));
 
-            var first = NotificationAndroidService.Create(new Notification { Title = "Title", Message = "Energy", Time = time });
-            var second = NotificationAndroidService.Create(new Notification { Message = "Quest", Time = time.AddHours(1), RepeatTime = TimeSpan.FromMinutes(5) });
-            NotificationAndroidService.CancelScheduledNotification(first);
+            EngineHost.Pause(true);
 
-            var left = Assert.Single(LocalNotificationService.Scheduled);
-            Assert.Equal(second, left.Id);
-            Assert.Equal("Quest", left.Message);
-            Assert.Equal(new DateTimeOffset(time.AddHours(1)).ToUnixTimeMilliseconds(), left.Time);
-            Assert.Equal(300000L, left.RepeatTime);
+            Assert.Equal(new[] { "text of PUSH_ENERGY_RESTORED", "text of PUSH_RETENTION" }, LocalNotificationService.Scheduled.Select(n => n.Message));
+            Assert.All(LocalNotificationService.Scheduled, n =>
+            {
+                Assert.Equal("text of APP_NAME_BASE", n.Title);
+                Assert.InRange(DateTimeOffset.FromUnixTimeMilliseconds(n.Time).LocalDateTime.Hour, 9, 20);
+            });
+            Assert.Equal(new[] { 0L, 1440L * 60000 }, LocalNotificationService.Scheduled.Select(n => n.RepeatTime));
 
-            NotificationAndroidService.CancelAllScheduledNotifications();
+            EngineHost.Pause(false);
             Assert.Empty(LocalNotificationService.Scheduled);
+        }
+
+        [Fact]
+        public void BootWithStoragePermissionHeldLoadsTheStartSceneBesideIt()
+        {
+            Engine.Start();
+            EngineHost.RegisterScene("_Start", () => new GameObject("StartScene"));
+            new GameObject("Preload").AddComponent<PreloadPermission>();
+
+            EngineHost.RunFrames(2);
+
+            Assert.NotNull(GameObject.Find("StartScene"));
+            Assert.NotNull(GameObject.Find("Preload"));
+            Assert.Null(AlertManager.Shown);
         }
 
         [Fact]
