@@ -1,4 +1,4 @@
-// Stand-in for the Flurry plug-in's IAnalytics (kept in src beside the plug-in's enums, which Plugins cannot see).
+// Stand-in for the Flurry plug-in's IAnalytics.
 using System.Collections.Generic;
 
 namespace Analytics

@@ -1,4 +1,4 @@
-// Stand-in for the Flurry plug-in's MonoSingleton (kept in src beside the plug-in's enums, which Plugins cannot see): one component of T on its own GameObject, made at first use.
+// Stand-in for the Flurry plug-in's MonoSingleton: one component of T on its own GameObject, made at first use.
 using UnityEngine;
 
 namespace Analytics

@@ -1,4 +1,4 @@
-// Stand-in for the Flurry Analytics plug-in's service (kept in src beside the plug-in's enums, which Plugins cannot see): logs each call.
+// Stand-in for the Flurry Analytics plug-in's service: logs each call.
 using System.Collections.Generic;
 using UnityEngine;
 
