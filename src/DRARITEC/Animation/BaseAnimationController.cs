@@ -29,8 +29,6 @@ namespace DRARITEC.Animation
 
         public AnimatorStateHandler Handler { get; set; }
 
-        public string SceneObjectName { get { return gameObject.name; } }
-
         protected Animator Animator
         {
             get

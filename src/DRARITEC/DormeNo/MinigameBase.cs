@@ -116,7 +116,7 @@ namespace DRARITEC.DormeNo
             _gameresult.OnCancel -= GameClose;
             OnMinigameReplied(this);
             ClearParameters();
-            RelocationController.GoToMinigame(currentGame);
+            RelocationController.GoToMiniGame();
         }
 
         private void GameClose()

@@ -66,6 +66,14 @@ namespace DRARITEC.DormeNo
         }
 
         /// <summary>
+        /// Loads the last minigame again (its replay).
+        /// </summary>
+        public void GoToMiniGame()
+        {
+            GoToMinigame(_currentMinigame);
+        }
+
+        /// <summary>
         /// Asks in the challenge window whether to play the minigame. Cancel calls onCancel; after
         /// a played minigame onPass leads on, unless returnToLocation sends the player back.
         /// </summary>
