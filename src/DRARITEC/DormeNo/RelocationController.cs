@@ -39,13 +39,11 @@ namespace DRARITEC.DormeNo
         public BuddyPopUp Buddy { get; private set; }
 
         /// <summary>
-        /// Moves the active character to the portal of the location (the location's first portal
-        /// when this one has no setting) and loads the location.
+        /// Moves the active character to the location's arrival point and loads the location.
         /// </summary>
         public void GoToLocation(Locations location, Portals portal, CharacterType character)
         {
-            var portalSetting = GameSettings.PortalsSettings.FirstOrDefault(p => p.Location == location && p.Portal == portal) ??
-                                GameSettings.PortalsSettings.First(p => p.Location == location);
+            var portalSetting = GameSettings.PortalsSettings.First(p => p.Location == location);
             GameModel.ActiveCharacter.ChangeLocation(location, portalSetting.Position);
             UIController.LoadLocation(location.ToString());
 

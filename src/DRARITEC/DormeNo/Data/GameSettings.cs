@@ -8,13 +8,12 @@ namespace DRARITEC.DormeNo.Data
     public class GameSettings : ScriptableObject
     {
         /// <summary>
-        /// Where a character arrives in a location through one of its portals.
+        /// Where a character arrives in a location.
         /// </summary>
         [Serializable]
         public class PortalSetting
         {
             public Locations Location;
-            public Portals Portal;
             public Vector3 Position;
         }
 
