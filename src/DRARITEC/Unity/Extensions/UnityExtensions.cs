@@ -8,13 +8,5 @@ namespace DRARITEC.Unity.Extensions
         {
             return new Vector3(v.x, v.y, z);
         }
-
-        /// <summary>
-        /// A path under the Assets folder ("/Resources/...") made absolute.
-        /// </summary>
-        public static string AbsolutePath(this string path)
-        {
-            return Application.dataPath + path;
-        }
     }
 }
