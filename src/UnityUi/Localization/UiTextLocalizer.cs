@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace UnityUi.Localization
 {
     /// <summary>
-    /// Shows the text of Key in the Text on the same object, when enabled and when Key changes.
+    /// Shows the text of Key in the Text on the same object, when enabled.
     /// </summary>
     public class UiTextLocalizer : MonoBehaviour
     {
@@ -13,19 +13,9 @@ namespace UnityUi.Localization
         public string Key
         {
             get { return _key; }
-            set
-            {
-                _key = value;
-                Refresh();
-            }
         }
 
         private void OnEnable()
-        {
-            Refresh();
-        }
-
-        private void Refresh()
         {
             var text = GetComponent<Text>();
             if (text != null && !string.IsNullOrEmpty(_key))

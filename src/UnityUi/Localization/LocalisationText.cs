@@ -1,9 +1,0 @@
-namespace UnityUi.Localization
-{
-    /// <summary>
-    /// The same localized text component under its other name.
-    /// </summary>
-    public class LocalisationText : UiTextLocalizer
-    {
-    }
-}
