@@ -1,15 +1,18 @@
 using System.IO;
+using System;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Quest;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.DormeNo.View;
 using DRARITEC.Flurry;
+using DRARITEC.Interactivity.Character;
 using DRARITEC.Model;
 using DRARITEC.Notifications;
 using DRARITEC.UI;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Events;
 using Xunit;
 
@@ -24,7 +27,13 @@ namespace Game.Tests
   {""$type"":""DRARITEC.DormeNo.Quest.OrderedClickInteractableStep, Game"",""interactableObjectIds"":[""Bush1"",""Bush2""]},
   {""$type"":""DRARITEC.DormeNo.Quest.DropInteractableStep, Game"",""interactiveObject"":""Water"",""dropTargetId"":""Ground""},
   {""$type"":""DRARITEC.DormeNo.Quest.PressInteractableStep, Game"",""interactableObjectId"":""Plant"",""secondsToHold"":1},
-  {""$type"":""DRARITEC.DormeNo.Quest.EnableVisualObjectStep, Game"",""visualObjectId"":""WakeFlower""}
+  {""$type"":""DRARITEC.DormeNo.Quest.EnableVisualObjectStep, Game"",""visualObjectId"":""WakeFlower""},
+  {""$type"":""DRARITEC.DormeNo.Quest.EnableInteractableObjectTriggerStep, Game"",""interactiveObjectId"":""LocationExit"",""enable"":false},
+  {""$type"":""DRARITEC.DormeNo.Quest.DragWithProgressStep, Game"",""interactiveObject"":""Water"",""secondsToDrag"":1},
+  {""$type"":""DRARITEC.DormeNo.Quest.DragInteractableStep, Game"",""interactiveObject"":""Water""},
+  {""$type"":""DRARITEC.DormeNo.Quest.PlaySoundStep, Game"",""sound"":""Tap""},
+  {""$type"":""DRARITEC.DormeNo.Quest.EnergySwitchStep, Game"",""isOn"":false},
+  {""$type"":""DRARITEC.DormeNo.Quest.MoveNavmeshObjectStep, Game"",""objectToMove"":""Pandiga"",""targetPosition"":{""x"":3.0,""y"":0.0,""z"":0.0}}
 ]";
 
         private class Glade
@@ -35,6 +44,8 @@ namespace Game.Tests
             public UserInputClickInteractiveObject Ground;
             public UserInputReleaseInteractiveObject Plant;
             public VisualObject WakeFlower;
+            public SceneInteractiveZone ExitZone;
+            public VisualObject Pandiga;
             public bool Completed;
         }
 
@@ -55,9 +66,9 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        private static T Interactive<T>(SceneInteractiveObjects id) where T : VisualObject
+        private static T Interactive<T>(SceneInteractiveObjects id, params Type[] components) where T : VisualObject
         {
-            var go = new GameObject(id.ToString());
+            var go = new GameObject(id.ToString(), components);
             go.SetActive(false);
             new GameObject("Graphics").transform.SetParent(go.transform);
             go.AddComponent<BoxCollider>();
@@ -90,6 +101,7 @@ namespace Game.Tests
             container.RegisterInstance(Asleep<LocationView>());
             container.RegisterInstance(Asleep<NotificationManager>());
             container.Resolve<GameModel>().CurrentLocation = Locations.LOC_Glade;
+            container.Resolve<GameModel>().ChangeCharacter(CharacterType.Leo);
 
             var glade = new Glade
             {
@@ -100,9 +112,12 @@ namespace Game.Tests
                 Ground = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground),
                 Plant = Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant),
                 WakeFlower = Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower),
+                Pandiga = Interactive<VisualObject>(SceneInteractiveObjects.Pandiga, typeof(NavMeshAgent), typeof(NavmeshMovingObject)),
+                ExitZone = new GameObject("ExitZone").AddComponent<SceneInteractiveZone>(),
                 QuestSystem = new GameObject("UIController").AddComponent<QuestSystem>(),
             };
             glade.WakeFlower.Disable();
+            glade.ExitZone.InteractiveObjectId = SceneInteractiveObjects.LocationExit;
             glade.QuestSystem.QuestSequenceCompleted += () => glade.Completed = true;
             EngineHost.RunFrames(1);
             glade.QuestSystem.Init("LOC_Glade");
@@ -121,6 +136,11 @@ namespace Game.Tests
             glade.Water.OnDropped(glade.Ground);
             glade.Plant.PressInteractiveObject();
             EngineHost.RunSeconds(1.1f);
+            glade.Water.OnDragStarted();
+            EngineHost.RunSeconds(1.1f);
+            glade.Water.ReleaseInteractiveObject();
+            glade.Water.OnDropped(glade.Ground);
+            EngineHost.RunSeconds(2f);
         }
 
         [Fact]
@@ -135,6 +155,9 @@ namespace Game.Tests
 
             Assert.True(glade.Completed);
             Assert.True(glade.WakeFlower.transform.Find("Graphics").gameObject.activeSelf);
+            Assert.False(glade.ExitZone.GetComponent<Collider>().enabled);
+            Assert.Equal(new Vector3(3, 0, 0), glade.Pandiga.transform.position);
+            Assert.Equal(0f, ((Container) SceneObject.Builder).Resolve<GameModel>().ActiveCharacter.Energy.Amount);
             Assert.True(PlayerPrefs.HasKey("LOC_GladeQuestsCompleted"));
             Assert.False(PlayerPrefs.HasKey("LOC_GladeQuests"));
         }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    [Serializable]
+    [Serializable, Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x;
