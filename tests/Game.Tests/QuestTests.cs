@@ -8,6 +8,7 @@ using DRARITEC.Flurry;
 using DRARITEC.Interactivity.Character;
 using DRARITEC.Model;
 using DRARITEC.Notifications;
+using DRARITEC.TimeManagement;
 using DRARITEC.UI;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
@@ -36,24 +37,36 @@ namespace Game.Tests
   {""$type"":""DRARITEC.DormeNo.Quest.MoveNavmeshObjectStep, Game"",""objectToMove"":""Pandiga"",""targetPosition"":{""x"":3.0,""y"":0.0,""z"":0.0}}
 ]";
 
+        // A random quest, offered four hours after the main line is done.
+        private const string RandomLine = @"[
+  {""$type"":""DRARITEC.DormeNo.Quest.ClickInteractableStep, Game"",""interactableObjectId"":""Treasure""}
+]";
+
+        private class Clock : ICurrentTimeProvider
+        {
+            public DateTime CurrentTimeUtc { get; set; } = new DateTime(2026, 1, 1, 10, 0, 0, DateTimeKind.Utc);
+        }
+
         private class Glade
         {
             public QuestSystem QuestSystem;
             public UserInputClickInteractiveObject Berry, Bush1, Bush2;
             public UserInputDragInteractiveObject Water;
-            public UserInputClickInteractiveObject Ground;
+            public UserInputClickInteractiveObject Ground, Treasure;
             public UserInputReleaseInteractiveObject Plant;
             public VisualObject WakeFlower;
             public SceneInteractiveZone ExitZone;
             public VisualObject Pandiga;
-            public bool Completed;
+            public Clock Clock;
+            public int Completed;
         }
 
-        private static void WriteQuestLine(string location, string json)
+        private static void WriteGladeQuests()
         {
-            var folder = Path.Combine(Application.persistentDataPath, "Quests", location);
+            var folder = Path.Combine(Application.persistentDataPath, "Quests", "LOC_Glade");
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Main.txt"), json);
+            File.WriteAllText(Path.Combine(folder, "Main.txt"), GladeLine);
+            File.WriteAllText(Path.Combine(folder, "Random.txt"), RandomLine);
         }
 
         /// <summary>
@@ -100,16 +113,20 @@ namespace Game.Tests
             container.RegisterInstance<BaseUiController>(Asleep<UIController>());
             container.RegisterInstance(Asleep<LocationView>());
             container.RegisterInstance(Asleep<NotificationManager>());
+            var clock = new Clock();
+            container.RegisterInstance<ICurrentTimeProvider>(clock);
             container.Resolve<GameModel>().CurrentLocation = Locations.LOC_Glade;
             container.Resolve<GameModel>().ChangeCharacter(CharacterType.Leo);
 
             var glade = new Glade
             {
+                Clock = clock,
                 Berry = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Berry),
                 Bush1 = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Bush1),
                 Bush2 = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Bush2),
                 Water = Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water),
                 Ground = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground),
+                Treasure = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Treasure),
                 Plant = Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant),
                 WakeFlower = Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower),
                 Pandiga = Interactive<VisualObject>(SceneInteractiveObjects.Pandiga, typeof(NavMeshAgent), typeof(NavmeshMovingObject)),
@@ -118,7 +135,7 @@ namespace Game.Tests
             };
             glade.WakeFlower.Disable();
             glade.ExitZone.InteractiveObjectId = SceneInteractiveObjects.LocationExit;
-            glade.QuestSystem.QuestSequenceCompleted += () => glade.Completed = true;
+            glade.QuestSystem.QuestSequenceCompleted += () => glade.Completed++;
             EngineHost.RunFrames(1);
             glade.QuestSystem.Init("LOC_Glade");
             return glade;
@@ -147,13 +164,13 @@ namespace Game.Tests
         public void QuestLineFromFileCompletesByUsingItsObjects()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             var glade = Boot();
 
             ClickBerry(glade);
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
             Assert.True(glade.WakeFlower.transform.Find("Graphics").gameObject.activeSelf);
             Assert.False(glade.ExitZone.GetComponent<Collider>().enabled);
             Assert.Equal(new Vector3(3, 0, 0), glade.Pandiga.transform.position);
@@ -166,28 +183,48 @@ namespace Game.Tests
         public void SavedProgressResumesAfterRestart()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             ClickBerry(Boot());
 
             EngineHost.Reset();
             var glade = Boot();
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
         }
 
         [Fact]
         public void ReenteringTheLocationBeforeAnyStepIsDoneKeepsTheLine()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             var glade = Boot();
 
             glade.QuestSystem.Init("LOC_Glade");
             ClickBerry(glade);
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
+        }
+
+        [Fact]
+        public void RandomQuestIsOfferedFourHoursAfterTheMainLine()
+        {
+            Engine.Start();
+            WriteGladeQuests();
+            var glade = Boot();
+            ClickBerry(glade);
+            PlayAfterBerry(glade);
+
+            glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(3);
+            glade.QuestSystem.Init("LOC_Glade");
+            glade.Treasure.ClickInteractiveObject();
+            Assert.Equal(1, glade.Completed);
+
+            glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(2);
+            glade.QuestSystem.Init("LOC_Glade");
+            glade.Treasure.ClickInteractiveObject();
+            Assert.Equal(2, glade.Completed);
         }
     }
 }

@@ -271,7 +271,7 @@ namespace DRARITEC.Config
         {
             var resultSet = new List<string>();
             var persistentPath = Application.persistentDataPath + path;
-            var persitentFiles = Directory.GetFiles(persistentPath);
+            var persitentFiles = Directory.GetFiles(persistentPath).OrderBy(f => f, StringComparer.Ordinal);
             foreach (var file in persitentFiles)
             {
                 var str = File.ReadAllText(file, Encoding.UTF8);
