@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DRARITEC.Banner;
+using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.InAppPurchase;
+using DRARITEC.DormeNo.Minigames;
+using DRARITEC.DormeNo.Model;
+using DRARITEC.Model;
+using DRARITEC.State;
+using DRARITEC.UI;
+using UnityDI.SceneObjectBinding;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MinigameTests
+    {
+        private GameModel _model;
+        private SceneObjectBuilder _builder;
+        private int _done;
+
+        /// <summary>
+        /// The services a minigame resolves, with the result window in the UI bundle, and the
+        /// tutorial of the game marked as done.
+        /// </summary>
+        private void Services(MiniGame game)
+        {
+            Engine.Start();
+            _builder = new SceneObjectBuilder();
+            _model = new GameModel { StateSerializer = new FileStateSerializer() };
+            _model.OnInjected();
+            _model.GameState.Characters[0].IsActive = true;
+            _builder.RegisterInstance(_model);
+            var config = Resources.Load<BaseMinigameConfig>("Settings/BaseMinigameConfig");
+            // No chest is earned in these runs.
+            config.MinigameList.SelectMany(m => m.ScoreList).ToList().ForEach(chest => chest.Score += 1000);
+            _builder.RegisterInstance(config);
+            _builder.RegisterInstance<RelocationController>(null);
+            _builder.RegisterInstance<IInAppPurchases>(null);
+            _builder.RegisterInstance<BannerManager>(null);
+            _builder.RegisterInstance<DRARITEC.Album.AlbumState>(null);
+            _builder.RegisterInstance<UnityDI.Container>(_builder);
+            new GameObject("Flurry").AddComponent<DRARITEC.Flurry.FlurryAnalitycs>();
+
+            var uiObject = new GameObject("UI", typeof(RectTransform));
+            uiObject.SetActive(false);
+            var ui = uiObject.AddComponent<BaseUiController>();
+            _builder.RegisterInstance(ui);
+            var window = EngineHost.BuildPrefab("MinigameResultScreen_end", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var result = go.AddComponent<EndBriefWindow>();
+                Set(result, "_scoreLabel", Child<Text>(go, "Score"));
+                Set(result, "_progressFill", Child<Image>(go, "Progress"));
+                Child<ResultScreenAnimationProxy>(go, "Animation");
+            });
+            EngineHost.RegisterAssetBundle("ui.unity3d", window);
+            typeof(BaseUiController).GetProperty("BundleUi").SetValue(ui, AssetBundle.LoadFromFile("ui.unity3d"));
+            PlayerPrefs.SetInt(game + "TutorialComplete", 1);
+            PlayerPrefs.SetInt(game + "TutorialCompleted", 1);
+        }
+
+        private void Watch(MinigameBase minigame)
+        {
+            minigame.MinigameDone += m => _done++;
+        }
+
+        private int SavedScore(MiniGame game) => _model.GameState.Games.First(g => g.MiniGameType == game).Score;
+
+        private static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform);
+            return go.AddComponent<T>();
+        }
+
+        private static ScorePanel ScorePanel(GameObject parent)
+        {
+            var panel = Child<ScorePanel>(parent, "ScorePanel");
+            Set(panel, "_scoreText", Child<Text>(panel.gameObject, "Score"));
+            Set(panel, "_stepText", Child<Text>(panel.gameObject, "Steps"));
+            Set(panel, "_hearts", Enumerable.Range(0, 3).Select(i => new GameObject("Heart" + i)).ToArray());
+            return panel;
+        }
+
+        private static Sprite[] Sprites(int count) =>
+            Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+
+        /// <summary>Sets a serialized field, declared on the type or a base type.</summary>
+        private static void Set(object target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        [Fact]
+        public void Memory_PairsScoreUntilTheStepsRunOut()
+        {
+            Services(MiniGame.Memory_Leo);
+            _builder.RegisterInstance(Resources.Load<MemoryConfig>("MemoryConfig"));
+            var cardPrefab = EngineHost.BuildPrefab("Card", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>();
+                var c = go.AddComponent<MemoryCard>();
+                Set(c, "cardBack", Child<RectTransform>(go, "Back").gameObject);
+                Set(c, "card", Child<RectTransform>(go, "Front").gameObject);
+                Set(c, "character", Child<Image>(go, "Character"));
+            });
+            var root = new GameObject("Memory", typeof(RectTransform));
+            root.SetActive(false);
+            var memory = root.AddComponent<MemoryController>();
+            var tutorial = root.AddComponent<MemoryTutorial>();
+            Set(tutorial, "tutorialTarget", Child<RectTransform>(root, "Target").transform);
+            Set(memory, "currentGame", MiniGame.Memory_Leo);
+            Set(memory, "originalCard", cardPrefab.GetComponent<MemoryCard>());
+            Set(memory, "images", Sprites(6));
+            Set(memory, "specialCard", Sprites(3));
+            Set(memory, "gameParent", Child<RectTransform>(root, "Board").transform);
+            Set(memory, "gameGrid", Child<GridLayoutGroup>(root, "Grid"));
+            Set(memory, "_scorePanel", ScorePanel(root));
+            Watch(memory);
+            root.SetActive(true);
+            EngineHost.RunSeconds(2);
+
+            // Level 1: three pairs on six cards, found by id.
+            foreach (var pair in memory.MemoryCards.GroupBy(c => c.Id).ToList())
+            {
+                foreach (var card in pair)
+                {
+                    card.OnMouseDown();
+                }
+                EngineHost.RunSeconds(1);
+            }
+            EngineHost.RunSeconds(2);
+            Assert.Equal(9, memory.MemoryCards.Count);
+
+            // Level 2: wrong pairs only, until its twelve steps are spent.
+            for (int i = 0; i < 12 && _done == 0; i++)
+            {
+                var cards = memory.MemoryCards.Where(c => c.IsActive && !c.IsSpecialCard).ToList();
+                cards.First().OnMouseDown();
+                cards.First(c => c.Id != cards.First().Id).OnMouseDown();
+                EngineHost.RunSeconds(1);
+            }
+            EngineHost.RunSeconds(1);
+
+            Assert.Equal(1, _done);
+            Assert.Equal(3, SavedScore(MiniGame.Memory_Leo));
+        }
+        /// <summary>Holds the pointer down on the pad and moves it toward direction for seconds.</summary>
+        private static void Steer(GameObject pad, Vector2 direction, float seconds)
+        {
+            var from = new Vector2(500, 500);
+            EngineHost.Drag(pad, from, from + direction * 150, (int)(seconds * 30));
+            EngineHost.RunFrames(1);
+        }
+
+        [Fact]
+        public void Labyrinth_HeroWalksToTheExitAndTheBackButtonEndsTheGame()
+        {
+            Services(MiniGame.Labyrinth_Leo);
+            _builder.RegisterInstance<ILabyrinthControl>(new MouseLabyrinthControl());
+            var heroPrefab = EngineHost.BuildPrefab("Hero", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>();
+                Set(go.AddComponent<HeroMovement>(), "_bubble", Child<RectTransform>(go, "Bubble").gameObject);
+            });
+            var root = new GameObject("Labyrinth", typeof(RectTransform));
+            root.SetActive(false);
+            var labyrinth = root.AddComponent<Labyrinth>();
+            _builder.RegisterInstance(labyrinth);
+            var field = Child<RectTransform>(root, "Field");
+            field.sizeDelta = new Vector2(300, 300);
+            var draw = Child<LabyrinthDraw>(root, "Draw");
+            Set(draw, "_labyrinthRect", field);
+            Set(draw, "_hero", heroPrefab.GetComponent<HeroMovement>());
+            Set(labyrinth, "currentGame", MiniGame.Labyrinth_Leo);
+            Set(labyrinth, "_labyrinthRect", field);
+            Set(labyrinth, "_labyrinthDraw", draw);
+            Set(labyrinth, "_backGround", Child<Image>(root, "Back"));
+            Set(labyrinth, "_fader", Child<Image>(root, "Fader"));
+            Set(labyrinth, "_details", new[] { "Hero", "Road", "Wall" }.Select(n => EngineHost.BuildPrefab(n, go => go.AddComponent<RectTransform>())).ToArray());
+            Set(labyrinth, "_scorePanel", ScorePanel(root));
+            var pad = Child<Image>(root, "Pad").gameObject;
+            var back = Child<DRARITEC.DormeNo.UI.MiniGameInterface>(root, "Interface");
+            Watch(labyrinth);
+            root.SetActive(true);
+            EngineHost.RunSeconds(1);
+
+            // The maze of level 1: right along the top row, down the right column, left to the exit.
+            Steer(pad, Vector2.right, 1.2f);
+            Steer(pad, Vector2.down, 1.2f);
+            Steer(pad, Vector2.left, 1.2f);
+            EngineHost.RunSeconds(2);
+            Assert.Equal("1", Get<Text>(Get<ScorePanel>(labyrinth, "_scorePanel"), "_scoreText").text);
+
+            back.ButtonBackClicked();
+            EngineHost.RunSeconds(1);
+
+            Assert.Equal(1, _done);
+            Assert.Equal(1, SavedScore(MiniGame.Labyrinth_Leo));
+        }
+        private static GameObject Obstacle(string name, float height) => EngineHost.BuildPrefab(name, go =>
+        {
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(2, height, 2);
+            box.center = new Vector3(0, height / 2, 0);
+        });
+
+        [Fact]
+        public void Runner_CollectsCoinsUntilItHitsAnObstacle()
+        {
+            Services(MiniGame.Runner_Tig);
+            _builder.RegisterInstance<Camera>(null);
+            var segmentPrefab = EngineHost.BuildPrefab("Segment", go =>
+            {
+                var segment = go.AddComponent<DRARITEC.DormeNo.Minigames.TRC.Segment>();
+                segment.decorController = new GameObject("Decor").AddComponent<DecorController>();
+                segment.decorController.transform.SetParent(go.transform);
+                segment.obstacles = new GameObject("Obstacles");
+                segment.obstacles.transform.SetParent(go.transform);
+                segment.coins = new GameObject("Coins");
+                segment.coins.transform.SetParent(go.transform);
+            });
+            var coinPrefab = EngineHost.BuildPrefab("Coin", go =>
+            {
+                var coin = go.AddComponent<DRARITEC.DormeNo.Minigames.Runner.Coin>();
+                Set(coin, "_colider", go.AddComponent<SphereCollider>());
+                var graphics = new GameObject("Graphics");
+                graphics.transform.SetParent(go.transform);
+                Set(coin, "_graphics", graphics);
+            });
+            var curve = ScriptableObject.CreateInstance<StorableAnimationCurve>();
+            curve.Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+
+            var root = new GameObject("Runner");
+            root.SetActive(false);
+            var runner = root.AddComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerController>();
+            var difficulty = root.AddComponent<DifficultyRunner>();
+            var parser = Child<DRARITEC.DormeNo.Minigames.Runner.ParserRunner>(root, "Track");
+            Set(parser, "_countLoadSegment", 3);
+            Set(parser, "_runnerController", runner);
+            Set(parser, "_difficultyRunner", difficulty);
+            Set(parser, "_segmentPrefab", segmentPrefab);
+            Set(parser, "_coinPrefab", coinPrefab);
+            Set(parser, "_obstaclesGO", new List<GameObject> { Obstacle("Block", 3), Obstacle("Barrier", 1.2f) });
+            Set(parser, "_segmentsGO", new List<GameObject> { EngineHost.BuildPrefab("DecorCave1", go => { }) });
+            Set(parser, "_moneyCurve", curve);
+
+            var moved = new GameObject("Moved");
+            moved.transform.SetParent(root.transform);
+            var mover = moved.AddComponent<DRARITEC.DormeNo.Minigames.Runner.ControllerMovedObjects>();
+            Set(mover, "_rb", moved.AddComponent<Rigidbody>());
+            Set(mover, "_difficultyRunner", difficulty);
+            var player = Runner(moved, "Player", runner);
+            var capsule = player.gameObject.AddComponent<CapsuleCollider>();
+            capsule.isTrigger = true;
+            capsule.center = new Vector3(0, 1, 0);
+            var collision = player.gameObject.AddComponent<CollisionChar>();
+            var ai = Runner(moved, "Opponent", runner).gameObject.AddComponent<DRARITEC.DormeNo.Minigames.Runner.AIRunner>();
+            Set(ai, "_playerAgent", ai.GetComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent>());
+            var input = Child<DRARITEC.UserInput.TouchGameInput>(root, "Input");
+
+            Set(runner, "currentGame", MiniGame.Runner_Tig);
+            Set(runner, "_parserRunner", parser);
+            Set(runner, "_movedObjects", mover);
+            Set(runner, "_difficultyRunner", difficulty);
+            Set(runner, "_playerAgent", player);
+            Set(runner, "_collisionChar", collision);
+            Set(runner, "_aiRunner", ai);
+            Set(runner, "_input", input);
+            Set(runner, "_scorePanel", ScorePanel(root));
+            Watch(runner);
+            root.SetActive(true);
+            // The start segment: three coins along the middle lane.
+            EngineHost.RunSeconds(4.5f);
+            var scoreText = Get<Text>(Get<ScorePanel>(runner, "_scorePanel"), "_scoreText");
+            Assert.Equal("3", scoreText.text);
+
+            // A swipe to the left takes the runner to lane 0, at +Z.
+            EngineHost.Drag(input.gameObject, new Vector2(600, 500), new Vector2(400, 500), 3);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(runner.SizeCell.y, player.transform.position.z, 3);
+
+            for (int i = 0; i < 120 && _done == 0; i++)
+            {
+                EngineHost.RunSeconds(1);
+            }
+
+            Assert.Equal(1, _done);
+            Assert.Equal(int.Parse(scoreText.text), SavedScore(MiniGame.Runner_Tig));
+        }
+
+        private static DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent Runner(GameObject parent, string name, DRARITEC.DormeNo.Minigames.Runner.RunnerController controller)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            var agent = go.AddComponent<DRARITEC.DormeNo.Minigames.Runner.RunnerPlayerAgent>();
+            Set(agent, "_runnerController", controller);
+            Set(agent, "_animator", go.AddComponent<Animator>());
+            return agent;
+        }
+    }
+}
