@@ -1,15 +1,19 @@
 using System.IO;
+using System;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Quest;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.DormeNo.View;
 using DRARITEC.Flurry;
+using DRARITEC.Interactivity.Character;
 using DRARITEC.Model;
 using DRARITEC.Notifications;
+using DRARITEC.TimeManagement;
 using DRARITEC.UI;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Events;
 using Xunit;
 
@@ -24,25 +28,45 @@ namespace Game.Tests
   {""$type"":""DRARITEC.DormeNo.Quest.OrderedClickInteractableStep, Game"",""interactableObjectIds"":[""Bush1"",""Bush2""]},
   {""$type"":""DRARITEC.DormeNo.Quest.DropInteractableStep, Game"",""interactiveObject"":""Water"",""dropTargetId"":""Ground""},
   {""$type"":""DRARITEC.DormeNo.Quest.PressInteractableStep, Game"",""interactableObjectId"":""Plant"",""secondsToHold"":1},
-  {""$type"":""DRARITEC.DormeNo.Quest.EnableVisualObjectStep, Game"",""visualObjectId"":""WakeFlower""}
+  {""$type"":""DRARITEC.DormeNo.Quest.EnableVisualObjectStep, Game"",""visualObjectId"":""WakeFlower""},
+  {""$type"":""DRARITEC.DormeNo.Quest.EnableInteractableObjectTriggerStep, Game"",""interactiveObjectId"":""LocationExit"",""enable"":false},
+  {""$type"":""DRARITEC.DormeNo.Quest.DragWithProgressStep, Game"",""interactiveObject"":""Water"",""secondsToDrag"":1},
+  {""$type"":""DRARITEC.DormeNo.Quest.DragInteractableStep, Game"",""interactiveObject"":""Water""},
+  {""$type"":""DRARITEC.DormeNo.Quest.PlaySoundStep, Game"",""sound"":""Tap""},
+  {""$type"":""DRARITEC.DormeNo.Quest.EnergySwitchStep, Game"",""isOn"":false},
+  {""$type"":""DRARITEC.DormeNo.Quest.MoveNavmeshObjectStep, Game"",""objectToMove"":""Pandiga"",""targetPosition"":{""x"":3.0,""y"":0.0,""z"":0.0}}
 ]";
+
+        // A random quest, offered four hours after the main line is done.
+        private const string RandomLine = @"[
+  {""$type"":""DRARITEC.DormeNo.Quest.ClickInteractableStep, Game"",""interactableObjectId"":""Treasure""}
+]";
+
+        private class Clock : ICurrentTimeProvider
+        {
+            public DateTime CurrentTimeUtc { get; set; } = new DateTime(2026, 1, 1, 10, 0, 0, DateTimeKind.Utc);
+        }
 
         private class Glade
         {
             public QuestSystem QuestSystem;
             public UserInputClickInteractiveObject Berry, Bush1, Bush2;
             public UserInputDragInteractiveObject Water;
-            public UserInputClickInteractiveObject Ground;
+            public UserInputClickInteractiveObject Ground, Treasure;
             public UserInputReleaseInteractiveObject Plant;
             public VisualObject WakeFlower;
-            public bool Completed;
+            public SceneInteractiveZone ExitZone;
+            public VisualObject Pandiga;
+            public Clock Clock;
+            public int Completed;
         }
 
-        private static void WriteQuestLine(string location, string json)
+        private static void WriteGladeQuests()
         {
-            var folder = Path.Combine(Application.persistentDataPath, "Quests", location);
+            var folder = Path.Combine(Application.persistentDataPath, "Quests", "LOC_Glade");
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Main.txt"), json);
+            File.WriteAllText(Path.Combine(folder, "Main.txt"), GladeLine);
+            File.WriteAllText(Path.Combine(folder, "Random.txt"), RandomLine);
         }
 
         /// <summary>
@@ -55,9 +79,9 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        private static T Interactive<T>(SceneInteractiveObjects id) where T : VisualObject
+        private static T Interactive<T>(SceneInteractiveObjects id, params Type[] components) where T : VisualObject
         {
-            var go = new GameObject(id.ToString());
+            var go = new GameObject(id.ToString(), components);
             go.SetActive(false);
             new GameObject("Graphics").transform.SetParent(go.transform);
             go.AddComponent<BoxCollider>();
@@ -89,21 +113,29 @@ namespace Game.Tests
             container.RegisterInstance<BaseUiController>(Asleep<UIController>());
             container.RegisterInstance(Asleep<LocationView>());
             container.RegisterInstance(Asleep<NotificationManager>());
+            var clock = new Clock();
+            container.RegisterInstance<ICurrentTimeProvider>(clock);
             container.Resolve<GameModel>().CurrentLocation = Locations.LOC_Glade;
+            container.Resolve<GameModel>().ChangeCharacter(CharacterType.Leo);
 
             var glade = new Glade
             {
+                Clock = clock,
                 Berry = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Berry),
                 Bush1 = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Bush1),
                 Bush2 = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Bush2),
                 Water = Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water),
                 Ground = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground),
+                Treasure = Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Treasure),
                 Plant = Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant),
                 WakeFlower = Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower),
+                Pandiga = Interactive<VisualObject>(SceneInteractiveObjects.Pandiga, typeof(NavMeshAgent), typeof(NavmeshMovingObject)),
+                ExitZone = new GameObject("ExitZone").AddComponent<SceneInteractiveZone>(),
                 QuestSystem = new GameObject("UIController").AddComponent<QuestSystem>(),
             };
             glade.WakeFlower.Disable();
-            glade.QuestSystem.QuestSequenceCompleted += () => glade.Completed = true;
+            glade.ExitZone.InteractiveObjectId = SceneInteractiveObjects.LocationExit;
+            glade.QuestSystem.QuestSequenceCompleted += () => glade.Completed++;
             EngineHost.RunFrames(1);
             glade.QuestSystem.Init("LOC_Glade");
             return glade;
@@ -121,20 +153,28 @@ namespace Game.Tests
             glade.Water.OnDropped(glade.Ground);
             glade.Plant.PressInteractiveObject();
             EngineHost.RunSeconds(1.1f);
+            glade.Water.OnDragStarted();
+            EngineHost.RunSeconds(1.1f);
+            glade.Water.ReleaseInteractiveObject();
+            glade.Water.OnDropped(glade.Ground);
+            EngineHost.RunSeconds(2f);
         }
 
         [Fact]
         public void QuestLineFromFileCompletesByUsingItsObjects()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             var glade = Boot();
 
             ClickBerry(glade);
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
             Assert.True(glade.WakeFlower.transform.Find("Graphics").gameObject.activeSelf);
+            Assert.False(glade.ExitZone.GetComponent<Collider>().enabled);
+            Assert.Equal(new Vector3(3, 0, 0), glade.Pandiga.transform.position);
+            Assert.Equal(0f, ((Container) SceneObject.Builder).Resolve<GameModel>().ActiveCharacter.Energy.Amount);
             Assert.True(PlayerPrefs.HasKey("LOC_GladeQuestsCompleted"));
             Assert.False(PlayerPrefs.HasKey("LOC_GladeQuests"));
         }
@@ -143,28 +183,48 @@ namespace Game.Tests
         public void SavedProgressResumesAfterRestart()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             ClickBerry(Boot());
 
             EngineHost.Reset();
             var glade = Boot();
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
         }
 
         [Fact]
         public void ReenteringTheLocationBeforeAnyStepIsDoneKeepsTheLine()
         {
             Engine.Start();
-            WriteQuestLine("LOC_Glade", GladeLine);
+            WriteGladeQuests();
             var glade = Boot();
 
             glade.QuestSystem.Init("LOC_Glade");
             ClickBerry(glade);
             PlayAfterBerry(glade);
 
-            Assert.True(glade.Completed);
+            Assert.Equal(1, glade.Completed);
+        }
+
+        [Fact]
+        public void RandomQuestIsOfferedFourHoursAfterTheMainLine()
+        {
+            Engine.Start();
+            WriteGladeQuests();
+            var glade = Boot();
+            ClickBerry(glade);
+            PlayAfterBerry(glade);
+
+            glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(3);
+            glade.QuestSystem.Init("LOC_Glade");
+            glade.Treasure.ClickInteractiveObject();
+            Assert.Equal(1, glade.Completed);
+
+            glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(2);
+            glade.QuestSystem.Init("LOC_Glade");
+            glade.Treasure.ClickInteractiveObject();
+            Assert.Equal(2, glade.Completed);
         }
     }
 }
