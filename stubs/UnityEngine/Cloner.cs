@@ -99,6 +99,23 @@ namespace UnityEngine
             return _fields[type] = list.ToArray();
         }
 
+        // As the engine's serializer does for a new component: null lists, arrays and [Serializable] classes get an empty instance.
+        internal static void FillSerialized(object target, int depth = 0)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t == typeof(string) || t.IsValueType || t.IsAbstract) continue;
+                if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.Attributes & TypeAttributes.Serializable) != 0 && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var value = Activator.CreateInstance(t);
+                    f.SetValue(target, value);
+                    if (!t.IsGenericType && depth < 7) FillSerialized(value, depth + 1);
+                }
+            }
+        }
+
         private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (var f in SerializedFields(from.GetType()))

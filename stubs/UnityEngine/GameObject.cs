@@ -56,6 +56,7 @@ namespace UnityEngine
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(c);
             c.Attach(this);
             _components.Add(c);
             Engine.Refresh(this, false);
