@@ -39,7 +39,6 @@ namespace MRGS
         public interface IMRGSGDPRDelegate
         {
             void onUserHasAcceptedGDPR(bool withAdvertising);
-            void onGDPRError();
         }
 
         public static MRGSGDPR getInstance() => _instance;
@@ -68,7 +67,6 @@ namespace MRGS
     public interface MRGSBankDelegate
     {
         void onBankProductsInfoLoaded(List<MRGSBankProduct> products);
-        void onBankPurchaseSuccess(MRGSBankProduct product);
         void onBankPurchaseFailed(MRGSBankProduct product, string description);
     }
 
@@ -197,9 +195,6 @@ namespace MRGS
         public interface IMRGSMyComSupportDelegate
         {
             void onMyComSupportDialogClosed();
-            void onMyComSupportError(string error);
-            void onMyComSupportNewTickets();
-            void onMyComSupportTicketsError(string error);
         }
 
         public static MRGSMyComSupport getInstance() => _instance;
@@ -227,10 +222,7 @@ namespace MRGS
 
         public interface IMRGSMyTargetDelegate
         {
-            void onMyTargetLoadComplete(MyTargetAdvertisingType type, bool notification);
-            void onMyTargetViewComplete(MyTargetAdvertisingType type);
             void onMyTargetNoAd(MyTargetAdvertisingType type);
-            void onMyTargetVideoComplete(MyTargetAdvertisingType type);
         }
 
         public static MRGSMyTarget getInstance() => _instance;
@@ -254,13 +246,11 @@ namespace MRGS
 
         public interface MRGSAdvertisingLoadDelegate
         {
-            void onAdvertisingLoaded();
             void onAdvertisingLoadingError();
         }
 
         public interface MRGSAdvertisingShowDelegate
         {
-            void onAdvertisingFinished(bool skipped);
         }
 
         public class MRGSAdvertisingContent
@@ -298,8 +288,6 @@ namespace MRGS
 
         public interface IMRGSNotificationDelegate
         {
-            void onReceiveNotification(MRGSLocalNotification notification);
-            void onClickNotification(MRGSLocalNotification notification);
             void onNotificationsStatus(bool enabled);
             void onNotificationsSettings(MRGSNotificationsSettings settings);
         }

@@ -71,12 +71,6 @@ namespace DarkTonic.MasterAudio
             return Played(Play(sType, delaySoundTime, variationName, null));
         }
 
-        public static bool PlaySound2DAndForget(string sType, float volumePercentage, float? pitch, float delaySoundTime, string variationName,
-            double? timeToSchedulePlay, bool isChaining, bool isSingleSubscribedPlay)
-        {
-            return Played(Play(sType, delaySoundTime, variationName, null));
-        }
-
         public static bool PlaySound3DFollowTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1,
             float? pitch = null, float delaySoundTime = 0, string variationName = null)
         {

@@ -79,10 +79,5 @@ namespace UniRx
             trigger.AddDisposableOnDestroy(disposable);
             return disposable;
         }
-
-        public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
-        {
-            return disposable.AddTo(gameObjectComponent == null ? null : gameObjectComponent.gameObject);
-        }
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             _classes.Clear();
-            RegisterClass("com.unity3d.player.UnityPlayer", new UnityPlayer());
             Type.GetType("AndroidJavaPlugins.JavaClasses, Plugins")?.GetMethod("Register")?.Invoke(null, null); // plug-in stand-ins (stubs/AndroidJavaPlugins)
         }
 
@@ -89,14 +88,6 @@ namespace UnityEngine
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(value, value.GetType().Name, true);
             return (T)System.Convert.ChangeType(value, typeof(T));
         }
-
-        // com.unity3d.player.UnityPlayer: the activity object that plug-ins ask for.
-        private sealed class UnityPlayer
-        {
-            public readonly AndroidJavaObject currentActivity = new AndroidJavaObject(new Activity(), "android.app.Activity", true);
-        }
-
-        private sealed class Activity { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

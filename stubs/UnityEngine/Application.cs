@@ -4,7 +4,6 @@ using System;
 namespace UnityEngine
 {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android = 11 }
 
     public static class Application
     {
@@ -21,8 +20,6 @@ namespace UnityEngine
         public static string temporaryCachePath => System.IO.Path.Combine(EngineHost.DataFolder, "cache");
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0";
         public static string productName => "Game";
         public static string bundleIdentifier => "com.example.game";

@@ -25,11 +25,6 @@ namespace UnityEngine
             new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
     }
 
-    public sealed class AudioClip : Object
-    {
-        public float length { get; set; } = 1f;
-    }
-
     public sealed class Mesh : Object
     {
         public Vector2[] uv { get; set; } = new Vector2[0];
@@ -90,6 +85,5 @@ namespace UnityEngine
         public Vector2 GetTextureScale(string name) => _scales.TryGetValue(name, out var v) ? v : Vector2.one;
         public void SetTextureScale(string name, Vector2 value) => _scales[name] = value;
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
     }
 }

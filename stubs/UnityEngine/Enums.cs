@@ -4,8 +4,7 @@ namespace UnityEngine
     [System.Flags]
     public enum HideFlags
     {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+        HideInHierarchy = 1, NotEditable = 8, DontUnloadUnusedAsset = 32, DontSave = 52
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -15,12 +14,12 @@ namespace UnityEngine
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
         Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian,
         Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
-        Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, Unknown = 42
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum NPOTSupport { None, Restricted, Full }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default }
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+    public enum TextAnchor { MiddleCenter = 4 }
+    public enum DeviceType { Handheld = 1 }
+    public enum NPOTSupport { Full = 2 }
+    public enum RenderTextureFormat { }
+    public enum FullScreenMovieControlMode { Hidden = 3 }
 }

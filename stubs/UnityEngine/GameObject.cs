@@ -53,8 +53,7 @@ namespace UnityEngine
                 return _transform;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             _components.Add(c);
@@ -75,10 +74,8 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _components.FirstOrDefault(c => Alive(c) && type.IsInstanceOfType(c));
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) => _components.FirstOrDefault(c => Alive(c) && c.GetType().Name == type);
         public Component[] GetComponents(Type type) => _components.Where(c => Alive(c) && type.IsInstanceOfType(c)).ToArray();
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
             Walk(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
@@ -88,10 +85,6 @@ namespace UnityEngine
             Walk(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) =>
-            Parents().Where(g => includeInactive || g.ActiveChain).SelectMany(g => g.GetComponents(type)).ToArray();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) =>
-            GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component GetComponentInParent(Type type) =>
             Parents().Where(g => g.ActiveChain).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
@@ -111,8 +104,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
@@ -120,11 +111,6 @@ namespace UnityEngine
                 found |= Messages.Send(c, methodName, value);
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Walk(false)) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -143,11 +129,5 @@ namespace UnityEngine
             }
             return Engine.Objects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            Engine.Objects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.Objects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 }

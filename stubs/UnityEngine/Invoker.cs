@@ -24,9 +24,6 @@ namespace UnityEngine
         public static void Cancel(MonoBehaviour owner, string method) =>
             _entries.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
 
-        public static bool IsInvoking(MonoBehaviour owner, string method) =>
-            _entries.Any(e => e.Owner == (object)owner && (method == null || e.Method == method));
-
         public static void Run()
         {
             foreach (var e in _entries.OrderBy(e => e.At).ToArray())

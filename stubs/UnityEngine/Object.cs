@@ -30,9 +30,7 @@ namespace UnityEngine
         public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -43,24 +41,15 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjects(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type).ToArray();
 
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloner.Instantiate(original, parent, instantiateInWorldSpace, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Cloner.Instantiate(original, null, false, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Cloner.Instantiate(original, parent, false, (position, rotation));
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
     }

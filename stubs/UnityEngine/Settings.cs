@@ -51,11 +51,6 @@ namespace UnityEngine
     {
         private static readonly List<string> _names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
 
-        public int value;
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
-
         // Project layers are not known here: a new name gets the next free user layer.
         public static int NameToLayer(string layerName)
         {

@@ -8,7 +8,6 @@ namespace UnityEngine
         private readonly byte[] _bytes;
 
         public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
         internal TextAsset(byte[] bytes) => _bytes = bytes;
 
         public byte[] bytes => _bytes;

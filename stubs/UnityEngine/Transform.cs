@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -121,13 +121,6 @@ namespace UnityEngine
             v = Quaternion.Inverse(localRotation) * (v - localPosition);
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo) =>
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {

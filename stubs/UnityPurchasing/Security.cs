@@ -25,11 +25,9 @@ namespace UnityEngine.Purchasing.Security
 
     public interface IPurchaseReceipt
     {
-        string productID { get; }
-        DateTime purchaseDate { get; }
     }
 
-    public enum GooglePurchaseState { Purchased, Cancelled, Refunded }
+    public enum GooglePurchaseState { Refunded = 2 }
 
     public class GooglePlayReceipt : IPurchaseReceipt
     {

@@ -1,7 +1,7 @@
 // Engine stand-in: the navigation mesh covers everything: paths are straight lines, rays are never blocked.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+    public enum NavMeshPathStatus { PathComplete = 0, PathInvalid = 2 }
 
     public struct NavMeshHit
     {

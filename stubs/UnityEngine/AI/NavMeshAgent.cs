@@ -10,16 +10,9 @@ namespace UnityEngine.AI
         public bool isStopped;
 
         public bool hasPath { get; private set; }
-        public bool pathPending { get { return false; } }
         /// <summary>Measured at the agent's frame update; 0 when it has no path.</summary>
         public float remainingDistance { get; private set; }
         public Vector3 velocity { get; private set; }
-
-        public Vector3 destination
-        {
-            get { return _destination; }
-            set { SetDestination(value); }
-        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -29,7 +22,6 @@ namespace UnityEngine.AI
         }
 
         public void Stop() { isStopped = true; }
-        public void Resume() { isStopped = false; }
 
         public void ResetPath()
         {

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class AnimationState
     {
-        public string name = "Default";
         public float speed = 1f;
         public float length = 1f;
     }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorUpdateMode { UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {
@@ -14,12 +14,6 @@ namespace UnityEngine
         public int shortNameHash;
         public float normalizedTime;
         public float length;
-
-        public bool IsName(string name)
-        {
-            var hash = Animator.StringToHash(name);
-            return hash == fullPathHash || hash == shortNameHash;
-        }
     }
 
     public class StateMachineBehaviour : ScriptableObject
@@ -64,7 +58,6 @@ namespace UnityEngine
         }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().FirstOrDefault(); }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return Behaviours().OfType<T>().ToArray(); }
 
         /// <summary>Each animator gets its own copies of the attached behaviours (a clone copies the list).</summary>
         private StateMachineBehaviour[] Behaviours()
@@ -78,14 +71,11 @@ namespace UnityEngine
         }
 
         public bool GetBool(string name) { return Get<bool>(name); }
-        public int GetInteger(string name) { return Get<int>(name); }
-        public float GetFloat(string name) { return Get<float>(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetInteger(string name, int value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public void SetFloat(int id, float value) { SetFloat(Names.TryGetValue(id, out var n) ? n : id.ToString(), value); }
         public void SetTrigger(string name) { _parameters[name] = true; }
-        public void ResetTrigger(string name) { _parameters.Remove(name); }
 
         private T Get<T>(string name) { return _parameters.TryGetValue(name, out var v) && v is T t ? t : default(T); }
 

@@ -22,7 +22,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector2 screenPosition;
     }
 }

@@ -6,15 +6,13 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, BackQuote = 96,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
+        Escape = 27, BackQuote = 96
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3 }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
@@ -24,22 +22,17 @@ namespace UnityEngine
     {
         private static HashSet<KeyCode> _pendingKeys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> _keys = new HashSet<KeyCode>();
-        private static HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
         private static bool _held, _pendingDown, _pendingUp, _down, _up;
         private static Vector2 _position, _framePosition;
         private static Touch[] _touches = new Touch[0];
 
-        public static bool touchSupported { get { return true; } }
         public static Vector3 mousePosition { get { return _position; } }
         public static int touchCount { get { return _touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
 
         public static Touch GetTouch(int index) { return _touches[index]; }
 
         /// <summary>A pressed key is down for exactly the next frame.</summary>
-        public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return _keysUp.Contains(key); }
 
         public static bool GetMouseButton(int button) { return button == 0 && (_held || _down); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _down; }
@@ -66,7 +59,6 @@ namespace UnityEngine
         /// <summary>Frame start: what happened since the last frame becomes this frame's input.</summary>
         internal static void BeginFrame()
         {
-            _keysUp = _keys;
             _keys = _pendingKeys;
             _pendingKeys = new HashSet<KeyCode>();
             _down = _pendingDown;
@@ -86,7 +78,6 @@ namespace UnityEngine
         {
             _pendingKeys = new HashSet<KeyCode>();
             _keys = new HashSet<KeyCode>();
-            _keysUp = new HashSet<KeyCode>();
             _held = _pendingDown = _pendingUp = _down = _up = false;
             _position = _framePosition = Vector2.zero;
             _touches = new Touch[0];

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
 
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
-        public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
         public bool Contains(Vector3 p) =>
             p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         public bool Intersects(Bounds b) =>
@@ -42,7 +40,5 @@ namespace UnityEngine
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4 { position = pos, rotation = q, scale = s };
         public static Matrix4x4 identity => TRS(Vector3.zero, Quaternion.identity, Vector3.one);
-
-        public Vector3 MultiplyPoint(Vector3 p) => rotation * Vector3.Scale(scale, p) + position;
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public byte[] bytes { get { return _bytes ?? new byte[0]; } }
         public string text { get { return _bytes == null ? "" : Encoding.UTF8.GetString(_bytes); } }
         /// <summary>A blank placeholder texture: no image is decoded.</summary>

@@ -48,10 +48,6 @@ namespace UnityEngine
         internal override Vector3 LocalSize { get { return new Vector3(2 * radius, Mathf.Max(height, 2 * radius), 2 * radius); } }
     }
 
-    public class MeshCollider : Collider
-    {
-    }
-
     public class Collider2D : Behaviour
     {
         public bool isTrigger;

@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics

@@ -15,8 +15,6 @@ namespace UnityEngine.UI
             get { return _material ?? (_material = new Material()); }
             set { _material = value; }
         }
-
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public abstract class MaskableGraphic : Graphic

@@ -1,7 +1,7 @@
 // Engine stand-in: immediate-mode GUI (GUI, GUILayout, styles, Event); nothing is drawn, buttons are never pressed.
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum EventType { MouseDown = 0, Layout = 8 }
 
     public class Event
     {

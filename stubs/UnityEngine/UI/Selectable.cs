@@ -91,6 +91,5 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        public int value;
     }
 }
