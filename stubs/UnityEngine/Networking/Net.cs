@@ -22,17 +22,18 @@ namespace UnityEngine.Networking
     {
         internal const string Offline = "Cannot resolve destination host";
 
-        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(10) };
         private static List<(Task<NetResult> task, Action<NetResult> done)> _pending = new List<(Task<NetResult>, Action<NetResult>)>();
 
-        /// <summary>"127.0.0.1:port" for a mapped host or address, else null.</summary>
+        /// <summary>"127.0.0.1:port" for a mapped host or address, else null (a mapping to any other address is ignored; redirects are not followed).</summary>
         internal static string MapHost(string host)
         {
             var map = Environment.GetEnvironmentVariable("GAME_HOST_MAP") ?? "";
             foreach (var entry in map.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = entry.Split('=');
-                if (parts.Length == 2 && string.Equals(parts[0].Trim(), host, StringComparison.OrdinalIgnoreCase)) return parts[1].Trim();
+                if (parts.Length == 2 && string.Equals(parts[0].Trim(), host, StringComparison.OrdinalIgnoreCase) && parts[1].Trim().StartsWith("127.0.0.1:"))
+                    return parts[1].Trim();
             }
             return null;
         }
