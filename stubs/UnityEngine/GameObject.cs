@@ -55,6 +55,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(c);
             c.Attach(this);
             _components.Add(c);
             Engine.Refresh(this, false);
