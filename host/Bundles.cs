@@ -18,6 +18,8 @@ namespace Host
             EngineHost.RegisterAssetBundle("ui.unity3d",
                 GameplayInterface(),
                 Window<Alert>("Alert"),
+                MapWindow(),
+                SettingsWindow(),
                 Make.Template("LoadingCircle"));
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
@@ -29,14 +31,44 @@ namespace Host
             {
                 go.AddComponent<Animator>();
                 Make.Ui("TouchGameInput", go.transform).AddComponent<Image>().gameObject.AddComponent<TouchGameInput>();
-                var npcButton = Make.Ui("NpcButton", go.transform).AddComponent<Button>();
+                var gameplay = go.AddComponent<GameplayInterface>();
+                var npcButton = Make.Button("NpcButton", go.transform, gameplay, "SwitchQuestDescriptionVisibility");
+                Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
+                Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
+                Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
                 Make.Ui("Timer", offer.transform).AddComponent<Text>();
                 Make.Add<GameplayInterface>(go,
-                    ("_npcBriefingIconImage", Make.Ui("NpcIcon", npcButton.transform).AddComponent<Image>()),
+                    ("_npcBriefingIconImage", Make.Ui("NpcIcon", npcButton.transform, true, 100).AddComponent<Image>()),
                     ("DiscountOfferGo", offer));
+            });
+        }
+
+        private static GameObject MapWindow()
+        {
+            return Make.Template("MapWindow", go =>
+            {
+                var map = go.AddComponent<MapWindow>();
+                Make.Button("Close", go.transform, map, "Close");
+                Make.Button("Settings", go.transform, map, "GoToSettings");
+                var locations = Host.Locations.Built.Select(location => new LocationInfo
+                {
+                    LocName = location,
+                    LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).transform,
+                }).ToArray();
+                Make.Add<MapWindow>(go, ("_locationInfo", locations));
+            });
+        }
+
+        private static GameObject SettingsWindow()
+        {
+            return Make.Template("SettingsWindow", go =>
+            {
+                var settings = go.AddComponent<SettingsWindow>();
+                Make.Button("Close", go.transform, settings, "Close");
+                Make.Add<SettingsWindow>(go);
             });
         }
 

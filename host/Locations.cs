@@ -15,9 +15,11 @@ namespace Host
     /// </summary>
     internal static class Locations
     {
+        public static readonly DRARITEC.DormeNo.Locations[] Built = { DRARITEC.DormeNo.Locations.LOC_Glade };
+
         public static void Register()
         {
-            foreach (var location in new[] { DRARITEC.DormeNo.Locations.LOC_Glade })
+            foreach (var location in Built)
             {
                 EngineHost.RegisterScene(location.ToString(), () => BuildLocation(location));
             }
@@ -40,7 +42,9 @@ namespace Host
 
         private static void BuildLocation(DRARITEC.DormeNo.Locations location)
         {
-            new GameObject("Camera").AddComponent<Camera>();
+            var camera = new GameObject("Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0, 0, -10);
             new GameObject("LocationView").AddComponent<LocationView>();
             for (var i = 0; i < 4; i++)
             {
@@ -48,19 +52,20 @@ namespace Host
                 rest.AddComponent<NavMeshObstacle>();
                 rest.AddComponent<HomePosition>().Location = location;
             }
-            Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Berry);
-            Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water);
-            Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground);
-            Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant);
-            Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower);
+            Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Berry, -4);
+            Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water, -2);
+            Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground, 0);
+            Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant, 2);
+            Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower, 4);
         }
 
-        private static void Interactive<T>(SceneInteractiveObjects id) where T : VisualObject
+        private static void Interactive<T>(SceneInteractiveObjects id, float x) where T : VisualObject
         {
             var go = new GameObject(id.ToString());
+            go.transform.position = new Vector3(x, 3, 0);
             new GameObject("Graphics").transform.SetParent(go.transform, false);
             go.AddComponent<BoxCollider>();
-            go.AddComponent<T>().InteractiveObjectId = id;
+            Make.Add<T>(go, ("InteractiveObjectId", id));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Host
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("! " + e.Message);
+                    Console.WriteLine("! " + (e is ArgumentException ? e.Message : (e.InnerException ?? e).ToString()));
                 }
             }
             EngineHost.Quit();
@@ -61,7 +61,7 @@ namespace Host
                     break;
                 case "drag":
                     var go = Find(words[1]);
-                    var from = (Vector2)go.transform.position;
+                    var from = go.transform is RectTransform ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
                     EngineHost.Drag(go, from, from + new Vector2(Number(words[2]), Number(words[3])), 10);
                     break;
                 case "back":
@@ -143,7 +143,7 @@ namespace Host
                     return false;
                 }
             }
-            return names.Length > 1 ? t == null : true;
+            return true;
         }
     }
 }

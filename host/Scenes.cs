@@ -1,3 +1,6 @@
+using System.Linq;
+using DarkTonic.MasterAudio;
+using DRARITEC.Audio;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Notifications;
 using DRARITEC.DormeNo.Quest;
@@ -36,7 +39,18 @@ namespace Host
             player.m_objVideo.AddComponent<MediaPlayerCtrl>();
 
             var ui = Make.Ui("UIController");
+            ui.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
             ui.AddComponent<Canvas>();
+            var audio = new GameObject("MasterAudio");
+            audio.transform.SetParent(ui.transform, false);
+            audio.AddComponent<MasterAudio>();
+            foreach (var name in System.Enum.GetNames(typeof(Sound)).Append("Vo_GladeQuest1"))
+            {
+                var group = new GameObject(name);
+                group.transform.SetParent(audio.transform, false);
+                group.AddComponent<MasterAudioGroup>().busName = name.StartsWith("Vo_") ? "Quests" : null;
+                group.AddComponent<SoundGroupVariation>().clipLength = 3f;
+            }
             ui.AddComponent<QuestSystem>();
             ui.AddComponent<OfferController>();
             Make.Add<PrefabManager>(ui, ("CharactersPrefabs", Locations.Characters()));

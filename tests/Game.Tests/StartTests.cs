@@ -1,3 +1,5 @@
+using System.IO;
+using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using Game.Tests;
 using UnityEngine;
@@ -6,12 +8,25 @@ using Xunit;
 
 public class StartTests
 {
+    /// <summary>
+    /// Boots until the gameplay interface shows the first briefing (at most a minute).
+    /// </summary>
+    private static string Boot()
+    {
+        var folder = Engine.Start();
+        Host.Program.Start();
+        var ui = Object.FindObjectOfType<UIController>();
+        for (var frame = 0; frame < 1800 && !(ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible); frame++)
+        {
+            EngineHost.RunFrames(1);
+        }
+        return Path.Combine(folder, "persistent", "GameState.json");
+    }
+
     [Fact]
     public void NewPlayerBootsToGladeWithTheQuestBriefing()
     {
-        Engine.Start();
-        Host.Program.Start();
-        EngineHost.RunSeconds(21);
+        Boot();
 
         var ui = Object.FindObjectOfType<UIController>();
         var gameplay = Assert.IsType<GameplayInterface>(ui.OpenedInterface);
@@ -19,5 +34,19 @@ public class StartTests
         Assert.Equal("LOC_Glade", ui.QuestSystem.CurrentLocationName);
         Assert.True(gameplay.NpcWindow.IsBriefingVisible);
         Assert.Contains("berries", Host.Program.Show());
+    }
+
+    [Fact]
+    public void QuitSavesTheGameStateUnlessDontSaveOnQuit()
+    {
+        var saved = Boot();
+        EngineHost.Quit();
+        Assert.Contains("\"LastOpenedLocation\": 0", File.ReadAllText(saved));
+
+        var notSaved = Boot();
+        GameMain.DontSaveOnQuit = true;
+        EngineHost.Quit();
+        GameMain.DontSaveOnQuit = false;
+        Assert.False(File.Exists(notSaved));
     }
 }
