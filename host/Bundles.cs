@@ -1,6 +1,8 @@
 using System.Linq;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
+using DRARITEC.DormeNo.UI.HUD;
+using Sidema.CarouselPro;
 using DRARITEC.UI;
 using DRARITEC.UserInput;
 using UnityEngine;
@@ -20,6 +22,7 @@ namespace Host
                 Window<Alert>("Alert"),
                 MapWindow(),
                 SettingsWindow(),
+                SelectCharacterWindow(),
                 Make.Template("LoadingCircle"));
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
@@ -69,6 +72,28 @@ namespace Host
                 var settings = go.AddComponent<SettingsWindow>();
                 Make.Button("Close", go.transform, settings, "Close");
                 Make.Add<SettingsWindow>(go);
+            });
+        }
+
+        private static GameObject SelectCharacterWindow()
+        {
+            return Make.Template("SelectCharacterWindowCarousel", go =>
+            {
+                var window = go.AddComponent<SelectCharacterWindow>();
+                var carousel = Make.Ui("Carousel", go.transform).AddComponent<Carousel>();
+                var characters = System.Enum.GetValues(typeof(CharacterType)).Cast<CharacterType>().Select(type =>
+                {
+                    var hud = Make.Ui(type.ToString(), carousel.transform).AddComponent<CharacterHUDInfo>();
+                    hud.CharacterType = type;
+                    Make.Button("Select", hud.transform, hud, "SelectCharacterClick");
+                    return Make.Add<CharacterHUDInfo>(hud.gameObject);
+                }).ToArray();
+                Make.Add<SelectCharacterWindow>(go,
+                    ("_carousel", carousel),
+                    ("_charactersInfo", characters),
+                    ("_closeButton", Make.Button("Close", go.transform, window, "Close")),
+                    ("_buyButton", Make.Button("Buy", go.transform, window, "BuyCharacter").gameObject),
+                    ("_confimButton", Make.Button("Choose", go.transform, window, "ChooseCharacter").gameObject));
             });
         }
 

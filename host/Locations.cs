@@ -44,6 +44,7 @@ namespace Host
         {
             var camera = new GameObject("Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
+            Make.Add<FollowTargetAutoOffset>(camera);
             camera.transform.position = new Vector3(0, 0, -10);
             new GameObject("LocationView").AddComponent<LocationView>();
             for (var i = 0; i < 4; i++)

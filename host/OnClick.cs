@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,7 +17,7 @@ namespace Host
         public void Awake()
         {
             GetComponent<Button>().onClick.AddListener(() =>
-                Target.GetType().GetMethod(Method).Invoke(Target, Argument == null ? null : new object[] { Argument }));
+                Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Target, Argument == null ? null : new object[] { Argument }));
         }
     }
 }
