@@ -6,6 +6,7 @@ using DRARITEC.Banner;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.InAppPurchase;
 using DRARITEC.DormeNo.Minigames;
+using DRARITEC.DormeNo.Minigames.FindPath;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
 using DRARITEC.State;
@@ -64,6 +65,16 @@ namespace Game.Tests
             PlayerPrefs.SetInt(game + "TutorialCompleted", 1);
         }
 
+        /// <summary>The sound groups whose end a game waits for.</summary>
+        private static void Sounds(params string[] groups)
+        {
+            var audio = new GameObject("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
+            foreach (var group in groups)
+            {
+                Child<DarkTonic.MasterAudio.MasterAudioGroup>(audio.gameObject, group);
+            }
+        }
+
         private void Watch(MinigameBase minigame)
         {
             minigame.MinigameDone += m => _done++;
@@ -113,6 +124,36 @@ namespace Game.Tests
                 if (f != null) return (T)f.GetValue(target);
             }
             throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static T Fader<T>(GameObject parent, string name) where T : Component
+        {
+            var fader = Child<CanvasGroup>(parent, name).gameObject.AddComponent<T>();
+            Set(fader, "_mask", Child<RectTransform>(fader.gameObject, "Mask").gameObject);
+            return fader;
+        }
+
+        /// <summary>The board, timer and score fields every cellular game has.</summary>
+        private static void CellularFields(CellularGame game, GameObject root, Component cellPrefab)
+        {
+            Set(game, "_gameField", Child<GridLayoutGroup>(root, "Field"));
+            Set(game, "_gameParent", Child<RectTransform>(root, "Cells").transform);
+            Set(game, "_canvas", root.transform);
+            Set(game, "_cellPrefab", cellPrefab);
+            Set(game, "_timer", Child<Text>(root, "Timer"));
+            var slider = Child<Slider>(root, "Time");
+            slider.fillRect = Child<Image>(slider.gameObject, "Fill").rectTransform;
+            Set(game, "_timeSlider", slider);
+            Set(game, "_points", Child<Text>(Child<RectTransform>(root, "PointsPanel").gameObject, "Points"));
+        }
+
+        /// <summary>The engine's part of an animator: enters the state, then leaves it on the next frame.</summary>
+        private static void PlayState(Animator animator, string state)
+        {
+            animator.Play(state);
+            EngineHost.RunFrames(2);
+            animator.Play("Base Layer.Idle");
+            EngineHost.RunFrames(2);
         }
 
         [Fact]
@@ -323,6 +364,76 @@ namespace Game.Tests
             Set(agent, "_runnerController", controller);
             Set(agent, "_animator", go.AddComponent<Animator>());
             return agent;
+        }
+        [Fact]
+        public void FindPath_TurningTheTileLetsTheSquirrelRunUntilTimeRunsOut()
+        {
+            Services(MiniGame.FindPath);
+            Sounds("FindpathFail");
+            var cellPrefab = EngineHost.BuildPrefab("Cell", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Button>();
+                go.AddComponent<Animator>();
+                go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
+                var cell = go.AddComponent<FindPathCell>();
+                foreach (var part in new[] { "_cellBody", "_typeCorner", "_typeLine", "_entry", "_exit", "_exitOffset",
+                             "_blockerCorner", "_blockerLine", "_blockerExit", "_blockerEntry", "_indicator" })
+                {
+                    Set(cell, part, Child<RectTransform>(go, part).gameObject);
+                }
+            });
+            var playerPrefab = EngineHost.BuildPrefab("Squirrel", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var player = go.AddComponent<FindPathPlayer>();
+                Set(player, "_rotateAnimator", go.AddComponent<Animator>());
+                Set(player, "_charAnimator", Child<Animator>(go, "Body"));
+            });
+            var nut = EngineHost.BuildPrefab("nut", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>();
+                go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
+            });
+
+            var root = new GameObject("FindPath", typeof(RectTransform));
+            root.SetActive(false);
+            var game = root.AddComponent<FindPathGame>();
+            root.AddComponent<FindPathTutorial>();
+            CellularFields(game, root, cellPrefab.GetComponent<FindPathCell>());
+            Set(game, "currentGame", MiniGame.FindPath);
+            Set(game, "_playerPrefab", playerPrefab);
+            Set(game, "_food", new[] { nut });
+            Set(game, "_envObjects", new[] { nut, nut });
+            Set(game, "_timeToRun", 0.3f);
+            Set(game, "_faderAnimation", Fader<FindPathFaderAnimation>(root, "Fader"));
+            Set(game, "_pauseAnimation", Fader<FindPathFaderAnimation>(root, "PauseFader"));
+            Set(game, "_arrowPosition", root.transform);
+            Watch(game);
+            root.SetActive(true);
+            EngineHost.RunSeconds(4);
+
+            // Pack 1: entry, a vertical line, exit along the top row; one turn of the line joins them.
+            var line = game.CellsOnGamefield.First(c => c.CellData.Number == 2);
+            EngineHost.Tap(line.gameObject);
+            EngineHost.RunSeconds(2);
+            Assert.Equal("1", game.Points.text);
+            PlayState(game.GetComponentsInChildren<Animator>().Last(a => a.name.StartsWith("nut")), "Base Layer.PrizeFindPath");
+            EngineHost.RunSeconds(4);
+
+            // Pack 2 is left unsolved until its time runs out; the path tiles then snow over.
+            Assert.Equal(FindPathElementType.line, game.CellsOnGamefield.First(c => c.CellData.Number == 4).CellData.ElementType);
+            EngineHost.RunSeconds(62);
+            foreach (var cell in game.CellsOnGamefield.Where(c => c.CellData.ElementType == FindPathElementType.line
+                         || c.CellData.ElementType == FindPathElementType.corner))
+            {
+                PlayState(cell.GetComponent<Animator>(), "Base Layer.LoseGame");
+            }
+            EngineHost.RunSeconds(2);
+
+            Assert.Equal(1, _done);
+            Assert.Equal(1, SavedScore(MiniGame.FindPath));
         }
     }
 }
