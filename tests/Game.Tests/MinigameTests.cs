@@ -6,6 +6,7 @@ using DRARITEC.Banner;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.InAppPurchase;
 using DRARITEC.DormeNo.Minigames;
+using DRARITEC.DormeNo.Minigames.FallingObjects;
 using DRARITEC.DormeNo.Minigames.FindPath;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
@@ -78,6 +79,15 @@ namespace Game.Tests
         private void Watch(MinigameBase minigame)
         {
             minigame.MinigameDone += m => _done++;
+        }
+
+        private void PlayUntilDone(int seconds)
+        {
+            for (int i = 0; i < seconds && _done == 0; i++)
+            {
+                EngineHost.RunSeconds(1);
+            }
+            Assert.Equal(1, _done);
         }
 
         private int SavedScore(MiniGame game) => _model.GameState.Games.First(g => g.MiniGameType == game).Score;
@@ -347,12 +357,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(runner.SizeCell.y, player.transform.position.z, 3);
 
-            for (int i = 0; i < 120 && _done == 0; i++)
-            {
-                EngineHost.RunSeconds(1);
-            }
-
-            Assert.Equal(1, _done);
+            PlayUntilDone(120);
             Assert.Equal(int.Parse(scoreText.text), SavedScore(MiniGame.Runner_Tig));
         }
 
@@ -434,6 +439,118 @@ namespace Game.Tests
 
             Assert.Equal(1, _done);
             Assert.Equal(1, SavedScore(MiniGame.FindPath));
+        }
+        private static BaseFallingObject Flake<T>(string name, bool good) where T : BaseFallingObject
+        {
+            return EngineHost.BuildPrefab(name, go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>().behaviours.Add(ScriptableObject.CreateInstance<UniRx.Triggers.ObservableStateMachineTrigger>());
+                var flake = go.AddComponent<T>();
+                flake.IsGood = good;
+                var part = Child<BoxCollider2D>(go, "Body");
+                part.isTrigger = true;
+                Set(flake, "_movingPart", part.gameObject);
+            }).GetComponent<BaseFallingObject>();
+        }
+
+        /// <summary>
+        /// A falling objects game: spawn points at x -5 and 5, the player under the left one, its
+        /// box big enough to catch whatever spawns, and the input over the screen.
+        /// </summary>
+        private T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
+            where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
+        {
+            Services(game);
+            var root = new GameObject(game.ToString(), typeof(RectTransform));
+            root.SetActive(false);
+            var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            camera.orthographic = true;
+            var minigame = root.AddComponent<T>();
+            Set(minigame, "currentGame", game);
+            minigame.Config = new BaseFallingObjectMinigame.FallingObjectsConfig
+            {
+                Levels = new List<BaseFallingObjectMinigame.DifficultyLevel>
+                {
+                    new BaseFallingObjectMinigame.DifficultyLevel { NumberOfGoodObjects = 2, NumberOfBadObjects = 1, ObjectTimeToReachGround = 2, SpawnInterval = 2, NumberOfRepeats = 1 }
+                },
+                CharacterNormalSpeed = 0.005f,
+                CharacterHalfSpeed = 0.0025f,
+                TimeToRestoreHp = 30
+            };
+            Set(minigame, "FallingObjects", objects);
+            Set(minigame, "ScoreText", Child<Text>(root, "Score"));
+            foreach (var x in new[] { -5f, 5f })
+            {
+                var point = new GameObject("SpawnPoint").AddComponent<SpawnPoint>();
+                point.transform.SetParent(root.transform);
+                point.transform.position = new Vector3(x, 3, 0);
+            }
+            var player = new GameObject("Player", typeof(RectTransform));
+            player.transform.SetParent(root.transform);
+            player.transform.position = new Vector3(-5, 0, 0);
+            player.AddComponent<Rigidbody2D>();
+            player.AddComponent<BoxCollider2D>().size = new Vector2(20, 20);
+            var playerObject = player.AddComponent<TPlayer>();
+            Set(playerObject, "_animator", player.AddComponent<Animator>());
+            if (playerObject is DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject)
+            {
+                Set(playerObject, "_headAnimator", Child<Animator>(player, "Head"));
+            }
+            Child<UserInput>(root, "Input");
+            Watch(minigame);
+            return minigame;
+        }
+
+        /// <summary>Holds the pointer over the right edge of the screen, the way a player walks right.</summary>
+        private static void WalkRight(BaseFallingObjectMinigame minigame)
+        {
+            var input = minigame.GetComponentInChildren<UserInput>().gameObject;
+            EngineHost.Drag(input, new Vector2(1850, 540), new Vector2(1900, 540), 90);
+        }
+
+        [Fact]
+        public void Snowfall_CatchesGoodFlakesUntilBadOnesBuryThePlayer()
+        {
+            var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
+                MiniGame.Snowfall, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+            snowfall.gameObject.SetActive(true);
+            EngineHost.RunSeconds(0.5f);
+            WalkRight(snowfall);
+            Assert.Equal(5f, snowfall.GetComponentInChildren<BasePlayerObject>().transform.position.x, 3);
+
+            PlayUntilDone(60);
+            Assert.True(snowfall.Score > 0);
+            Assert.Equal(snowfall.Score, SavedScore(MiniGame.Snowfall));
+        }
+
+        [Fact]
+        public void Rafting_CatchesGoodObjectsAndAFatalHitStopsTheBanks()
+        {
+            var rafting = FallingObjects<DRARITEC.DormeNo.Minigames.Rafting.RaftingMinigame, DRARITEC.DormeNo.Minigames.Rafting.RaftingPlayerObject>(
+                MiniGame.Rafting, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
+            var bank = EngineHost.BuildPrefab("Bank", go =>
+            {
+                go.AddComponent<ScrollDownObject>();
+                Child<SpriteRenderer>(go, "Sprite");
+            });
+            var banks = new[] { "_leftSideParent", "_rightSideParent" }.Select(field =>
+            {
+                var parent = Child<RectTransform>(rafting.gameObject, field).gameObject;
+                Set(rafting, field, parent);
+                UnityEngine.Object.Instantiate(bank, parent.transform);
+                return parent;
+            }).ToList();
+            Set(rafting, "_leftSideObjects", new[] { bank });
+            Set(rafting, "_rightSideObjects", new[] { bank });
+            rafting.gameObject.SetActive(true);
+
+            PlayUntilDone(60);
+            var scenery = banks.SelectMany(b => b.GetComponentsInChildren<ScrollDownObject>()).ToList();
+            Assert.NotEmpty(scenery);
+            Assert.All(scenery, b => Assert.False(Get<bool>(b, "_isScrolling")));
+            Assert.True(rafting.Score > 0);
+            Assert.Equal(rafting.Score, SavedScore(MiniGame.Rafting));
         }
     }
 }
