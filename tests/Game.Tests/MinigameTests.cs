@@ -6,6 +6,8 @@ using DRARITEC.Banner;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.InAppPurchase;
 using DRARITEC.DormeNo.Minigames;
+using DRARITEC.DormeNo.Minigames.FallingObjects;
+using DRARITEC.DormeNo.Minigames.FindPath;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
 using DRARITEC.State;
@@ -64,9 +66,28 @@ namespace Game.Tests
             PlayerPrefs.SetInt(game + "TutorialCompleted", 1);
         }
 
+        /// <summary>The sound groups whose end a game waits for.</summary>
+        private static void Sounds(params string[] groups)
+        {
+            var audio = new GameObject("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
+            foreach (var group in groups)
+            {
+                Child<DarkTonic.MasterAudio.MasterAudioGroup>(audio.gameObject, group);
+            }
+        }
+
         private void Watch(MinigameBase minigame)
         {
             minigame.MinigameDone += m => _done++;
+        }
+
+        private void PlayUntilDone(int seconds)
+        {
+            for (int i = 0; i < seconds && _done == 0; i++)
+            {
+                EngineHost.RunSeconds(1);
+            }
+            Assert.Equal(1, _done);
         }
 
         private int SavedScore(MiniGame game) => _model.GameState.Games.First(g => g.MiniGameType == game).Score;
@@ -113,6 +134,36 @@ namespace Game.Tests
                 if (f != null) return (T)f.GetValue(target);
             }
             throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static T Fader<T>(GameObject parent, string name) where T : Component
+        {
+            var fader = Child<CanvasGroup>(parent, name).gameObject.AddComponent<T>();
+            Set(fader, "_mask", Child<RectTransform>(fader.gameObject, "Mask").gameObject);
+            return fader;
+        }
+
+        /// <summary>The board, timer and score fields every cellular game has.</summary>
+        private static void CellularFields(CellularGame game, GameObject root, Component cellPrefab)
+        {
+            Set(game, "_gameField", Child<GridLayoutGroup>(root, "Field"));
+            Set(game, "_gameParent", Child<RectTransform>(root, "Cells").transform);
+            Set(game, "_canvas", root.transform);
+            Set(game, "_cellPrefab", cellPrefab);
+            Set(game, "_timer", Child<Text>(root, "Timer"));
+            var slider = Child<Slider>(root, "Time");
+            slider.fillRect = Child<Image>(slider.gameObject, "Fill").rectTransform;
+            Set(game, "_timeSlider", slider);
+            Set(game, "_points", Child<Text>(Child<RectTransform>(root, "PointsPanel").gameObject, "Points"));
+        }
+
+        /// <summary>The engine's part of an animator: enters the state, then leaves it on the next frame.</summary>
+        private static void PlayState(Animator animator, string state)
+        {
+            animator.Play(state);
+            EngineHost.RunFrames(2);
+            animator.Play("Base Layer.Idle");
+            EngineHost.RunFrames(2);
         }
 
         [Fact]
@@ -306,12 +357,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(runner.SizeCell.y, player.transform.position.z, 3);
 
-            for (int i = 0; i < 120 && _done == 0; i++)
-            {
-                EngineHost.RunSeconds(1);
-            }
-
-            Assert.Equal(1, _done);
+            PlayUntilDone(120);
             Assert.Equal(int.Parse(scoreText.text), SavedScore(MiniGame.Runner_Tig));
         }
 
@@ -323,6 +369,188 @@ namespace Game.Tests
             Set(agent, "_runnerController", controller);
             Set(agent, "_animator", go.AddComponent<Animator>());
             return agent;
+        }
+        [Fact]
+        public void FindPath_TurningTheTileLetsTheSquirrelRunUntilTimeRunsOut()
+        {
+            Services(MiniGame.FindPath);
+            Sounds("FindpathFail");
+            var cellPrefab = EngineHost.BuildPrefab("Cell", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Button>();
+                go.AddComponent<Animator>();
+                go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
+                var cell = go.AddComponent<FindPathCell>();
+                foreach (var part in new[] { "_cellBody", "_typeCorner", "_typeLine", "_entry", "_exit", "_exitOffset",
+                             "_blockerCorner", "_blockerLine", "_blockerExit", "_blockerEntry", "_indicator" })
+                {
+                    Set(cell, part, Child<RectTransform>(go, part).gameObject);
+                }
+            });
+            var playerPrefab = EngineHost.BuildPrefab("Squirrel", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var player = go.AddComponent<FindPathPlayer>();
+                Set(player, "_rotateAnimator", go.AddComponent<Animator>());
+                Set(player, "_charAnimator", Child<Animator>(go, "Body"));
+            });
+            var nut = EngineHost.BuildPrefab("nut", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>();
+                go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
+            });
+
+            var root = new GameObject("FindPath", typeof(RectTransform));
+            root.SetActive(false);
+            var game = root.AddComponent<FindPathGame>();
+            root.AddComponent<FindPathTutorial>();
+            CellularFields(game, root, cellPrefab.GetComponent<FindPathCell>());
+            Set(game, "currentGame", MiniGame.FindPath);
+            Set(game, "_playerPrefab", playerPrefab);
+            Set(game, "_food", new[] { nut });
+            Set(game, "_envObjects", new[] { nut, nut });
+            Set(game, "_timeToRun", 0.3f);
+            Set(game, "_faderAnimation", Fader<FindPathFaderAnimation>(root, "Fader"));
+            Set(game, "_pauseAnimation", Fader<FindPathFaderAnimation>(root, "PauseFader"));
+            Set(game, "_arrowPosition", root.transform);
+            Watch(game);
+            root.SetActive(true);
+            EngineHost.RunSeconds(4);
+
+            // Pack 1: entry, a vertical line, exit along the top row; one turn of the line joins them.
+            var line = game.CellsOnGamefield.First(c => c.CellData.Number == 2);
+            EngineHost.Tap(line.gameObject);
+            EngineHost.RunSeconds(2);
+            Assert.Equal("1", game.Points.text);
+            PlayState(game.GetComponentsInChildren<Animator>().Last(a => a.name.StartsWith("nut")), "Base Layer.PrizeFindPath");
+            EngineHost.RunSeconds(4);
+
+            // Pack 2 is left unsolved until its time runs out; the path tiles then snow over.
+            Assert.Equal(FindPathElementType.line, game.CellsOnGamefield.First(c => c.CellData.Number == 4).CellData.ElementType);
+            EngineHost.RunSeconds(62);
+            foreach (var cell in game.CellsOnGamefield.Where(c => c.CellData.ElementType == FindPathElementType.line
+                         || c.CellData.ElementType == FindPathElementType.corner))
+            {
+                PlayState(cell.GetComponent<Animator>(), "Base Layer.LoseGame");
+            }
+            EngineHost.RunSeconds(2);
+
+            Assert.Equal(1, _done);
+            Assert.Equal(1, SavedScore(MiniGame.FindPath));
+        }
+        private static BaseFallingObject Flake<T>(string name, bool good) where T : BaseFallingObject
+        {
+            return EngineHost.BuildPrefab(name, go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Animator>().behaviours.Add(ScriptableObject.CreateInstance<UniRx.Triggers.ObservableStateMachineTrigger>());
+                var flake = go.AddComponent<T>();
+                flake.IsGood = good;
+                var part = Child<BoxCollider2D>(go, "Body");
+                part.isTrigger = true;
+                Set(flake, "_movingPart", part.gameObject);
+            }).GetComponent<BaseFallingObject>();
+        }
+
+        /// <summary>
+        /// A falling objects game: spawn points at x -5 and 5, the player under the left one, its
+        /// box big enough to catch whatever spawns, and the input over the screen.
+        /// </summary>
+        private T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
+            where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
+        {
+            Services(game);
+            var root = new GameObject(game.ToString(), typeof(RectTransform));
+            root.SetActive(false);
+            var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            camera.orthographic = true;
+            var minigame = root.AddComponent<T>();
+            Set(minigame, "currentGame", game);
+            minigame.Config = new BaseFallingObjectMinigame.FallingObjectsConfig
+            {
+                Levels = new List<BaseFallingObjectMinigame.DifficultyLevel>
+                {
+                    new BaseFallingObjectMinigame.DifficultyLevel { NumberOfGoodObjects = 2, NumberOfBadObjects = 1, ObjectTimeToReachGround = 2, SpawnInterval = 2, NumberOfRepeats = 1 }
+                },
+                CharacterNormalSpeed = 0.005f,
+                CharacterHalfSpeed = 0.0025f,
+                TimeToRestoreHp = 30
+            };
+            Set(minigame, "FallingObjects", objects);
+            Set(minigame, "ScoreText", Child<Text>(root, "Score"));
+            foreach (var x in new[] { -5f, 5f })
+            {
+                var point = new GameObject("SpawnPoint").AddComponent<SpawnPoint>();
+                point.transform.SetParent(root.transform);
+                point.transform.position = new Vector3(x, 3, 0);
+            }
+            var player = new GameObject("Player", typeof(RectTransform));
+            player.transform.SetParent(root.transform);
+            player.transform.position = new Vector3(-5, 0, 0);
+            player.AddComponent<Rigidbody2D>();
+            player.AddComponent<BoxCollider2D>().size = new Vector2(20, 20);
+            var playerObject = player.AddComponent<TPlayer>();
+            Set(playerObject, "_animator", player.AddComponent<Animator>());
+            if (playerObject is DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject)
+            {
+                Set(playerObject, "_headAnimator", Child<Animator>(player, "Head"));
+            }
+            Child<UserInput>(root, "Input");
+            Watch(minigame);
+            return minigame;
+        }
+
+        /// <summary>Holds the pointer over the right edge of the screen, the way a player walks right.</summary>
+        private static void WalkRight(BaseFallingObjectMinigame minigame)
+        {
+            var input = minigame.GetComponentInChildren<UserInput>().gameObject;
+            EngineHost.Drag(input, new Vector2(1850, 540), new Vector2(1900, 540), 90);
+        }
+
+        [Fact]
+        public void Snowfall_CatchesGoodFlakesUntilBadOnesBuryThePlayer()
+        {
+            var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
+                MiniGame.Snowfall, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+            snowfall.gameObject.SetActive(true);
+            EngineHost.RunSeconds(0.5f);
+            WalkRight(snowfall);
+            Assert.Equal(5f, snowfall.GetComponentInChildren<BasePlayerObject>().transform.position.x, 3);
+
+            PlayUntilDone(60);
+            Assert.True(snowfall.Score > 0);
+            Assert.Equal(snowfall.Score, SavedScore(MiniGame.Snowfall));
+        }
+
+        [Fact]
+        public void Rafting_CatchesGoodObjectsAndAFatalHitStopsTheBanks()
+        {
+            var rafting = FallingObjects<DRARITEC.DormeNo.Minigames.Rafting.RaftingMinigame, DRARITEC.DormeNo.Minigames.Rafting.RaftingPlayerObject>(
+                MiniGame.Rafting, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
+            var bank = EngineHost.BuildPrefab("Bank", go =>
+            {
+                go.AddComponent<ScrollDownObject>();
+                Child<SpriteRenderer>(go, "Sprite");
+            });
+            var banks = new[] { "_leftSideParent", "_rightSideParent" }.Select(field =>
+            {
+                var parent = Child<RectTransform>(rafting.gameObject, field).gameObject;
+                Set(rafting, field, parent);
+                UnityEngine.Object.Instantiate(bank, parent.transform);
+                return parent;
+            }).ToList();
+            Set(rafting, "_leftSideObjects", new[] { bank });
+            Set(rafting, "_rightSideObjects", new[] { bank });
+            rafting.gameObject.SetActive(true);
+
+            PlayUntilDone(60);
+            var scenery = banks.SelectMany(b => b.GetComponentsInChildren<ScrollDownObject>()).ToList();
+            Assert.NotEmpty(scenery);
+            Assert.All(scenery, b => Assert.False(Get<bool>(b, "_isScrolling")));
+            Assert.True(rafting.Score > 0);
+            Assert.Equal(rafting.Score, SavedScore(MiniGame.Rafting));
         }
     }
 }
