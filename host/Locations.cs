@@ -54,19 +54,19 @@ namespace Host
                 rest.AddComponent<HomePosition>().Location = location;
             }
             Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Berry, -4);
-            Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water, -2);
+            Interactive<UserInputDragInteractiveObject>(SceneInteractiveObjects.Water, -2, ("_dragObjectGraphics", true));
             Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground, 0);
             Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant, 2);
             Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower, 4);
         }
 
-        private static void Interactive<T>(SceneInteractiveObjects id, float x) where T : VisualObject
+        private static void Interactive<T>(SceneInteractiveObjects id, float x, params (string, object)[] set) where T : VisualObject
         {
             var go = new GameObject(id.ToString());
             go.transform.position = new Vector3(x, 3, 0);
             new GameObject("Graphics").transform.SetParent(go.transform, false);
             go.AddComponent<BoxCollider>();
-            Make.Add<T>(go, ("InteractiveObjectId", id));
+            Make.Add<T>(go, set.Append(("InteractiveObjectId", id)).ToArray());
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using DRARITEC.Audio;
 using DRARITEC.DormeNo;
+using DRARITEC.Flurry;
 using DRARITEC.DormeNo.Notifications;
 using DRARITEC.DormeNo.Quest;
 using DRARITEC.DormeNo.UI;
@@ -51,6 +52,7 @@ namespace Host
                 group.AddComponent<MasterAudioGroup>().busName = name.StartsWith("Vo_") ? "Quests" : null;
                 group.AddComponent<SoundGroupVariation>().clipLength = 3f;
             }
+            ui.AddComponent<FlurryAnalitycs>();
             ui.AddComponent<QuestSystem>();
             ui.AddComponent<OfferController>();
             Make.Add<PrefabManager>(ui, ("CharactersPrefabs", Locations.Characters()));
