@@ -2,9 +2,9 @@ using System.Linq;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.DormeNo.UI.HUD;
-using Sidema.CarouselPro;
 using DRARITEC.UI;
 using DRARITEC.UserInput;
+using Sidema.CarouselPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,7 +19,7 @@ namespace Host
         {
             EngineHost.RegisterAssetBundle("ui.unity3d",
                 GameplayInterface(),
-                Window<Alert>("Alert"),
+                Make.Template<Alert>("Alert").gameObject,
                 MapWindow(),
                 SettingsWindow(),
                 SelectCharacterWindow(),
@@ -95,11 +95,6 @@ namespace Host
                     ("_buyButton", Make.Button("Buy", go.transform, window, "BuyCharacter").gameObject),
                     ("_confimButton", Make.Button("Choose", go.transform, window, "ChooseCharacter").gameObject));
             });
-        }
-
-        private static GameObject Window<T>(string name) where T : Window
-        {
-            return Make.Template<T>(name).gameObject;
         }
 
         private static GameObject Content(string name)
