@@ -39,6 +39,7 @@ namespace Host
                 Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
+                LocationJobs.BuildGameplay(go, gameplay);
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
@@ -59,7 +60,7 @@ namespace Host
                 var locations = Host.Locations.Built.Select(location => new LocationInfo
                 {
                     LocName = location,
-                    LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).transform,
+                    LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).gameObject.AddComponent<ButtonListener>().transform,
                 }).ToArray();
                 Make.Add<MapWindow>(go, ("_locationInfo", locations));
             });

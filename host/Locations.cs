@@ -15,7 +15,7 @@ namespace Host
     /// </summary>
     internal static class Locations
     {
-        public static readonly DRARITEC.DormeNo.Locations[] Built = { DRARITEC.DormeNo.Locations.LOC_Glade };
+        public static readonly DRARITEC.DormeNo.Locations[] Built = { DRARITEC.DormeNo.Locations.LOC_Glade, DRARITEC.DormeNo.Locations.LOC_Forest };
 
         public static void Register()
         {
@@ -37,6 +37,7 @@ namespace Host
                 go.AddComponent<Animator>();
                 go.AddComponent<PlayerAgent>();
                 go.AddComponent<CharacterView>().CharacterType = type;
+                LocationJobs.BuildCharacter(go, type);
             }).GetComponent<CharacterView>()).ToArray();
         }
 
@@ -58,6 +59,7 @@ namespace Host
             Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground, 0);
             Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant, 2);
             Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower, 4);
+            LocationJobs.BuildLocation(location);
         }
 
         private static void Interactive<T>(SceneInteractiveObjects id, float x, params (string, object)[] set) where T : VisualObject

@@ -11,7 +11,7 @@ namespace UnityEngine
         private Object[] _assets;
 
         internal static void Reset() => _registered.Clear();
-        internal static void Register(string fileName, Object[] assets) => _registered[fileName] = assets;
+        internal static void Register(string fileName, Object[] assets) => _registered[fileName] = _registered.TryGetValue(fileName, out var old) ? old.Concat(assets).ToArray() : assets;
 
         public static AssetBundle LoadFromFile(string path)
         {

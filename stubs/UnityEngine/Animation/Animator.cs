@@ -71,6 +71,7 @@ namespace UnityEngine
         }
 
         public bool GetBool(string name) { return Get<bool>(name); }
+        public float GetFloat(string name) { return Get<float>(name); }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetInteger(string name, int value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }

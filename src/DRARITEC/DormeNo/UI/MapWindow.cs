@@ -190,10 +190,9 @@ namespace DRARITEC.DormeNo.UI
 
             allRoads.ForEach(_enum =>
             {
-                // Buttons for visited locations are disabled and unvisited ones stay active, the
-                // reverse of what the name suggests.
+                // Only visited locations can be travelled to, so only their buttons respond.
                 if (_buttons.ContainsKey(_enum))
-                    _buttons[_enum].enabled = !QuestSystem.IsLocationVisited(_enum);
+                    _buttons[_enum].enabled = QuestSystem.IsLocationVisited(_enum);
             });
             // Clouds cover an area until it is visited; the glade has none, so it always shows.
             _forestClouds.gameObject.SetActive(!QuestSystem.IsLocationVisited(Locations.LOC_Forest));

@@ -1,0 +1,100 @@
+using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.UI;
+using DRARITEC.Interactivity.Character.AnimationEvents;
+using UnityEngine;
+using UnityEngine.UI;
+using Location = DRARITEC.DormeNo.Locations;
+
+namespace Host
+{
+    /// <summary>
+    /// What travel, walking, choosing a character and the offers load or bind: the exit from the
+    /// glade to the forest, the characters' walk and the click zones of resting characters, the
+    /// character and offer windows, and the debug panel of the gameplay interface.
+    /// </summary>
+    internal static class LocationJobs
+    {
+        public static void Register()
+        {
+            EngineHost.RegisterAssetBundle("ui.unity3d",
+                Window<ConfimWindow>("ConfimCharacterWindow", "Confim", "Cancel"),
+                Window<MotherCallingWindow>("MotherCalling"),
+                Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
+                Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"));
+            EngineHost.RegisterAssetBundle("loc_forest_questsui.unity3d");
+        }
+
+        /// <summary>
+        /// The glade's exit to the forest: a trigger zone that runs the gate (no minigame or comic
+        /// asked) and then the exit.
+        /// </summary>
+        public static void BuildLocation(Location location)
+        {
+            if (location != Location.LOC_Glade)
+            {
+                return;
+            }
+            var gate = new GameObject("ExitToForest");
+            gate.transform.position = new Vector3(6, 0, 0);
+            gate.AddComponent<SphereCollider>().isTrigger = true;
+            var zone = Make.Add<SceneInteractiveZone>(gate);
+            var test = Make.Add<TestZoneExit>(gate, ("_transition", new TestZoneExit.Transition { TransitionId = TestZoneExit.TransitionBetweenLocations.BetweenGladeAndForest }));
+            var exit = Make.Add<LocationExit>(Make.Ui("LocationExit", gate.transform, true, 0),
+                ("_targetLocation", Location.LOC_Forest), ("_testZoneExit", test));
+            zone.OnEnter.AddListener(test.Exit);
+            zone.OnEnter.AddListener(exit.Exit);
+        }
+
+        /// <summary>
+        /// A character walks by its walk clip's root motion and turns while moving; resting, a tap
+        /// on it offers it as the active character.
+        /// </summary>
+        public static void BuildCharacter(GameObject character, CharacterType type)
+        {
+            character.AddComponent<WalkClip>();
+            var animator = character.GetComponent<Animator>();
+            animator.behaviours.Add(ScriptableObject.CreateInstance<RotationMode>());
+            animator.defaultState = "Locomotion";
+            var rest = new GameObject("Rest");
+            rest.transform.SetParent(character.transform, false);
+            rest.AddComponent<BoxCollider>();
+            rest.AddComponent<RestCharacterInteractive>().InteractiveObjectId = (SceneInteractiveObjects)System.Enum.Parse(typeof(SceneInteractiveObjects), type.ToString());
+        }
+
+        /// <summary>
+        /// The debug panel's button that unlocks the discount offer.
+        /// </summary>
+        public static void BuildGameplay(GameObject go, GameplayInterface gameplay)
+        {
+            Make.Button("DebugUnlockDiscountOffer", go.transform, gameplay, "DebugUnlockDiscountOffer");
+        }
+
+        private static GameObject Window<T>(string name, params string[] buttons) where T : Component
+        {
+            return Make.Template(name, go =>
+            {
+                go.AddComponent<Animator>();
+                var window = go.AddComponent<T>();
+                foreach (var method in buttons)
+                {
+                    Make.Button(method, go.transform, window, method);
+                }
+                Make.Add<T>(go);
+            });
+        }
+
+        /// <summary>
+        /// The walk clip's root motion: Speed units a second along the character's facing, times
+        /// the animator's Forward.
+        /// </summary>
+        private class WalkClip : MonoBehaviour
+        {
+            public float Speed = 6f;
+
+            public void Update()
+            {
+                transform.position += transform.forward * (GetComponent<Animator>().GetFloat("Forward") * Speed * Time.deltaTime);
+            }
+        }
+    }
+}
