@@ -25,11 +25,15 @@ namespace Host
         }
 
         /// <summary>
-        /// The glade's exit to the forest: a trigger zone that runs the gate (no minigame or comic
-        /// asked) and then the exit.
+        /// The ground the characters stand on (a character with none under it is put back at the
+        /// portal), and the glade's exit to the forest: a trigger zone that runs the gate (no
+        /// minigame or comic asked) and then the exit.
         /// </summary>
         public static void BuildLocation(Location location)
         {
+            var ground = new GameObject("Terrain") { layer = LayerMask.NameToLayer("Ground") };
+            ground.transform.position = new Vector3(0, -1, 0);
+            ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
             if (location != Location.LOC_Glade)
             {
                 return;

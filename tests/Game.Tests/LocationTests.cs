@@ -24,9 +24,9 @@ public class LocationTests
     private static GameObject Touch() =>
         Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "TouchGameInput" && t.gameObject.activeInHierarchy)?.gameObject;
 
-    private static void RunUntil(Func<bool> done)
+    private static void RunUntil(Func<bool> done, int frames = 900)
     {
-        for (var frame = 0; frame < 900 && !done(); frame++)
+        for (var frame = 0; frame < frames && !done(); frame++)
         {
             EngineHost.RunFrames(1);
         }
@@ -67,5 +67,103 @@ public class LocationTests
         EngineHost.Tap(Find("LOC_Glade"));
         RunUntil(() => Loaded("LOC_Glade"));
         Assert.Equal(Locations.LOC_Glade, Model.GameState.LastOpenedLocation);
+    }
+
+    [Fact]
+    public void DraggingWalksTheActiveCharacterAndTappingAnObjectUsesIt()
+    {
+        StartTests.Boot();
+        EngineHost.RunSeconds(20);
+        var leo = Object.FindObjectsOfType<DRARITEC.DormeNo.View.CharacterView>().Single(c => c.Model.IsActive);
+        var start = leo.transform.position;
+        Walk(-300, 0, 3);
+        EngineHost.RunSeconds(1);
+
+        Assert.True(leo.transform.position.x < start.x - 1);
+        Assert.True(Vector3.Distance(leo.transform.position, Model.ActiveCharacter.Position) < 1);
+
+        var berry = Find("Berry").transform.Find("Graphics").gameObject;
+        Assert.True(berry.activeSelf);
+        EngineHost.Tap(Find("Berry"));
+        EngineHost.RunSeconds(1);
+        Assert.False(berry.activeSelf);
+    }
+
+    [Fact]
+    public void TheSleepingCharactersMotherCallsAndTheCarouselChoosesTheNext()
+    {
+        StartTests.Boot();
+        Model.ActiveCharacter.Energy.Amount = 0.02f;
+        RunUntil(() => Object.FindObjectOfType<MotherCallingWindow>() != null);
+        Assert.True(Model.GetCharacterModelByType(CharacterType.Leo).IsSleeping);
+        RunUntil(() => Object.FindObjectOfType<SelectCharacterWindow>() != null);
+        EngineHost.RunSeconds(1);
+        Assert.False(Object.FindObjectOfType<SelectCharacterWindow>().transform.Find("Close").gameObject.activeSelf);
+
+        EngineHost.Tap(Find("Yara").transform.Find("Select").gameObject);
+        EngineHost.RunSeconds(1);
+        EngineHost.Tap(Find("Choose"));
+        EngineHost.RunSeconds(3);
+
+        Assert.Equal(CharacterType.Yara, Model.ActiveCharacter.CharacterType);
+        Assert.Equal(CharacterType.Yara, Model.GameState.LastActiveCharacter);
+        Assert.Equal(CharacterType.Yara, Object.FindObjectOfType<DRARITEC.DormeNo.View.LocationView>().ActiveCharacterView.CharacterType);
+        Assert.Null(Object.FindObjectOfType<SelectCharacterWindow>());
+    }
+
+    /// <summary>Quits (saving) and starts the program again over the same data.</summary>
+    private static void Restart()
+    {
+        EngineHost.Quit();
+        Host.Program.Start();
+        RunUntil(() => Ui.OpenedInterface is GameplayInterface && !Ui.IsSceneLoading);
+    }
+
+    [Fact]
+    public void UnlockedDiscountOfferOpensOnTheNextStartAndItsCountdownButtonReopensIt()
+    {
+        StartTests.Boot();
+        EngineHost.Tap(Find("DebugUnlockDiscountOffer"));
+        Restart();
+        RunUntil(() => Object.FindObjectOfType<DiscountOfferWindow>() != null);
+        EngineHost.RunSeconds(1);
+        Assert.Contains("DiscountOfferWindow(Clone)/price: $0.99", Host.Program.Show());
+        Assert.False(Model.GameState.DiscountOfferInfo.InCooldown);
+        Assert.NotEqual(DateTime.MinValue, Model.GameState.DiscountOfferInfo.StartTime);
+
+        try
+        {
+            EngineHost.Tap(Object.FindObjectOfType<DiscountOfferWindow>().transform.Find("Close").gameObject);
+            EngineHost.RunSeconds(1);
+            Assert.Null(Object.FindObjectOfType<DiscountOfferWindow>());
+            Assert.Matches(@"^23:59:5\d$", Find("DiscountOffer").GetComponentInChildren<UnityEngine.UI.Text>().text);
+
+            EngineHost.Tap(Find("DiscountOffer").transform.Find("Button").gameObject);
+            EngineHost.RunSeconds(1);
+            Assert.NotNull(Object.FindObjectOfType<DiscountOfferWindow>());
+        }
+        finally
+        {
+            OfferController.IsShowOfferOnStart = true;
+        }
+    }
+
+    [Fact]
+    public void StateSavedWhenTheAppGoesToTheBackgroundIsWhereTheNextStartResumes()
+    {
+        StartTests.Boot();
+        EngineHost.RunSeconds(20);
+        Walk(-300, 0, 3);
+        EngineHost.RunSeconds(1);
+        var walked = Model.ActiveCharacter.Position;
+        Assert.True(walked.x < -1);
+
+        EngineHost.Pause(true);
+        Host.Program.Start();
+        RunUntil(() => Loaded("LOC_Glade"));
+
+        var view = Object.FindObjectOfType<DRARITEC.DormeNo.View.LocationView>().ActiveCharacterView;
+        Assert.Equal(CharacterType.Leo, view.CharacterType);
+        Assert.True(Vector3.Distance(walked, view.transform.position) < 0.01f);
     }
 }
