@@ -8,6 +8,7 @@ using DRARITEC.DormeNo.InAppPurchase;
 using DRARITEC.DormeNo.Minigames;
 using DRARITEC.DormeNo.Minigames.FallingObjects;
 using DRARITEC.DormeNo.Minigames.FindPath;
+using DRARITEC.DormeNo.Minigames.Snakes;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
 using DRARITEC.State;
@@ -551,6 +552,110 @@ namespace Game.Tests
             Assert.All(scenery, b => Assert.False(Get<bool>(b, "_isScrolling")));
             Assert.True(rafting.Score > 0);
             Assert.Equal(rafting.Score, SavedScore(MiniGame.Rafting));
+        }
+        /// <summary>The grid layout's part: places the cells by row and column, one world unit apart.</summary>
+        private class GridLayout : MonoBehaviour
+        {
+            private void LateUpdate()
+            {
+                foreach (var cell in GetComponentsInChildren<CellularGameCell>())
+                {
+                    cell.transform.position = new Vector3(cell.Xpos, -cell.Ypos, 0);
+                }
+            }
+        }
+
+        private static DRARITEC.DormeNo.Minigames.Rafting.SnakesSegView Segment(GameObject parent, string name)
+        {
+            var segment = Child<DRARITEC.DormeNo.Minigames.Rafting.SnakesSegView>(parent, name);
+            Set(segment, "_bodyPart", Child<Image>(segment.gameObject, "Body"));
+            Set(segment, "_backPart", Child<Image>(segment.gameObject, "Back"));
+            return segment;
+        }
+
+        /// <summary>Drags the snake's head from one cell to another along a row or a column.</summary>
+        private static void DragSnake(SnakesMinigame game, SnakeColor color, int fromCell, int toCell)
+        {
+            var camera = Camera.main;
+            Vector2 Screen(int number) => camera.WorldToScreenPoint(game.CellsOnGamefield.First(c => c.CellData.Number == number).transform.position);
+            var head = game.Snakes.First(snake => snake.SnakeColor == color).SnakeGhost.gameObject;
+            EngineHost.Drag(head, Screen(fromCell), Screen(toCell), 30);
+            EngineHost.RunFrames(1);
+        }
+
+        [Fact]
+        public void Snakes_LevelWonWhenEverySnakeReachesItsFruitAndLostWhenTimeRunsOut()
+        {
+            Services(MiniGame.Snakes);
+            Sounds("SnakesWin", "SnakesFail1");
+            new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().orthographic = true;
+            var cellPrefab = EngineHost.BuildPrefab("Cell", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Button>();
+                var view = go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.View.SnakesCellView>();
+                foreach (var part in new[] { "_rightPart", "_leftPart", "_bottomPart", "_topPart" })
+                {
+                    var partView = Child<SnakesPartView>(go, part);
+                    Set(partView, "_normalSeg", Segment(partView.gameObject, "Normal"));
+                    Set(partView, "_customSeg", Segment(partView.gameObject, "Custom"));
+                    Set(view, part, partView.gameObject);
+                }
+                foreach (var part in new[] { "_rotationPart", "_obstaclePart", "_bridgePart", "_bridgePartTop" })
+                {
+                    Set(view, part, Child<RectTransform>(go, part).gameObject);
+                }
+                Set(view, "_enterPart", Segment(go, "Start").gameObject);
+                Set(view, "_exitPart", Segment(go, "Fruit").gameObject);
+                foreach (var corner in new[] { "_firstQSprite", "_secondQSprite", "_thirdQSprite", "_fourthQSprite" })
+                {
+                    Set(view, corner, Segment(go, corner));
+                }
+                Set(view, "_borders", new[] { Child<RectTransform>(go, "Border").gameObject });
+                Set(view, "_obstacles", new[] { Child<RectTransform>(go, "Stone").gameObject });
+                go.AddComponent<SnakesCellController>();
+            });
+            var ghostPrefab = EngineHost.BuildPrefab("Ghost", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.Control.SnakeHeadInput>();
+                go.AddComponent<SnakeGhostController>();
+            });
+            var headPrefab = EngineHost.BuildPrefab("Head", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var view = go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.View.SnakeHeadView>();
+                Set(view, "_headArt", Child<RectTransform>(go, "Art").gameObject);
+                Set(view, "_colorizedPart", Child<Image>(go, "Color"));
+                Set(go.AddComponent<SnakeHeadController>(), "_headAnimator", go.AddComponent<Animator>());
+            });
+
+            var root = new GameObject("Snakes", typeof(RectTransform));
+            root.SetActive(false);
+            var game = root.AddComponent<SnakesMinigame>();
+            root.AddComponent<SnakesTutorial>();
+            CellularFields(game, root, cellPrefab.GetComponent<SnakesCellController>());
+            Set(game, "_gameParent", game.GameField.transform);
+            game.GameField.gameObject.AddComponent<GridLayout>();
+            Set(game, "currentGame", MiniGame.Snakes);
+            Set(game, "_ghostPrefab", ghostPrefab.GetComponent<SnakeGhostController>());
+            Set(game, "_headPrefab", headPrefab.GetComponent<SnakeHeadController>());
+            Set(game, "_faderAnimation", Fader<FindPathFaderAnimation>(root, "Fader"));
+            Watch(game);
+            root.SetActive(true);
+            EngineHost.RunSeconds(4);
+
+            // Pack 5: red along the top row, blue along the bottom row of a 4x4 board.
+            DragSnake(game, SnakeColor.Red, 1, 4);
+            DragSnake(game, SnakeColor.Blue, 13, 16);
+            EngineHost.RunSeconds(5);
+            Assert.Equal("1", game.Points.text);
+
+            // Pack 6: red goes down the left column, green is left where it starts.
+            DragSnake(game, SnakeColor.Red, 1, 13);
+            Assert.True(game.Snakes.First(snake => snake.SnakeColor == SnakeColor.Red).SnakeOnFinish);
+            PlayUntilDone(70);
+            Assert.Equal(1, SavedScore(MiniGame.Snakes));
         }
     }
 }
