@@ -459,12 +459,17 @@ namespace Game.Tests
         /// A falling objects game: spawn points at x -5 and 5, the player under the left one, its
         /// box big enough to catch whatever spawns, and the input over the screen.
         /// </summary>
-        private T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
+        private T FallingObjects<T, TPlayer>(MiniGame game, bool tutorial, params BaseFallingObject[] objects)
             where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
         {
             Services(game);
             var root = new GameObject(game.ToString(), typeof(RectTransform));
             root.SetActive(false);
+            if (tutorial)
+            {
+                // Woken before the game, which turns the input off when the tutorial starts.
+                root.AddComponent<FallingObjectsTutorial>();
+            }
             var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             camera.orthographic = true;
             var minigame = root.AddComponent<T>();
@@ -514,7 +519,7 @@ namespace Game.Tests
         public void Snowfall_CatchesGoodFlakesUntilBadOnesBuryThePlayer()
         {
             var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
-                MiniGame.Snowfall, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+                MiniGame.Snowfall, false, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
             snowfall.gameObject.SetActive(true);
             EngineHost.RunSeconds(0.5f);
             WalkRight(snowfall);
@@ -529,7 +534,7 @@ namespace Game.Tests
         public void Rafting_CatchesGoodObjectsAndAFatalHitStopsTheBanks()
         {
             var rafting = FallingObjects<DRARITEC.DormeNo.Minigames.Rafting.RaftingMinigame, DRARITEC.DormeNo.Minigames.Rafting.RaftingPlayerObject>(
-                MiniGame.Rafting, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
+                MiniGame.Rafting, false, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
             var bank = EngineHost.BuildPrefab("Bank", go =>
             {
                 go.AddComponent<ScrollDownObject>();
@@ -656,6 +661,62 @@ namespace Game.Tests
             Assert.True(game.Snakes.First(snake => snake.SnakeColor == SnakeColor.Red).SnakeOnFinish);
             PlayUntilDone(70);
             Assert.Equal(1, SavedScore(MiniGame.Snakes));
+        }
+        private static TutorialObject TutorialButton(GameObject parent, string name)
+        {
+            var button = Child<TutorialObject>(parent, name);
+            Set(button, "_highlight", Child<RectTransform>(button.gameObject, "Highlight").gameObject);
+            return button;
+        }
+
+        /// <summary>Waits for the highlighted tutorial button.</summary>
+        private static GameObject Highlighted(params TutorialObject[] buttons)
+        {
+            for (int i = 0; i < 300 && !buttons.Any(b => b.IsActive); i++)
+            {
+                EngineHost.RunFrames(1);
+            }
+            return buttons.First(b => b.IsActive).gameObject;
+        }
+
+        [Fact]
+        public void Snowfall_TutorialFreezesPlayUntilEachHighlightedButtonIsPressed()
+        {
+            var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
+                MiniGame.Snowfall, true, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+            PlayerPrefs.DeleteKey("SnowfallTutorialCompleted");
+            Sounds("Tutorial1", "Tutorial2");
+            // Nothing is caught: the flakes stay where they spawn, above the player.
+            snowfall.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
+            var root = snowfall.gameObject;
+            var tutorial = root.GetComponent<FallingObjectsTutorial>();
+            var pointer = Child<RectTransform>(root, "Pointer").gameObject;
+            var left = TutorialButton(root, "Left");
+            var right = TutorialButton(root, "Right");
+            Set(tutorial, "_tutorialSounds", new[] { "Tutorial1", "Tutorial2" });
+            Set(tutorial, "_tutorialTarget", pointer);
+            Set(tutorial, "_tutorialButtonLeft", left);
+            Set(tutorial, "_tutorialButtonRight", right);
+            root.SetActive(true);
+
+            // Step 1 points at the first flake and waits, time frozen, for the button toward it.
+            EngineHost.RunSeconds(2);
+            var button = Highlighted(left, right);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(pointer.activeSelf);
+            EngineHost.Tap(button);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(pointer.activeSelf);
+            Assert.False(left.gameObject.activeSelf);
+
+            // Step 2 comes after the first level-up and points at a bad flake.
+            button = Highlighted(left, right);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(pointer.activeSelf);
+            EngineHost.Tap(button);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(pointer.activeSelf);
+            Assert.True(PlayerPrefs.HasKey("SnowfallTutorialCompleted"));
         }
     }
 }
