@@ -153,7 +153,7 @@ namespace Game.Tests
             Set(game, "_cellPrefab", cellPrefab);
             Set(game, "_timer", Child<Text>(root, "Timer"));
             var slider = Child<Slider>(root, "Time");
-            slider.fillRect = Child<Image>(slider.gameObject, "Fill").rectTransform;
+            slider.fillRect = (RectTransform)Child<Image>(slider.gameObject, "Fill").transform;
             Set(game, "_timeSlider", slider);
             Set(game, "_points", Child<Text>(Child<RectTransform>(root, "PointsPanel").gameObject, "Points"));
         }
