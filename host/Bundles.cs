@@ -1,8 +1,10 @@
 using System.Linq;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
+using DRARITEC.DormeNo.UI.HUD;
 using DRARITEC.UI;
 using DRARITEC.UserInput;
+using Sidema.CarouselPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,7 +19,10 @@ namespace Host
         {
             EngineHost.RegisterAssetBundle("ui.unity3d",
                 GameplayInterface(),
-                Window<Alert>("Alert"),
+                Make.Template<Alert>("Alert").gameObject,
+                MapWindow(),
+                SettingsWindow(),
+                SelectCharacterWindow(),
                 Make.Template("LoadingCircle"));
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
@@ -29,20 +34,67 @@ namespace Host
             {
                 go.AddComponent<Animator>();
                 Make.Ui("TouchGameInput", go.transform).AddComponent<Image>().gameObject.AddComponent<TouchGameInput>();
-                var npcButton = Make.Ui("NpcButton", go.transform).AddComponent<Button>();
+                var gameplay = go.AddComponent<GameplayInterface>();
+                var npcButton = Make.Button("NpcButton", go.transform, gameplay, "SwitchQuestDescriptionVisibility");
+                Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
+                Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
+                Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
                 Make.Ui("Timer", offer.transform).AddComponent<Text>();
                 Make.Add<GameplayInterface>(go,
-                    ("_npcBriefingIconImage", Make.Ui("NpcIcon", npcButton.transform).AddComponent<Image>()),
+                    ("_npcBriefingIconImage", Make.Ui("NpcIcon", npcButton.transform, true, 100).AddComponent<Image>()),
                     ("DiscountOfferGo", offer));
             });
         }
 
-        private static GameObject Window<T>(string name) where T : Window
+        private static GameObject MapWindow()
         {
-            return Make.Template<T>(name).gameObject;
+            return Make.Template("MapWindow", go =>
+            {
+                var map = go.AddComponent<MapWindow>();
+                Make.Button("Close", go.transform, map, "Close");
+                Make.Button("Settings", go.transform, map, "GoToSettings");
+                var locations = Host.Locations.Built.Select(location => new LocationInfo
+                {
+                    LocName = location,
+                    LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).transform,
+                }).ToArray();
+                Make.Add<MapWindow>(go, ("_locationInfo", locations));
+            });
+        }
+
+        private static GameObject SettingsWindow()
+        {
+            return Make.Template("SettingsWindow", go =>
+            {
+                var settings = go.AddComponent<SettingsWindow>();
+                Make.Button("Close", go.transform, settings, "Close");
+                Make.Add<SettingsWindow>(go);
+            });
+        }
+
+        private static GameObject SelectCharacterWindow()
+        {
+            return Make.Template("SelectCharacterWindowCarousel", go =>
+            {
+                var window = go.AddComponent<SelectCharacterWindow>();
+                var carousel = Make.Ui("Carousel", go.transform).AddComponent<Carousel>();
+                var characters = System.Enum.GetValues(typeof(CharacterType)).Cast<CharacterType>().Select(type =>
+                {
+                    var hud = Make.Ui(type.ToString(), carousel.transform).AddComponent<CharacterHUDInfo>();
+                    hud.CharacterType = type;
+                    Make.Button("Select", hud.transform, hud, "SelectCharacterClick");
+                    return Make.Add<CharacterHUDInfo>(hud.gameObject);
+                }).ToArray();
+                Make.Add<SelectCharacterWindow>(go,
+                    ("_carousel", carousel),
+                    ("_charactersInfo", characters),
+                    ("_closeButton", Make.Button("Close", go.transform, window, "Close")),
+                    ("_buyButton", Make.Button("Buy", go.transform, window, "BuyCharacter").gameObject),
+                    ("_confimButton", Make.Button("Choose", go.transform, window, "ChooseCharacter").gameObject));
+            });
         }
 
         private static GameObject Content(string name)
