@@ -17,13 +17,13 @@ namespace Host
     {
         public static void Register()
         {
-            EngineHost.RegisterAssetBundle("ui.unity3d",
+            EngineHost.RegisterAssetBundle("ui.unity3d", new Object[] {
                 GameplayInterface(),
                 Make.Template<Alert>("Alert").gameObject,
                 MapWindow(),
                 SettingsWindow(),
                 SelectCharacterWindow(),
-                Make.Template("LoadingCircle"));
+                Make.Template("LoadingCircle")}.Concat(MinigameWindows.All()).ToArray());
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
         }
@@ -39,6 +39,7 @@ namespace Host
                 Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
+                Make.Button("MinigamesButton", go.transform, gameplay, "ShowDebugMinigameWin");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();

@@ -92,6 +92,7 @@ namespace Host
             var text = "scene " + SceneManager.GetActiveScene().name + "\n";
             var screens = new Component[] { ui == null ? null : ui.OpenedInterface }
                 .Concat(UnityEngine.Object.FindObjectsOfType<Window>())
+                .Concat(UnityEngine.Object.FindObjectsOfType<DRARITEC.DormeNo.MinigameBase>())
                 .Where(c => c != null && c.gameObject.activeInHierarchy);
             foreach (var screen in screens)
             {

@@ -26,6 +26,7 @@ namespace Host
             EngineHost.RegisterScene(Boot, BuildBoot);
             Bundles.Register();
             Locations.Register();
+            Minigames.Register();
         }
 
         private static void BuildBoot()

@@ -125,7 +125,7 @@ namespace DRARITEC.DormeNo
 
         ILabyrinthControl IObjectProvider<ILabyrinthControl>.GetObject(Container container)
         {
-            return FindObjectsOfType<MonoBehaviour>().OfType<ILabyrinthControl>().FirstOrDefault();
+            return new MouseLabyrinthControl();
         }
     }
 }

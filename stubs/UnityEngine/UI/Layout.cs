@@ -1,4 +1,4 @@
-// Engine stand-in: layout components and ScrollRect as plain data; no layout pass runs.
+// Engine stand-in: layout components and ScrollRect as plain data; only GridLayoutGroup places its children.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,7 +9,27 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+
+        public Vector2 cellSize = new Vector2(100f, 100f);
+        public Vector2 spacing;
+        public Constraint constraint = Constraint.FixedColumnCount;
         public int constraintCount = 2;
+
+        /// <summary>The layout pass: the active children row by row from the rect's upper left corner.</summary>
+        protected virtual void LateUpdate()
+        {
+            var children = new System.Collections.Generic.List<Transform>();
+            foreach (Transform child in transform) if (child.gameObject.activeSelf) children.Add(child);
+            var columns = constraint == Constraint.FixedRowCount ? (children.Count + constraintCount - 1) / constraintCount : constraintCount;
+            var rect = ((RectTransform)transform).rect;
+            for (int i = 0; i < children.Count; i++)
+            {
+                var position = new Vector2(rect.xMin + (i % columns) * (cellSize.x + spacing.x) + cellSize.x / 2,
+                    rect.yMax - (i / columns) * (cellSize.y + spacing.y) - cellSize.y / 2);
+                children[i].localPosition = new Vector3(position.x, position.y, children[i].localPosition.z);
+            }
+        }
     }
 
     public class LayoutElement : UIBehaviour

@@ -1,0 +1,141 @@
+using System.Linq;
+using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.Minigames;
+using DRARITEC.DormeNo.UI;
+using DRARITEC.UI;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Host
+{
+    /// <summary>
+    /// The ui bundle's part of the minigames: their interface, the pause, countdown, result,
+    /// challenge and debug minigame windows; and the place in a location that starts a minigame.
+    /// </summary>
+    public static class MinigameWindows
+    {
+        public static GameObject[] All()
+        {
+            return new[] { Interface(), Pause(), FinalCount(), Result(), Challenge(), DebugMinigames() };
+        }
+
+        private static GameObject Interface()
+        {
+            return Make.Template("MinigameInterface", go =>
+            {
+                var minigameInterface = go.AddComponent<MiniGameInterface>();
+                Make.Button("Back", go.transform, minigameInterface, "ButtonBackClicked");
+                var pause = Make.Button("Pause", go.transform, minigameInterface, "ButtonPauseClicked");
+                Make.Add<MiniGameInterface>(go, ("_btnPause", pause.gameObject));
+            });
+        }
+
+        /// <summary>Play starts the window's "Play" state, whose event frame opens the countdown.</summary>
+        private static GameObject Pause()
+        {
+            return Make.Template("MinigamePauseScreen", go =>
+            {
+                var window = go.AddComponent<PauseWindow>();
+                Make.Button("Play", go.transform, window, "Play");
+                var animator = Animator(go, 0);
+                var transition = go.AddComponent<AnimatorTransition>();
+                transition.Parameter = "Play";
+                transition.State = "Play";
+                Make.Add<PauseWindow>(go, ("_animator", animator));
+            });
+        }
+
+        /// <summary>The 3 s countdown after a pause; its animator's event frame is at the end.</summary>
+        private static GameObject FinalCount()
+        {
+            return Make.Template("FinalCount", go =>
+            {
+                var animator = Animator(Make.Ui("Count", go.transform), 1);
+                animator.defaultState = "Count";
+                animator.stateLength = 3;
+                Make.Add<Window>(go);
+            });
+        }
+
+        /// <summary>An animator on unscaled time (the game is frozen meanwhile) raising its event at the given fraction of a state.</summary>
+        private static Animator Animator(GameObject go, float eventFrame)
+        {
+            var animator = go.AddComponent<Animator>();
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var animationEvent = ScriptableObject.CreateInstance<MechanimAnimationEvent>();
+            Minigames.Set(animationEvent, "_frameToRaiseEvent", eventFrame);
+            animator.behaviours.Add(animationEvent);
+            return animator;
+        }
+
+        public static GameObject Result()
+        {
+            return Make.Template("MinigameResultScreen_end", go =>
+            {
+                var window = go.AddComponent<EndBriefWindow>();
+                Make.Ui("Animation", go.transform).AddComponent<ResultScreenAnimationProxy>();
+                Make.Button("Replay", go.transform, window, "Replay");
+                Make.Button("Close", go.transform, window, "Cancel");
+                Make.Add<EndBriefWindow>(go);
+            });
+        }
+
+        private static GameObject Challenge()
+        {
+            return Make.Template("ChallengeWindow", go =>
+            {
+                var window = go.AddComponent<ChallengeWindow>();
+                Make.Button("Confirm", go.transform, window, "Confim");
+                Make.Button("Cancel", go.transform, window, "Cancel");
+                Make.Add<ChallengeWindow>(go);
+            });
+        }
+
+        /// <summary>The game's debug window: a button per minigame.</summary>
+        private static GameObject DebugMinigames()
+        {
+            return Make.Template("DebugMiniGameWin", go =>
+            {
+                var window = go.AddComponent<DebugMiniGame>();
+                foreach (var game in Minigames.Built)
+                {
+                    Make.Button(game.ToString(), go.transform, window, "GoToMiniGame", game.ToString());
+                }
+                Make.Button("Close", go.transform, window, "Close");
+                Make.Add<DebugMiniGame>(go);
+            });
+        }
+
+        /// <summary>The location's object that starts the minigame when tapped (its click event calls MiniGameStartPoint.GoToMiniGame).</summary>
+        public static void StartPoint(MiniGame game, SceneInteractiveObjects id, float x)
+        {
+            var go = new GameObject(id.ToString());
+            go.transform.position = new Vector3(x, 3, 0);
+            new GameObject("Graphics").transform.SetParent(go.transform, false);
+            go.AddComponent<BoxCollider>();
+            var start = Make.Add<MiniGameStartPoint>(go, ("_miniGame", game));
+            var clickEvents = new UnityEvent();
+            clickEvents.AddListener(start.GoToMiniGame);
+            Make.Add<UserInputClickInteractiveObject>(go, ("InteractiveObjectId", id), ("clickEvents", clickEvents));
+        }
+    }
+
+    /// <summary>The animator controller's part: enters the state when the bool parameter turns on.</summary>
+    internal class AnimatorTransition : MonoBehaviour
+    {
+        public string Parameter;
+        public string State;
+        private bool _on;
+
+        public void Update()
+        {
+            var animator = GetComponent<Animator>();
+            var on = animator.GetBool(Parameter);
+            if (on && !_on)
+            {
+                animator.Play(State);
+            }
+            _on = on;
+        }
+    }
+}
