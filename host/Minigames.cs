@@ -29,6 +29,13 @@ namespace Host
             MiniGame.Runner_Yara, MiniGame.Snowfall, MiniGame.FindPath, MiniGame.Rafting, MiniGame.Snakes,
         };
 
+        /// <summary>The tutorials' voice lines (no localization entry, so the key is the sound group's name).</summary>
+        public static readonly string[] Voices =
+        {
+            "SND_MEMORY_TUTOR_1", "SND_MEMORY_TUTOR_2", "SND_FINDPATH_TUTOR_1", "SND_FINDPATH_TUTOR_2", "SND_FINDPATH_TUTOR_3",
+            "SND_SNAKES_TUTOR_1", "SND_SNAKES_TUTOR_2", "SND_SNAKES_TUTOR_3", "SND_SNAKES_TUTOR_4",
+        };
+
         public static void Register()
         {
             foreach (var game in Built)
@@ -98,6 +105,12 @@ namespace Host
             return Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
         }
 
+        /// <summary>A picture the tutorials place (a hand, an arrow, a target).</summary>
+        private static GameObject Art(string name)
+        {
+            return EngineHost.BuildPrefab(name, go => go.AddComponent<RectTransform>());
+        }
+
         private static T Fader<T>(GameObject parent, string name) where T : Component
         {
             var fader = Child<CanvasGroup>(parent, name).gameObject.AddComponent<T>();
@@ -150,7 +163,7 @@ namespace Host
             Set(draw, "_labyrinthRect", field);
             Set(draw, "_hero", heroPrefab.GetComponent<HeroMovement>());
             Set(draw, "_arrowPrefab", EngineHost.BuildPrefab("Arrow", go => Child<RectTransform>(go.AddComponent<RectTransform>().gameObject, "Art")));
-            Set(draw, "_targetPrefab", EngineHost.BuildPrefab("Target", go => go.AddComponent<RectTransform>()));
+            Set(draw, "_targetPrefab", Art("Target"));
             Set(labyrinth, "currentGame", game);
             Set(labyrinth, "_labyrinthRect", field);
             Set(labyrinth, "_labyrinthDraw", draw);
@@ -292,7 +305,7 @@ namespace Host
 
             var root = Root(MiniGame.FindPath.ToString());
             var game = root.AddComponent<FindPathGame>();
-            root.AddComponent<FindPathTutorial>();
+            Make.Add<FindPathTutorial>(root, ("_tutorialTargetGameObject", Art("Target")), ("_arrowGameObject", Art("Arrow")));
             CellularFields(game, root, cellPrefab.GetComponent<FindPathCell>());
             Set(game, "currentGame", MiniGame.FindPath);
             Set(game, "_playerPrefab", playerPrefab);
@@ -359,7 +372,7 @@ namespace Host
 
             var root = Root(MiniGame.Snakes.ToString());
             var game = root.AddComponent<SnakesMinigame>();
-            root.AddComponent<SnakesTutorial>();
+            Make.Add<SnakesTutorial>(root, ("_hand", Art("Hand")), ("_arrowGameObject", Art("Arrow")), ("_arrowPosition", root.transform));
             CellularFields(game, root, cellPrefab.GetComponent<SnakesCellController>());
             Set(game, "currentGame", MiniGame.Snakes);
             Set(game, "_ghostPrefab", ghostPrefab.GetComponent<SnakeGhostController>());
