@@ -91,6 +91,11 @@ namespace Host
             Make.Field(target.GetType(), field).SetValue(target, value);
         }
 
+        public static object Get(object target, string field)
+        {
+            return Make.Field(target.GetType(), field).GetValue(target);
+        }
+
         private static ScorePanel ScorePanel(GameObject parent)
         {
             var panel = Child<ScorePanel>(parent, "ScorePanel");

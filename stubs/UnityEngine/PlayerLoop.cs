@@ -79,6 +79,8 @@ namespace UnityEngine
             foreach (var g in Roots().ToArray()) Refresh(g);
         }
 
+        internal static bool Destroying(Object obj) => _destroyQueue.Contains(obj);
+
         internal static void DestroyLater(Object obj, float delay)
         {
             if (!Object.Alive(obj)) return;

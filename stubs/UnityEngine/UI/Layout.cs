@@ -16,11 +16,11 @@ namespace UnityEngine.UI
         public Constraint constraint = Constraint.FixedColumnCount;
         public int constraintCount = 2;
 
-        /// <summary>The layout pass: the active children row by row from the rect's upper left corner.</summary>
+        /// <summary>The layout pass (after this frame's Destroy calls): the active children row by row from the rect's upper left corner.</summary>
         protected virtual void LateUpdate()
         {
             var children = new System.Collections.Generic.List<Transform>();
-            foreach (Transform child in transform) if (child.gameObject.activeSelf) children.Add(child);
+            foreach (Transform child in transform) if (child.gameObject.activeSelf && !Engine.Destroying(child.gameObject)) children.Add(child);
             var columns = constraint == Constraint.FixedRowCount ? (children.Count + constraintCount - 1) / constraintCount : constraintCount;
             var rect = ((RectTransform)transform).rect;
             for (int i = 0; i < children.Count; i++)
