@@ -17,13 +17,13 @@ namespace Host
     {
         public static void Register()
         {
-            EngineHost.RegisterAssetBundle("ui.unity3d",
+            EngineHost.RegisterAssetBundle("ui.unity3d", [
                 GameplayInterface(),
                 Make.Template<Alert>("Alert").gameObject,
                 MapWindow(),
-                SettingsWindow(),
+                ShopJobs.SettingsWindow(),
                 SelectCharacterWindow(),
-                Make.Template("LoadingCircle"));
+                .. ShopJobs.Windows()]);
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
         }
@@ -62,16 +62,6 @@ namespace Host
                     LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).transform,
                 }).ToArray();
                 Make.Add<MapWindow>(go, ("_locationInfo", locations));
-            });
-        }
-
-        private static GameObject SettingsWindow()
-        {
-            return Make.Template("SettingsWindow", go =>
-            {
-                var settings = go.AddComponent<SettingsWindow>();
-                Make.Button("Close", go.transform, settings, "Close");
-                Make.Add<SettingsWindow>(go);
             });
         }
 

@@ -25,6 +25,7 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
+        public void AddListener(UnityAction<T0> call) { Add(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
     }
 }
