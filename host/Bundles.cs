@@ -40,6 +40,7 @@ namespace Host
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
+                ShopJobs.Market(go.transform);
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
                 Make.Ui("Timer", offer.transform).AddComponent<Text>();

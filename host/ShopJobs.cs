@@ -1,4 +1,5 @@
 using DRARITEC.DormeNo.UI;
+using DRARITEC.Market;
 using DRARITEC.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -69,6 +70,20 @@ namespace Host
                     ("_okButton", Plain(Make.Button("Ok", go.transform, window, null))),
                     ("_neverButton", Plain(Make.Button("Never", go.transform, window, null))));
             });
+        }
+
+        /// <summary>
+        /// The cross-promo shop: its loader, web view controller and event handler, opened by a
+        /// button.
+        /// </summary>
+        public static void Market(Transform parent)
+        {
+            var go = Make.Ui("Market", parent, true, 0);
+            go.AddComponent<LoadingMarket>();
+            var market = go.AddComponent<MarketController>();
+            go.AddComponent<MarketEventHandler>();
+            go.AddComponent<MarketHelper>();
+            Make.Button("ShopButton", parent, market, "ShowMarket");
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ public class StartTests
     /// <summary>
     /// Boots until the gameplay interface shows the first briefing (at most a minute).
     /// </summary>
-    private static string Boot()
+    internal static string Boot()
     {
         var folder = Engine.Start();
         Host.Program.Start();
