@@ -8,6 +8,7 @@ using DRARITEC.DormeNo.InAppPurchase;
 using DRARITEC.DormeNo.Minigames;
 using DRARITEC.DormeNo.Minigames.FallingObjects;
 using DRARITEC.DormeNo.Minigames.FindPath;
+using DRARITEC.DormeNo.Minigames.Snakes;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
 using DRARITEC.State;
@@ -458,12 +459,17 @@ namespace Game.Tests
         /// A falling objects game: spawn points at x -5 and 5, the player under the left one, its
         /// box big enough to catch whatever spawns, and the input over the screen.
         /// </summary>
-        private T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
+        private T FallingObjects<T, TPlayer>(MiniGame game, bool tutorial, params BaseFallingObject[] objects)
             where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
         {
             Services(game);
             var root = new GameObject(game.ToString(), typeof(RectTransform));
             root.SetActive(false);
+            if (tutorial)
+            {
+                // Woken before the game, which turns the input off when the tutorial starts.
+                root.AddComponent<FallingObjectsTutorial>();
+            }
             var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             camera.orthographic = true;
             var minigame = root.AddComponent<T>();
@@ -513,7 +519,7 @@ namespace Game.Tests
         public void Snowfall_CatchesGoodFlakesUntilBadOnesBuryThePlayer()
         {
             var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
-                MiniGame.Snowfall, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+                MiniGame.Snowfall, false, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
             snowfall.gameObject.SetActive(true);
             EngineHost.RunSeconds(0.5f);
             WalkRight(snowfall);
@@ -528,7 +534,7 @@ namespace Game.Tests
         public void Rafting_CatchesGoodObjectsAndAFatalHitStopsTheBanks()
         {
             var rafting = FallingObjects<DRARITEC.DormeNo.Minigames.Rafting.RaftingMinigame, DRARITEC.DormeNo.Minigames.Rafting.RaftingPlayerObject>(
-                MiniGame.Rafting, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
+                MiniGame.Rafting, false, Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Star", true), Flake<DRARITEC.DormeNo.Minigames.Rafting.RaftingFallingObject>("Rock", false));
             var bank = EngineHost.BuildPrefab("Bank", go =>
             {
                 go.AddComponent<ScrollDownObject>();
@@ -551,6 +557,166 @@ namespace Game.Tests
             Assert.All(scenery, b => Assert.False(Get<bool>(b, "_isScrolling")));
             Assert.True(rafting.Score > 0);
             Assert.Equal(rafting.Score, SavedScore(MiniGame.Rafting));
+        }
+        /// <summary>The grid layout's part: places the cells by row and column, one world unit apart.</summary>
+        private class GridLayout : MonoBehaviour
+        {
+            private void LateUpdate()
+            {
+                foreach (var cell in GetComponentsInChildren<CellularGameCell>())
+                {
+                    cell.transform.position = new Vector3(cell.Xpos, -cell.Ypos, 0);
+                }
+            }
+        }
+
+        private static DRARITEC.DormeNo.Minigames.Rafting.SnakesSegView Segment(GameObject parent, string name)
+        {
+            var segment = Child<DRARITEC.DormeNo.Minigames.Rafting.SnakesSegView>(parent, name);
+            Set(segment, "_bodyPart", Child<Image>(segment.gameObject, "Body"));
+            Set(segment, "_backPart", Child<Image>(segment.gameObject, "Back"));
+            return segment;
+        }
+
+        /// <summary>Drags the snake's head from one cell to another along a row or a column.</summary>
+        private static void DragSnake(SnakesMinigame game, SnakeColor color, int fromCell, int toCell)
+        {
+            var camera = Camera.main;
+            Vector2 Screen(int number) => camera.WorldToScreenPoint(game.CellsOnGamefield.First(c => c.CellData.Number == number).transform.position);
+            var head = game.Snakes.First(snake => snake.SnakeColor == color).SnakeGhost.gameObject;
+            EngineHost.Drag(head, Screen(fromCell), Screen(toCell), 30);
+            EngineHost.RunFrames(1);
+        }
+
+        [Fact]
+        public void Snakes_LevelWonWhenEverySnakeReachesItsFruitAndLostWhenTimeRunsOut()
+        {
+            Services(MiniGame.Snakes);
+            Sounds("SnakesWin", "SnakesFail1");
+            new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().orthographic = true;
+            var cellPrefab = EngineHost.BuildPrefab("Cell", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<Button>();
+                var view = go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.View.SnakesCellView>();
+                foreach (var part in new[] { "_rightPart", "_leftPart", "_bottomPart", "_topPart" })
+                {
+                    var partView = Child<SnakesPartView>(go, part);
+                    Set(partView, "_normalSeg", Segment(partView.gameObject, "Normal"));
+                    Set(partView, "_customSeg", Segment(partView.gameObject, "Custom"));
+                    Set(view, part, partView.gameObject);
+                }
+                foreach (var part in new[] { "_rotationPart", "_obstaclePart", "_bridgePart", "_bridgePartTop" })
+                {
+                    Set(view, part, Child<RectTransform>(go, part).gameObject);
+                }
+                Set(view, "_enterPart", Segment(go, "Start").gameObject);
+                Set(view, "_exitPart", Segment(go, "Fruit").gameObject);
+                foreach (var corner in new[] { "_firstQSprite", "_secondQSprite", "_thirdQSprite", "_fourthQSprite" })
+                {
+                    Set(view, corner, Segment(go, corner));
+                }
+                Set(view, "_borders", new[] { Child<RectTransform>(go, "Border").gameObject });
+                Set(view, "_obstacles", new[] { Child<RectTransform>(go, "Stone").gameObject });
+                go.AddComponent<SnakesCellController>();
+            });
+            var ghostPrefab = EngineHost.BuildPrefab("Ghost", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.Control.SnakeHeadInput>();
+                go.AddComponent<SnakeGhostController>();
+            });
+            var headPrefab = EngineHost.BuildPrefab("Head", go =>
+            {
+                go.AddComponent<RectTransform>();
+                var view = go.AddComponent<DRARITEC.DormeNo.Minigames.Snakes.View.SnakeHeadView>();
+                Set(view, "_headArt", Child<RectTransform>(go, "Art").gameObject);
+                Set(view, "_colorizedPart", Child<Image>(go, "Color"));
+                Set(go.AddComponent<SnakeHeadController>(), "_headAnimator", go.AddComponent<Animator>());
+            });
+
+            var root = new GameObject("Snakes", typeof(RectTransform));
+            root.SetActive(false);
+            var game = root.AddComponent<SnakesMinigame>();
+            root.AddComponent<SnakesTutorial>();
+            CellularFields(game, root, cellPrefab.GetComponent<SnakesCellController>());
+            Set(game, "_gameParent", game.GameField.transform);
+            game.GameField.gameObject.AddComponent<GridLayout>();
+            Set(game, "currentGame", MiniGame.Snakes);
+            Set(game, "_ghostPrefab", ghostPrefab.GetComponent<SnakeGhostController>());
+            Set(game, "_headPrefab", headPrefab.GetComponent<SnakeHeadController>());
+            Set(game, "_faderAnimation", Fader<FindPathFaderAnimation>(root, "Fader"));
+            Watch(game);
+            root.SetActive(true);
+            EngineHost.RunSeconds(4);
+
+            // Pack 5: red along the top row, blue along the bottom row of a 4x4 board.
+            DragSnake(game, SnakeColor.Red, 1, 4);
+            DragSnake(game, SnakeColor.Blue, 13, 16);
+            EngineHost.RunSeconds(5);
+            Assert.Equal("1", game.Points.text);
+
+            // Pack 6: red goes down the left column, green is left where it starts.
+            DragSnake(game, SnakeColor.Red, 1, 13);
+            Assert.True(game.Snakes.First(snake => snake.SnakeColor == SnakeColor.Red).SnakeOnFinish);
+            PlayUntilDone(70);
+            Assert.Equal(1, SavedScore(MiniGame.Snakes));
+        }
+        private static TutorialObject TutorialButton(GameObject parent, string name)
+        {
+            var button = Child<TutorialObject>(parent, name);
+            Set(button, "_highlight", Child<RectTransform>(button.gameObject, "Highlight").gameObject);
+            return button;
+        }
+
+        /// <summary>Waits for the highlighted tutorial button.</summary>
+        private static GameObject Highlighted(params TutorialObject[] buttons)
+        {
+            for (int i = 0; i < 300 && !buttons.Any(b => b.IsActive); i++)
+            {
+                EngineHost.RunFrames(1);
+            }
+            return buttons.First(b => b.IsActive).gameObject;
+        }
+
+        [Fact]
+        public void Snowfall_TutorialFreezesPlayUntilEachHighlightedButtonIsPressed()
+        {
+            var snowfall = FallingObjects<DRARITEC.DormeNo.Minigames.Snowfall.SnowfallMinigame, DRARITEC.DormeNo.Minigames.Snowfall.SnowfallPlayerObject>(
+                MiniGame.Snowfall, true, Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false));
+            PlayerPrefs.DeleteKey("SnowfallTutorialCompleted");
+            Sounds("Tutorial1", "Tutorial2");
+            // Nothing is caught: the flakes stay where they spawn, above the player.
+            snowfall.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
+            var root = snowfall.gameObject;
+            var tutorial = root.GetComponent<FallingObjectsTutorial>();
+            var pointer = Child<RectTransform>(root, "Pointer").gameObject;
+            var left = TutorialButton(root, "Left");
+            var right = TutorialButton(root, "Right");
+            Set(tutorial, "_tutorialSounds", new[] { "Tutorial1", "Tutorial2" });
+            Set(tutorial, "_tutorialTarget", pointer);
+            Set(tutorial, "_tutorialButtonLeft", left);
+            Set(tutorial, "_tutorialButtonRight", right);
+            root.SetActive(true);
+
+            // Step 1 points at the first flake and waits, time frozen, for the button toward it.
+            EngineHost.RunSeconds(2);
+            var button = Highlighted(left, right);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(pointer.activeSelf);
+            EngineHost.Tap(button);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(pointer.activeSelf);
+            Assert.False(left.gameObject.activeSelf);
+
+            // Step 2 comes after the first level-up and points at a bad flake.
+            button = Highlighted(left, right);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(pointer.activeSelf);
+            EngineHost.Tap(button);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(pointer.activeSelf);
+            Assert.True(PlayerPrefs.HasKey("SnowfallTutorialCompleted"));
         }
     }
 }
