@@ -23,7 +23,8 @@ namespace Host
                 MapWindow(),
                 ShopJobs.SettingsWindow(),
                 SelectCharacterWindow(),
-                .. ShopJobs.Windows()]);
+                .. ShopJobs.Windows(),
+                .. AlbumJobs.Windows()]);
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
         }

@@ -58,6 +58,7 @@ namespace Host
             Interactive<UserInputClickInteractiveObject>(SceneInteractiveObjects.Ground, 0);
             Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant, 2);
             Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower, 4);
+            AlbumJobs.SecretChest(6);
         }
 
         private static void Interactive<T>(SceneInteractiveObjects id, float x, params (string, object)[] set) where T : VisualObject
