@@ -1,4 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -18,5 +24,36 @@ namespace Game.Tests
 
         public static void Set(object target, string field, object value) =>
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+
+        /// <summary>A local HTTP server answering the given paths (404 otherwise); GAME_HOST_MAP points the names at it.</summary>
+        public static HttpListener Serve(Dictionary<string, string> files, params string[] hosts)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint) probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            Task.Run(async () =>
+            {
+                while (server.IsListening)
+                {
+                    var context = await server.GetContextAsync();
+                    if (files.TryGetValue(context.Request.Url.AbsolutePath, out var text))
+                    {
+                        var bytes = Encoding.UTF8.GetBytes(text);
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
+                }
+            });
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", string.Join(",", hosts.Select(h => h + "=127.0.0.1:" + port)));
+            return server;
+        }
     }
 }

@@ -380,12 +380,12 @@ namespace DRARITEC.Animation
             target.TimeToStop = TimeToStop;
             target.StayOnScene = StayOnScene;
             target.FXName = FXName;
+            target.FXContainer = controllerTransform.GetComponentInChildren<FXContainer>();
             int idx = 0;
             foreach (string mountPoint in MountPoints)
             {
                 target.SetMountPoint(idx++, controllerTransform.gameObject.FindChildRecoursively(mountPoint));
             }
-            target.FXContainer = controllerTransform.GetComponentInChildren<FXContainer>();
         }
     }
 }

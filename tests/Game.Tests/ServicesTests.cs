@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using DarkTonic.MasterAudio;
+using DRARITEC.Animation;
+using DRARITEC.Audio;
+using DRARITEC.DormeNo;
+using DRARITEC.Model;
+using DRARITEC.Unity;
+using DRARITEC.Zalravio.Animation;
+using UnityDI.SceneObjectBinding;
+using UnityEngine;
+using UnityUi.Localization;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The services and loose scripts: sounds, effects, pool, remote config, timers, ads, analytics, quality, helpers.</summary>
+    public class ServicesTests
+    {
+        /// <summary>The sound device as the host builds it: a MasterAudio object with one child group per name.</summary>
+        private static void BuildMasterAudio(params string[] groups)
+        {
+            var masterAudio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
+            foreach (var name in groups)
+            {
+                var group = new GameObject(name);
+                group.transform.SetParent(masterAudio.transform);
+                group.AddComponent<MasterAudioGroup>();
+            }
+        }
+
+        /// <summary>A character whose animator states play a sound and a two-point effect, restored from its saved XML settings.</summary>
+        private static (Animator, GameObject) BuildCharacter(string xml)
+        {
+            var sparks = EngineHost.BuildPrefab("Sparks", go =>
+            {
+                go.AddComponent<ParticleSystem>();
+                go.AddComponent<StretchFX>();
+                go.AddComponent<PrefabFX>();
+            });
+            var character = new GameObject("Leo");
+            new GameObject("Hand").transform.SetParent(character.transform);
+            new GameObject("Foot").transform.SetParent(character.transform);
+            var animator = character.AddComponent<Animator>();
+            var container = character.AddComponent<FXContainer>();
+            Engine.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks.GetComponent<PrefabFX>() } });
+            BaseAnimationController controller = character.AddComponent<SingleActionAnimationController>();
+            var saved = (CharacterAnimationControllerXmlProxy) new XmlSerializer(typeof(CharacterAnimationControllerXmlProxy)).Deserialize(new StringReader(xml));
+            saved.LoadSettings(ref controller);
+            controller.Reinitialize();
+            return (animator, sparks);
+        }
+
+        [Fact]
+        public void AnimatorStatesPlayTheirSoundAndPooledEffectFromSavedSettings()
+        {
+            Engine.Start();
+            new SceneObjectBuilder();
+            BuildMasterAudio("Tap");
+            var (animator, sparks) = BuildCharacter("<CharacterAnimationControllerXmlProxy Name=\"Leo\">" +
+                "<AudioEvents><AudioEvent AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.2\" TimeToStop=\"-1\" Sound=\"Tap\"/></AudioEvents>" +
+                "<CompositeFXEvents><CompositeFX AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.5\" TimeToStop=\"-1\" FXName=\"Sparks\" MountPoints=\"Hand Foot\"/></CompositeFXEvents>" +
+                "</CharacterAnimationControllerXmlProxy>");
+            animator.stateLength = 3f;
+
+            animator.Play("Walk");
+            EngineHost.RunSeconds(1f);
+            Assert.True(Sound.Tap.IsPlaying());
+            Assert.False(GameObject.Find("Hand").GetComponentInChildren<PrefabFX>());
+
+            EngineHost.RunSeconds(1f);
+            var fx = GameObject.Find("Hand").GetComponentInChildren<StretchFX>();
+            Assert.Equal("Foot", fx.GetMountPoint(1).name);
+            Assert.True(fx.GetComponent<ParticleSystem>().isPlaying);
+
+            // Leaving the state stops both; the effect goes back to the pool and is reused next time.
+            animator.Play("Idle");
+            EngineHost.RunFrames(2);
+            Assert.False(Sound.Tap.IsPlaying());
+            Assert.False(fx.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("Hand").GetComponentInChildren<StretchFX>());
+            animator.Play("Walk");
+            EngineHost.RunSeconds(2f);
+            Assert.Same(fx, GameObject.Find("Hand").GetComponentInChildren<StretchFX>());
+            Assert.NotSame(sparks, fx.gameObject);
+        }
+
+        [Fact]
+        public void BootDownloadsNewerTextsQuestsAndTuningFromTheCdn()
+        {
+            var folder = Engine.Start();
+            const string cdn = "/com.example.game/Update3/";
+            var quest = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Quests/LOC_Glade/Main.txt")) + "\n";
+            var server = Engine.Serve(new Dictionary<string, string>
+            {
+                [cdn + "Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                [cdn + "Localization/Localization.txt"] = "{\"English\":{\"MESSAGE_NO_INTERNET\":\"Offline!\"}}",
+                [cdn + "CharactersEnergySettings.xml"] = "<Characters><Character Type=\"Leo\" TimeToFullRecover=\"77\"/></Characters>",
+                [cdn + "OfferSettings.xml"] = "<OfferSettings DaysToShow=\"9\"/>",
+                [cdn + "ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                [cdn + "Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+                [cdn + "Quests/LOC_Glade/Main.txt"] = quest,
+            }, "8.8.8.8", "cdn.gamestudio.example");
+            try
+            {
+                Application.systemLanguage = SystemLanguage.English;
+                Host.Program.Start();
+                EngineHost.RunSeconds(10);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                server.Stop();
+            }
+
+            Assert.Equal("Offline!", Localization.Get("MESSAGE_NO_INTERNET"));
+            var model = ((UnityDI.Container) SceneObject.Builder).Resolve<GameModel>();
+            Assert.Equal(77f, model.GameState.Characters.Single(c => c.CharacterType == CharacterType.Leo).Energy.TimeToFullRecover);
+            Assert.Equal(9, model.GameState.DiscountOfferInfo.DaysToShow);
+            ChestOfferTools.GetChestOfferSettings(out var days, out var n);
+            Assert.Equal((5, 7), (days, n));
+            Assert.Equal(quest, File.ReadAllText(Path.Combine(folder, "persistent/Quests/LOC_Glade/Main.txt")));
+            Assert.Contains("\"LOC_Glade/Main\":2", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+    }
+}
