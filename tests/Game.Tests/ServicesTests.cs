@@ -2,16 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
+using AndroidJavaPlugins;
 using DarkTonic.MasterAudio;
 using DRARITEC.Animation;
 using DRARITEC.Audio;
 using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.Audio;
 using DRARITEC.Model;
+using DRARITEC.TimeManagement;
 using DRARITEC.Unity;
 using DRARITEC.Zalravio.Animation;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityUi.Localization;
 using Xunit;
 
@@ -52,6 +57,61 @@ namespace Game.Tests
             saved.LoadSettings(ref controller);
             controller.Reinitialize();
             return (animator, sparks);
+        }
+
+        [Fact]
+        public void RuntimeTimersFireOnTheBootUpdaterOnceDueUnlessCancelled()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var timer = ((UnityDI.Container) SceneObject.Builder).Resolve<IRuntimeTimer>();
+            int fired = 0, cancelled = 0;
+            Action fire = () => fired++, cancel = () => cancelled++;
+            timer.Invoke(fire, 0.05f);
+            timer.Invoke(cancel, 0.05f);
+            timer.Cancel(cancel);
+            EngineHost.RunFrames(1);
+            Assert.Equal(0, fired);
+
+            Thread.Sleep(100);
+            EngineHost.RunFrames(2);
+            Assert.Equal((1, 0), (fired, cancelled));
+        }
+
+        [Fact]
+        public void EveryPauseOfTheBootedGameSchedulesTheSameReminders()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            EngineHost.Pause(true);
+            var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
+            EngineHost.Pause(false);
+            EngineHost.Pause(true);
+
+            Assert.Contains("PUSH_RETENTION", first);
+            Assert.Contains("PUSH_DAILY_REWARD", first);
+            Assert.Equal(first, LocalNotificationService.Scheduled.Select(n => n.Message));
+        }
+
+        [Fact]
+        public void SoundDeviceAndPlaylistOutliveTheBootSceneAndTheLocationPicksItsMusic()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var prefab = EngineHost.BuildPrefab("MasterAudio", go => go.AddComponent<MasterAudio>());
+            var boot = new GameObject("SoundController");
+            boot.SetActive(false);
+            Engine.Set(boot.AddComponent<SoundController>(), "_soundControllerPrefab", prefab);
+            var playlist = new GameObject("PlaylistController").AddComponent<PlaylistController>();
+            Engine.Set(boot.AddComponent<MusicController>(), "_playlistController", playlist);
+            boot.SetActive(true);
+
+            EngineHost.RunSeconds(21);
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.NotNull(MasterAudio.SafeInstance);
+            Assert.True(playlist);
+            Assert.Equal("LOC_Glade", playlist.PlaylistName);
         }
 
         [Fact]
