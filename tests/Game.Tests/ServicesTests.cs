@@ -13,6 +13,7 @@ using DRARITEC.DormeNo.Audio;
 using DRARITEC.Model;
 using DRARITEC.TimeManagement;
 using DRARITEC.Unity;
+using DRARITEC.Unity.Platform;
 using DRARITEC.Zalravio.Animation;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -57,6 +58,20 @@ namespace Game.Tests
             saved.LoadSettings(ref controller);
             controller.Reinitialize();
             return (animator, sparks);
+        }
+
+        [Fact]
+        public void BootPicksTheDeviceQualityAndFrameRateAndTheLocationGetsItsEffects()
+        {
+            Engine.Start();
+            Application.targetFrameRate = -1;
+            Host.Program.Start();
+            new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            EngineHost.RunSeconds(21);
+
+            Assert.Equal(60, Application.targetFrameRate);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+            Assert.NotNull(GameObject.Find("FX_Glade(Clone)"));
         }
 
         [Fact]
