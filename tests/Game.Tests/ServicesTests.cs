@@ -18,7 +18,9 @@ using DRARITEC.Zalravio.Animation;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using UnityUi.Localization;
+using QuaroLor;
 using Xunit;
 
 namespace Game.Tests
@@ -58,6 +60,76 @@ namespace Game.Tests
             saved.LoadSettings(ref controller);
             controller.Reinitialize();
             return (animator, sparks);
+        }
+
+        private class Gate : IParentalControl
+        {
+            public event Action AgeConfirmed;
+            public int Shown;
+            public void ShowParentalControl() => Shown++;
+            public void Pass() => AgeConfirmed();
+        }
+
+        [Fact]
+        public void DownloadedBannerShowsOncePerSessionAndOpensItsLinkBehindTheParentalGate()
+        {
+            Engine.Start();
+            PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
+            var log = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
+            var server = Engine.Serve(new Dictionary<string, string>
+            {
+                ["/api/v1/frequence"] = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
+                    "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}",
+                ["/api/v1/banners"] = "{\"status\":true,\"count\":1,\"campaigns\":[{\"id\":\"c1\",\"priority\":1}]," +
+                    "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
+                ["/b7.png"] = "picture",
+                ["/api/v1/logs"] = "",
+            }, "ads.example");
+            try
+            {
+                var view = EngineHost.BuildPrefab("Banner", go =>
+                {
+                    var picture = new GameObject("Picture");
+                    picture.transform.SetParent(go.transform);
+                    picture.AddComponent<Button>();
+                    var close = new GameObject("Close").AddComponent<Button>();
+                    close.transform.SetParent(go.transform);
+                    var banner = go.AddComponent<BannerView>();
+                    Engine.Set(banner, "_picture", picture.AddComponent<Image>());
+                    Engine.Set(banner, "_closeButton", close);
+                });
+                var root = new GameObject("QuaroLor");
+                root.SetActive(false);
+                var quaroLor = root.AddComponent<QuaroLorMain>();
+                Engine.Set(quaroLor, "_bannerPrefab", view);
+                Engine.Set(quaroLor, "_bannerRoot", root.transform);
+                root.SetActive(true);
+                EngineHost.RunSeconds(1);
+
+                var gate = new Gate();
+                Assert.True(quaroLor.ShowBannerIfPossible(gate));
+                EngineHost.RunFrames(2);
+                var picture = GameObject.Find("Picture").GetComponent<Image>();
+                Assert.True(picture.enabled);
+                var closed = 0;
+                quaroLor.BannerClosed += () => closed++;
+
+                EngineHost.Tap(picture.gameObject);
+                Assert.Equal(1, gate.Shown);
+                Assert.DoesNotContain(log, l => l.Contains("OpenURL"));
+                gate.Pass();
+                Assert.Contains("Application.OpenURL: http://shop.example/app", log);
+                Assert.Equal(1, closed);
+                EngineHost.RunFrames(1);
+                Assert.Null(GameObject.Find("Picture"));
+                Assert.False(quaroLor.ShowBannerIfPossible(gate));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                server.Stop();
+            }
         }
 
         [Fact]
