@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using AndroidJavaPlugins;
 using DarkTonic.MasterAudio;
 using DRARITEC.Animation;
+using DRARITEC.AppodealAds;
 using DRARITEC.Audio;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Audio;
@@ -28,6 +29,13 @@ namespace Game.Tests
     /// <summary>The services and loose scripts: sounds, effects, pool, remote config, timers, ads, analytics, quality, helpers.</summary>
     public class ServicesTests
     {
+        private static List<string> CaptureLog()
+        {
+            var log = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
+            return log;
+        }
+
         /// <summary>The sound device as the host builds it: a MasterAudio object with one child group per name.</summary>
         private static void BuildMasterAudio(params string[] groups)
         {
@@ -71,12 +79,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AppodealTakesTheFirstConfigTheCdnHasAndKeepsItsIntervals()
+        {
+            Engine.Start();
+            var log = CaptureLog();
+            var server = Engine.Serve(new Dictionary<string, string>
+            {
+                ["/com.example.game/appodeal_config_v2.json"] = "{\"show_video_interval\":-1,\"show_interstitial_interval\":0,\"show_first\":true}",
+            }, "cdn.adconfig.example");
+            try
+            {
+                var appodeal = new GameObject("Appodeal").AddComponent<AppodealWrapper>();
+                appodeal.Init(false);
+                EngineHost.RunFrames(5);
+
+                Assert.Contains("[Appodeal stand-in] initialize 1: no ads", log);
+                Assert.Equal((0, -1, 1), (PlayerPrefs.GetInt("appodeal.interstitial_interval"), PlayerPrefs.GetInt("appodeal.video_interval"), PlayerPrefs.GetInt("appodeal.show_first_time")));
+                Assert.False(appodeal.ShowInterstitial());
+                Assert.Contains("Skip interstitial: Interstitial not loaded", log);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void DownloadedBannerShowsOncePerSessionAndOpensItsLinkBehindTheParentalGate()
         {
             Engine.Start();
             PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
-            var log = new List<string>();
-            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
+            var log = CaptureLog();
             var server = Engine.Serve(new Dictionary<string, string>
             {
                 ["/api/v1/frequence"] = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
