@@ -11,6 +11,8 @@ using DRARITEC.AppodealAds;
 using DRARITEC.Audio;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Audio;
+using DRARITEC.Flurry;
+using DRARITEC.IAP;
 using DRARITEC.Model;
 using DRARITEC.TimeManagement;
 using DRARITEC.Unity;
@@ -76,6 +78,30 @@ namespace Game.Tests
             public int Shown;
             public void ShowParentalControl() => Shown++;
             public void Pass() => AgeConfirmed();
+        }
+
+        [Fact]
+        public void AnalyticsStartWithTheBootSceneAndAnUnpaidPurchaseReportsNoRevenue()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var log = CaptureLog();
+            new GameObject("Flurry").AddComponent<FlurryAnalitycs>();
+            new GameObject("AppsFlyer").AddComponent<AppsFlyerManager>();
+            EngineHost.RunFrames(2);
+            Assert.Contains("[Flurry stand-in] StartSession", log);
+            Assert.Contains("[AppsFlyer stand-in] init AppsFlyerTrackerCallbacks", log);
+
+            FlurryAnalitycs.BeginTimedEvent("Minigame");
+            FlurryAnalitycs.EndTimedEvent("Minigame", new Dictionary<string, string> { ["score"] = "3" });
+            Assert.Contains("[Flurry stand-in] EndLogEvent Minigame [score, 3]", log);
+
+            var iap = (IIAPManager) typeof(IIAPManager).Assembly.GetType("DRARITEC.IAP.IAPManager").GetProperty("Instance").GetValue(null);
+            var product = iap.GetProducts().First();
+            iap.LaunchPurchase(product);
+            EngineHost.RunSeconds(1);
+            Assert.False(product.IsPurchased);
+            Assert.DoesNotContain(log, l => l.Contains("af_revenue"));
         }
 
         [Fact]
