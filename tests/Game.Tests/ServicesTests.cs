@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using AndroidJavaPlugins;
 using DarkTonic.MasterAudio;
@@ -14,6 +17,7 @@ using DRARITEC.DormeNo.Audio;
 using DRARITEC.Flurry;
 using DRARITEC.IAP;
 using DRARITEC.Model;
+using DRARITEC.NetLog;
 using DRARITEC.TimeManagement;
 using DRARITEC.Unity;
 using DRARITEC.Unity.Platform;
@@ -78,6 +82,47 @@ namespace Game.Tests
             public int Shown;
             public void ShowParentalControl() => Shown++;
             public void Pass() => AgeConfirmed();
+        }
+
+        [Fact]
+        public void NetLoggerGreetsTheLogServerThenForwardsEachLogLine()
+        {
+            Engine.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var received = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    client.ReceiveTimeout = 5000;
+                    var reader = new BinaryReader(client.GetStream());
+                    var hello = Enumerable.Range(0, 8).Select(i => reader.ReadString()).ToList();
+                    new BinaryWriter(client.GetStream()).Write("ready");
+                    hello.Add(reader.ReadString());
+                    return hello;
+                }
+            });
+            try
+            {
+                var go = new GameObject("NetLogger");
+                go.SetActive(false);
+                var logger = go.AddComponent<NetLogger>();
+                Engine.Set(logger, "_host", "127.0.0.1");
+                Engine.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
+                Engine.Set(logger, "_sendCallStack", false);
+                go.SetActive(true);
+
+                Debug.LogWarning("tree fell");
+                EngineHost.RunFrames(1);
+
+                Assert.True(received.Wait(5000));
+                Assert.Equal(new[] { "hello", "com.example.game", "1.0" }, received.Result.Take(3));
+                Assert.Equal("[W] tree fell", received.Result.Last());
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
