@@ -21,6 +21,7 @@ using DRARITEC.NetLog;
 using DRARITEC.TimeManagement;
 using DRARITEC.Unity;
 using DRARITEC.Unity.Platform;
+using DRARITEC.Unity.PrefabUtils;
 using DRARITEC.Zalravio.Animation;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -82,6 +83,35 @@ namespace Game.Tests
             public int Shown;
             public void ShowParentalControl() => Shown++;
             public void Pass() => AgeConfirmed();
+        }
+
+        [Fact]
+        public void ScenePlaceholdersBecomePrefabInstancesAndTheLocatorFindsListedResources()
+        {
+            Engine.Start();
+            var prefab = EngineHost.BuildPrefab("ShopWindow", go => go.AddComponent<Canvas>());
+            EngineHost.RegisterPrefab("UI/Windows/ShopWindow", prefab);
+            EngineHost.RegisterScene("Menu", () =>
+            {
+                var parent = new GameObject("Windows");
+                var placeholder = new GameObject("Shop");
+                placeholder.transform.SetParent(parent.transform);
+                placeholder.transform.localPosition = new Vector3(1, 2, 0);
+                placeholder.AddComponent<PrefabRef>().prefab = prefab;
+                var locator = parent.AddComponent<ResourcesPrefabLocator>();
+                locator.PrefabPaths.Add("UI/Windows/ShopWindow");
+            });
+            SceneManager.LoadScene("Menu");
+            EngineHost.RunFrames(1);
+
+            var shop = GameObject.Find("Windows").transform.GetChild(0);
+            Assert.Equal("Shop", shop.name);
+            Assert.NotNull(shop.GetComponent<Canvas>());
+            Assert.Null(shop.GetComponent<PrefabRef>());
+            Assert.Equal(new Vector3(1, 2, 0), shop.localPosition);
+            var locator = GameObject.Find("Windows").GetComponent<ResourcesPrefabLocator>();
+            Assert.Same(prefab, locator.GetPrefab("ShopWindow"));
+            Assert.Null(locator.GetPrefab("MapWindow"));
         }
 
         [Fact]
