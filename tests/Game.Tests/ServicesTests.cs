@@ -19,6 +19,7 @@ using DRARITEC.IAP;
 using DRARITEC.Model;
 using DRARITEC.NetLog;
 using DRARITEC.TimeManagement;
+using DRARITEC.UI;
 using DRARITEC.Unity;
 using DRARITEC.Unity.Platform;
 using DRARITEC.Unity.PrefabUtils;
@@ -83,6 +84,50 @@ namespace Game.Tests
             public int Shown;
             public void ShowParentalControl() => Shown++;
             public void Pass() => AgeConfirmed();
+        }
+
+        /// <summary>The parental gate as the ui bundle holds it: a question and three shape buttons, under the UI.</summary>
+        private static GameObject[] OpenGate(Action<string> result)
+        {
+            var shapes = new GameObject[3];
+            var template = EngineHost.BuildPrefab("ParentControlWindow", go =>
+            {
+                var question = new GameObject("Question");
+                question.transform.SetParent(go.transform);
+                for (var i = 0; i < 3; i++)
+                {
+                    shapes[i] = new GameObject("Shape" + i);
+                    shapes[i].transform.SetParent(go.transform);
+                    shapes[i].AddComponent<Image>();
+                    shapes[i].AddComponent<ButtonListener>();
+                }
+                var window = go.AddComponent<ParentControlWindow>();
+                Engine.Set(window, "_questionLabel", question.AddComponent<Text>());
+                Engine.Set(window, "_buttonShape", shapes.Select(s => s.GetComponent<ButtonListener>()).ToArray());
+            });
+            var gate = UnityEngine.Object.Instantiate(template, GameObject.Find("UIController").transform).GetComponent<ParentControlWindow>();
+            gate.AgeConfirmed += () => result("confirmed");
+            gate.AgeFaild += () => result("failed");
+            gate.ShowParentalControl();
+            EngineHost.RunFrames(1);
+            var text = gate.GetComponentInChildren<Text>().text;
+            // The asked shape first.
+            return Enumerable.Range(0, 3).Select(i => gate.transform.Find("Shape" + i).gameObject)
+                .OrderBy(s => Localization.Get("PARENTSCONTROL_SHAPE_" + s.name.Substring(5)).Replace("{n}", "2") == text ? 0 : 1).ToArray();
+        }
+
+        [Fact]
+        public void ParentalGatePassesOnlyWhenTheAskedShapeIsHeldLongEnough()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var results = new List<string>();
+
+            EngineHost.Tap(OpenGate(results.Add)[0], 2.5f);
+            EngineHost.Tap(OpenGate(results.Add)[0], 1f);
+            EngineHost.Tap(OpenGate(results.Add)[1], 2.5f);
+
+            Assert.Equal(new[] { "confirmed", "failed", "failed" }, results);
         }
 
         [Fact]
