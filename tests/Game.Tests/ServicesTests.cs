@@ -117,6 +117,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SoundBuilderKeepsTheNumbersOfRemainingGroupsAndNumbersNewOnesAboveTheOldMaximum()
+        {
+            var folder = Engine.Start();
+            var directory = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(folder, "Assets/Scripts/Audio"));
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                BuildMasterAudio("Tap", "Splash");
+                var builder = MasterAudio.SafeInstance.gameObject.AddComponent<SoundBuilder>();
+                builder.BuildSoundsEnum();
+                UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+                new GameObject("Wind", typeof(MasterAudioGroup)).transform.SetParent(builder.transform);
+                MasterAudio.SafeInstance.gameObject.AddComponent<SoundBuilder>().BuildSoundsEnum();
+
+                var written = File.ReadAllText(Path.Combine(folder, "Assets/Scripts/Audio/Sound.cs"));
+                Assert.Contains("None=-1,\r\nTap=1,\r\nWind=2\n", written);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
+        }
+
+        [Fact]
         public void ParentalGatePassesOnlyWhenTheAskedShapeIsHeldLongEnough()
         {
             Engine.Start();
