@@ -441,6 +441,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FailedCdnDownloadsKeepTheOldVersionsSoTheNextBootRetries()
+        {
+            var folder = Engine.Start();
+            const string cdn = "/com.example.game/Update3/";
+            var server = Engine.Serve(new Dictionary<string, string>
+            {
+                [cdn + "Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                [cdn + "CharactersEnergySettings.xml"] = "<Characters/>",
+                [cdn + "OfferSettings.xml"] = "<OfferSettings/>",
+                [cdn + "ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                [cdn + "Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+            }, "8.8.8.8", "cdn.gamestudio.example");
+            try
+            {
+                Host.Program.Start();
+                EngineHost.RunSeconds(21);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                server.Stop();
+            }
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.Contains("\":1", File.ReadAllText(Path.Combine(folder, "persistent/Localization/LocalizationVersion.txt")));
+            Assert.Contains("\"LOC_Glade/Main\":1", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+
+        [Fact]
         public void BootDownloadsNewerTextsQuestsAndTuningFromTheCdn()
         {
             var folder = Engine.Start();

@@ -96,12 +96,14 @@ namespace DRARITEC.Config
             
             if (localLocVer.Value < serverLocVer.Value)
             {
-                Debug.Log("[RemoteConfig] Saving localization version to persistent memory");
-                SaveDataToPersistent("/Localization/LocalizationVersion", Encoding.UTF8.GetBytes(locVer.Result), ".txt");
                 var localizationData = GetDataBytesFromRemote(serverLocVer.Key + ".txt");
                 yield return localizationData;
+                if (localizationData.HasError)
+                    yield break;
                 Debug.Log("[RemoteConfig] Saving localization to persistent memory");
                 Localization.UpdateLocalizationFile(localizationData.Result);
+                Debug.Log("[RemoteConfig] Saving localization version to persistent memory");
+                SaveDataToPersistent("/Localization/LocalizationVersion", Encoding.UTF8.GetBytes(locVer.Result), ".txt");
             }
         }
 
@@ -203,25 +205,16 @@ namespace DRARITEC.Config
                 {
                     if (localVersions.Versions[key] < serverVersions.Versions[key])
                     {
-                        localVersions.Versions[key] = serverVersions.Versions[key];
                         hasNewVersion = true;
                         versionsToDownload.Versions.Add(key, serverVersions.Versions[key]);
                     }
                 }
                 else
                 {
-                    localVersions.Versions.Add(key, serverVersions.Versions[key]);
                     hasNewVersion = true;
                     versionsToDownload.Versions.Add(key, serverVersions.Versions[key]);
                 }
             }
-            if (hasNewVersion)
-            {
-                Debug.Log("Has new version");
-                var serverQuestVersions = JsonUtils.GetJsonString(localVersions, TypeNameHandling.All, new DefaultContractResolver());
-                SaveDataToPersistent("/Quests/QuestsVersion", Encoding.UTF8.GetBytes(serverQuestVersions));
-            }
-
             foreach (var keyToDownload in versionsToDownload.Versions.Keys)
             {
                 Debug.Log("Downloading quest data: http://cdn.gamestudio.example/com.example.game/Update3/Quests/" + keyToDownload + ".txt");
@@ -236,6 +229,14 @@ namespace DRARITEC.Config
                     break;
                 }
                 SaveDataToPersistent("/Quests/" + keyToDownload, questData.Result);
+                // A version is kept only once its file is saved, so a failed download is retried.
+                localVersions.Versions[keyToDownload] = versionsToDownload.Versions[keyToDownload];
+            }
+            if (hasNewVersion)
+            {
+                Debug.Log("Has new version");
+                var serverQuestVersions = JsonUtils.GetJsonString(localVersions, TypeNameHandling.All, new DefaultContractResolver());
+                SaveDataToPersistent("/Quests/QuestsVersion", Encoding.UTF8.GetBytes(serverQuestVersions));
             }
         }
 
