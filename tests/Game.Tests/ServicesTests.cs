@@ -440,21 +440,14 @@ namespace Game.Tests
             Assert.NotSame(sparks, fx.gameObject);
         }
 
-        [Fact]
-        public void FailedCdnDownloadsKeepTheOldVersionsSoTheNextBootRetries()
+        /// <summary>Boots the game with the CDN (and the address it pings) on a local server holding these files; returns the data folder.</summary>
+        private static string BootWithCdn(Dictionary<string, string> files)
         {
             var folder = Engine.Start();
-            const string cdn = "/com.example.game/Update3/";
-            var server = Engine.Serve(new Dictionary<string, string>
-            {
-                [cdn + "Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
-                [cdn + "CharactersEnergySettings.xml"] = "<Characters/>",
-                [cdn + "OfferSettings.xml"] = "<OfferSettings/>",
-                [cdn + "ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
-                [cdn + "Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
-            }, "8.8.8.8", "cdn.gamestudio.example");
+            var server = Engine.Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
             try
             {
+                Application.systemLanguage = SystemLanguage.English;
                 Host.Program.Start();
                 EngineHost.RunSeconds(21);
             }
@@ -463,39 +456,23 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
                 server.Stop();
             }
-
-            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
-            Assert.Contains("\":1", File.ReadAllText(Path.Combine(folder, "persistent/Localization/LocalizationVersion.txt")));
-            Assert.Contains("\"LOC_Glade/Main\":1", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+            return folder;
         }
 
         [Fact]
         public void BootDownloadsNewerTextsQuestsAndTuningFromTheCdn()
         {
-            var folder = Engine.Start();
-            const string cdn = "/com.example.game/Update3/";
             var quest = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Quests/LOC_Glade/Main.txt")) + "\n";
-            var server = Engine.Serve(new Dictionary<string, string>
+            var folder = BootWithCdn(new Dictionary<string, string>
             {
-                [cdn + "Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
-                [cdn + "Localization/Localization.txt"] = "{\"English\":{\"MESSAGE_NO_INTERNET\":\"Offline!\"}}",
-                [cdn + "CharactersEnergySettings.xml"] = "<Characters><Character Type=\"Leo\" TimeToFullRecover=\"77\"/></Characters>",
-                [cdn + "OfferSettings.xml"] = "<OfferSettings DaysToShow=\"9\"/>",
-                [cdn + "ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
-                [cdn + "Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
-                [cdn + "Quests/LOC_Glade/Main.txt"] = quest,
-            }, "8.8.8.8", "cdn.gamestudio.example");
-            try
-            {
-                Application.systemLanguage = SystemLanguage.English;
-                Host.Program.Start();
-                EngineHost.RunSeconds(10);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-                server.Stop();
-            }
+                ["Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                ["Localization/Localization.txt"] = "{\"English\":{\"MESSAGE_NO_INTERNET\":\"Offline!\"}}",
+                ["CharactersEnergySettings.xml"] = "<Characters><Character Type=\"Leo\" TimeToFullRecover=\"77\"/></Characters>",
+                ["OfferSettings.xml"] = "<OfferSettings DaysToShow=\"9\"/>",
+                ["ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                ["Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+                ["Quests/LOC_Glade/Main.txt"] = quest,
+            });
 
             Assert.Equal("Offline!", Localization.Get("MESSAGE_NO_INTERNET"));
             var model = ((UnityDI.Container) SceneObject.Builder).Resolve<GameModel>();
@@ -505,6 +482,23 @@ namespace Game.Tests
             Assert.Equal((5, 7), (days, n));
             Assert.Equal(quest, File.ReadAllText(Path.Combine(folder, "persistent/Quests/LOC_Glade/Main.txt")));
             Assert.Contains("\"LOC_Glade/Main\":2", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+
+        [Fact]
+        public void FailedCdnDownloadsKeepTheOldVersionsSoTheNextBootRetries()
+        {
+            var folder = BootWithCdn(new Dictionary<string, string>
+            {
+                ["Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                ["CharactersEnergySettings.xml"] = "<Characters/>",
+                ["OfferSettings.xml"] = "<OfferSettings/>",
+                ["ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                ["Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+            });
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.Contains("\":1", File.ReadAllText(Path.Combine(folder, "persistent/Localization/LocalizationVersion.txt")));
+            Assert.Contains("\"LOC_Glade/Main\":1", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
         }
     }
 }
