@@ -12,9 +12,9 @@ namespace QuaroLor
     {
         private const string ShowCounterKey = "quarolor.show_counters";
 
-        private IList<BannerInfo> _staticBanners;
-        private IList<BannerInfo> _videoBanners;
-        private CampaignStorage _campaignStorage;
+        private IList<BannerInfo> _staticBanners = new List<BannerInfo>();
+        private IList<BannerInfo> _videoBanners = new List<BannerInfo>();
+        private CampaignStorage _campaignStorage = new CampaignStorage(new List<Campaign>());
 
         public void PutBannerMetadata(IEnumerable<BannerInfo> infos, CampaignStorage campaignStorage)
         {

@@ -35,8 +35,19 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The services and loose scripts: sounds, effects, pool, remote config, timers, ads, analytics, quality, helpers.</summary>
-    public class ServicesTests
+    public class ServicesTests : IDisposable
     {
+        private HttpListener _server;
+
+        /// <summary>Serves the files on a local server for the rest of the test; GAME_HOST_MAP points the names at it.</summary>
+        private void Serve(Dictionary<string, string> files, params string[] hosts) => _server = Engine.Serve(files, hosts);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+            _server?.Stop();
+        }
+
         private static List<string> CaptureLog()
         {
             var log = new List<string>();
@@ -254,87 +265,90 @@ namespace Game.Tests
         {
             Engine.Start();
             var log = CaptureLog();
-            var server = Engine.Serve(new Dictionary<string, string>
+            Serve(new Dictionary<string, string>
             {
                 ["/com.example.game/appodeal_config_v2.json"] = "{\"show_video_interval\":-1,\"show_interstitial_interval\":0,\"show_first\":true}",
             }, "cdn.adconfig.example");
-            try
-            {
-                var appodeal = new GameObject("Appodeal").AddComponent<AppodealWrapper>();
-                appodeal.Init(false);
-                EngineHost.RunFrames(5);
+            var appodeal = new GameObject("Appodeal").AddComponent<AppodealWrapper>();
+            appodeal.Init(false);
+            EngineHost.RunFrames(5);
 
-                Assert.Contains("[Appodeal stand-in] initialize 1: no ads", log);
-                Assert.Equal((0, -1, 1), (PlayerPrefs.GetInt("appodeal.interstitial_interval"), PlayerPrefs.GetInt("appodeal.video_interval"), PlayerPrefs.GetInt("appodeal.show_first_time")));
-                Assert.False(appodeal.ShowInterstitial());
-                Assert.Contains("Skip interstitial: Interstitial not loaded", log);
-            }
-            finally
+            Assert.Contains("[Appodeal stand-in] initialize 1: no ads", log);
+            Assert.Equal((0, -1, 1), (PlayerPrefs.GetInt("appodeal.interstitial_interval"), PlayerPrefs.GetInt("appodeal.video_interval"), PlayerPrefs.GetInt("appodeal.show_first_time")));
+            Assert.False(appodeal.ShowInterstitial());
+            Assert.Contains("Skip interstitial: Interstitial not loaded", log);
+        }
+
+        private const string Frequency = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
+            "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}";
+
+        /// <summary>
+        /// A second launch (not the first run) with the banner service on a local server, and
+        /// QuaroLor as the boot scene holds it: its banner prefab and root; runs one second.
+        /// </summary>
+        private QuaroLorMain StartQuaroLor(Dictionary<string, string> files)
+        {
+            Engine.Start();
+            PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
+            Serve(files, "ads.example");
+            var view = EngineHost.BuildPrefab("Banner", go =>
             {
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-                server.Stop();
-            }
+                var picture = new GameObject("Picture");
+                picture.transform.SetParent(go.transform);
+                picture.AddComponent<Button>();
+                var close = new GameObject("Close").AddComponent<Button>();
+                close.transform.SetParent(go.transform);
+                var banner = go.AddComponent<BannerView>();
+                Engine.Set(banner, "_picture", picture.AddComponent<Image>());
+                Engine.Set(banner, "_closeButton", close);
+            });
+            var root = new GameObject("QuaroLor");
+            root.SetActive(false);
+            var quaroLor = root.AddComponent<QuaroLorMain>();
+            Engine.Set(quaroLor, "_bannerPrefab", view);
+            Engine.Set(quaroLor, "_bannerRoot", root.transform);
+            root.SetActive(true);
+            EngineHost.RunSeconds(1);
+            return quaroLor;
         }
 
         [Fact]
         public void DownloadedBannerShowsOncePerSessionAndOpensItsLinkBehindTheParentalGate()
         {
-            Engine.Start();
-            PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
-            var log = CaptureLog();
-            var server = Engine.Serve(new Dictionary<string, string>
+            var quaroLor = StartQuaroLor(new Dictionary<string, string>
             {
-                ["/api/v1/frequence"] = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
-                    "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}",
+                ["/api/v1/frequence"] = Frequency,
                 ["/api/v1/banners"] = "{\"status\":true,\"count\":1,\"campaigns\":[{\"id\":\"c1\",\"priority\":1}]," +
                     "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
                 ["/b7.png"] = "picture",
-                ["/api/v1/logs"] = "",
-            }, "ads.example");
-            try
-            {
-                var view = EngineHost.BuildPrefab("Banner", go =>
-                {
-                    var picture = new GameObject("Picture");
-                    picture.transform.SetParent(go.transform);
-                    picture.AddComponent<Button>();
-                    var close = new GameObject("Close").AddComponent<Button>();
-                    close.transform.SetParent(go.transform);
-                    var banner = go.AddComponent<BannerView>();
-                    Engine.Set(banner, "_picture", picture.AddComponent<Image>());
-                    Engine.Set(banner, "_closeButton", close);
-                });
-                var root = new GameObject("QuaroLor");
-                root.SetActive(false);
-                var quaroLor = root.AddComponent<QuaroLorMain>();
-                Engine.Set(quaroLor, "_bannerPrefab", view);
-                Engine.Set(quaroLor, "_bannerRoot", root.transform);
-                root.SetActive(true);
-                EngineHost.RunSeconds(1);
+            });
+            var log = CaptureLog();
+            var gate = new Gate();
+            Assert.True(quaroLor.ShowBannerIfPossible(gate));
+            EngineHost.RunFrames(2);
+            var picture = GameObject.Find("Picture").GetComponent<Image>();
+            Assert.True(picture.enabled);
+            var closed = 0;
+            quaroLor.BannerClosed += () => closed++;
 
-                var gate = new Gate();
-                Assert.True(quaroLor.ShowBannerIfPossible(gate));
-                EngineHost.RunFrames(2);
-                var picture = GameObject.Find("Picture").GetComponent<Image>();
-                Assert.True(picture.enabled);
-                var closed = 0;
-                quaroLor.BannerClosed += () => closed++;
+            EngineHost.Tap(picture.gameObject);
+            Assert.Equal(1, gate.Shown);
+            Assert.DoesNotContain(log, l => l.Contains("OpenURL"));
+            gate.Pass();
+            Assert.Contains("Application.OpenURL: http://shop.example/app", log);
+            Assert.Equal(1, closed);
+            EngineHost.RunFrames(1);
+            Assert.Null(GameObject.Find("Picture"));
+            Assert.False(quaroLor.ShowBannerIfPossible(gate));
+        }
 
-                EngineHost.Tap(picture.gameObject);
-                Assert.Equal(1, gate.Shown);
-                Assert.DoesNotContain(log, l => l.Contains("OpenURL"));
-                gate.Pass();
-                Assert.Contains("Application.OpenURL: http://shop.example/app", log);
-                Assert.Equal(1, closed);
-                EngineHost.RunFrames(1);
-                Assert.Null(GameObject.Find("Picture"));
-                Assert.False(quaroLor.ShowBannerIfPossible(gate));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-                server.Stop();
-            }
+        [Fact]
+        public void NoBannerShowsWhileTheBannerListHasNotArrived()
+        {
+            var quaroLor = StartQuaroLor(new Dictionary<string, string> { ["/api/v1/frequence"] = Frequency });
+
+            Assert.False(quaroLor.ShowBannerIfPossible(new Gate()));
+            Assert.False(quaroLor.CanShowAnything());
         }
 
         [Fact]
@@ -441,21 +455,13 @@ namespace Game.Tests
         }
 
         /// <summary>Boots the game with the CDN (and the address it pings) on a local server holding these files; returns the data folder.</summary>
-        private static string BootWithCdn(Dictionary<string, string> files)
+        private string BootWithCdn(Dictionary<string, string> files)
         {
             var folder = Engine.Start();
-            var server = Engine.Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
-            try
-            {
-                Application.systemLanguage = SystemLanguage.English;
-                Host.Program.Start();
-                EngineHost.RunSeconds(21);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-                server.Stop();
-            }
+            Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
+            Application.systemLanguage = SystemLanguage.English;
+            Host.Program.Start();
+            EngineHost.RunSeconds(21);
             return folder;
         }
 
