@@ -67,26 +67,36 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A character whose animator states play a sound and a two-point effect, restored from its saved XML settings.</summary>
-        private static (Animator, GameObject) BuildCharacter(string xml)
+        /// <summary>An effect stretched between two mount points, with particles.</summary>
+        private static PrefabFX Sparks() => EngineHost.BuildPrefab("Sparks", go =>
         {
-            var sparks = EngineHost.BuildPrefab("Sparks", go =>
-            {
-                go.AddComponent<ParticleSystem>();
-                go.AddComponent<StretchFX>();
-                go.AddComponent<PrefabFX>();
-            });
-            var character = new GameObject("Leo");
+            go.AddComponent<ParticleSystem>();
+            go.AddComponent<StretchFX>();
+            go.AddComponent<PrefabFX>();
+        }).GetComponent<PrefabFX>();
+
+        /// <summary>A character with a hand and a foot to mount effects on, and its FX container holding the effect.</summary>
+        private static FXContainer BuildCharacter(string name, PrefabFX sparks)
+        {
+            var character = new GameObject(name);
             new GameObject("Hand").transform.SetParent(character.transform);
             new GameObject("Foot").transform.SetParent(character.transform);
-            var animator = character.AddComponent<Animator>();
             var container = character.AddComponent<FXContainer>();
-            Engine.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks.GetComponent<PrefabFX>() } });
+            Engine.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks } });
+            return container;
+        }
+
+        /// <summary>Leo, whose animator states play a sound and a two-point effect, restored from his saved XML settings.</summary>
+        private static (Animator, GameObject) BuildAnimatedCharacter(string xml)
+        {
+            var sparks = Sparks();
+            var character = BuildCharacter("Leo", sparks).gameObject;
+            var animator = character.AddComponent<Animator>();
             BaseAnimationController controller = character.AddComponent<SingleActionAnimationController>();
             var saved = (CharacterAnimationControllerXmlProxy) new XmlSerializer(typeof(CharacterAnimationControllerXmlProxy)).Deserialize(new StringReader(xml));
             saved.LoadSettings(ref controller);
             controller.Reinitialize();
-            return (animator, sparks);
+            return (animator, sparks.gameObject);
         }
 
         private class Gate : IParentalControl
@@ -400,6 +410,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APooledEffectReusedByAnotherCharacterSpansThatCharactersMountPoints()
+        {
+            Engine.Start();
+            var sparks = Sparks();
+            var leo = BuildCharacter("Leo", sparks);
+            var tig = BuildCharacter("Tig", sparks);
+            GameObject[] Points(FXContainer c) => new[] { c.transform.Find("Hand").gameObject, c.transform.Find("Foot").gameObject };
+
+            leo.Play("Sparks", Points(leo));
+            var fx = leo.GetComponentInChildren<StretchFX>();
+            leo.Stop("Sparks");
+            tig.Play("Sparks", Points(tig));
+
+            Assert.Same(fx, tig.GetComponentInChildren<StretchFX>());
+            Assert.Same(Points(tig)[1].transform, fx.GetMountPoint(1));
+        }
+
+        [Fact]
         public void SoundDeviceAndPlaylistOutliveTheBootSceneAndTheLocationPicksItsMusic()
         {
             Engine.Start();
@@ -426,7 +454,7 @@ namespace Game.Tests
             Engine.Start();
             new SceneObjectBuilder();
             BuildMasterAudio("Tap");
-            var (animator, sparks) = BuildCharacter("<CharacterAnimationControllerXmlProxy Name=\"Leo\">" +
+            var (animator, sparks) = BuildAnimatedCharacter("<CharacterAnimationControllerXmlProxy Name=\"Leo\">" +
                 "<AudioEvents><AudioEvent AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.2\" TimeToStop=\"-1\" Sound=\"Tap\"/></AudioEvents>" +
                 "<CompositeFXEvents><CompositeFX AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.5\" TimeToStop=\"-1\" FXName=\"Sparks\" MountPoints=\"Hand Foot\"/></CompositeFXEvents>" +
                 "</CharacterAnimationControllerXmlProxy>");

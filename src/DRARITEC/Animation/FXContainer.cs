@@ -92,8 +92,19 @@ namespace DRARITEC.Animation
                 return;
             }
 
-            // check mountable
-            IMountableFX fx = GetMountableFX(entry);
+            // stop if was
+            PlayingFX pfx;
+            // Stops any instance already running under this name before popping a new one.
+            if (_playingFxs.TryGetValue(entryName, out pfx))
+            {
+                pfx.Stop();
+                _playingFxs.Remove(entryName);
+            }
+
+            // create new and add
+            var poolObject = PoolManagerSingleton.Pop(entry.PrefabFX.gameObject, Vector3.zero, mountPoints.First().transform, true);
+            // check mountable: the popped instance, which may be a pooled one mounted elsewhere before
+            IMountableFX fx = poolObject.Instance.GetComponent(typeof(IMountableFX)) as IMountableFX;
             if (fx != null)
             {
                 // Null mount points are skipped without taking an index, so later ones shift down
@@ -118,17 +129,7 @@ namespace DRARITEC.Animation
                 }
             }
 
-            // stop if was
-            PlayingFX pfx;
-            // Stops any instance already running under this name before popping a new one.
-            if (_playingFxs.TryGetValue(entryName, out pfx))
-            {
-                pfx.Stop();
-                _playingFxs.Remove(entryName);
-            }
-
-            // create new and add
-            pfx = new PlayingFX(PoolManagerSingleton.Pop(entry.PrefabFX.gameObject, Vector3.zero, mountPoints.First().transform, true));
+            pfx = new PlayingFX(poolObject);
             _playingFxs.Add(entryName, pfx.Play());
         }
 
