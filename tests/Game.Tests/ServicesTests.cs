@@ -24,12 +24,12 @@ using DRARITEC.Unity;
 using DRARITEC.Unity.Platform;
 using DRARITEC.Unity.PrefabUtils;
 using DRARITEC.Zalravio.Animation;
+using QuaroLor;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityUi.Localization;
-using QuaroLor;
 using Xunit;
 
 namespace Game.Tests
@@ -443,7 +443,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(21);
 
             Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
-            Assert.NotNull(MasterAudio.SafeInstance);
+            Assert.NotNull(GameObject.Find("MasterAudio(Clone)"));
             Assert.True(playlist);
             Assert.Equal("LOC_Glade", playlist.PlaylistName);
         }
