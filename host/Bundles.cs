@@ -17,13 +17,15 @@ namespace Host
     {
         public static void Register()
         {
-            EngineHost.RegisterAssetBundle("ui.unity3d", new Object[] {
+            EngineHost.RegisterAssetBundle("ui.unity3d", [
                 GameplayInterface(),
                 Make.Template<Alert>("Alert").gameObject,
                 MapWindow(),
-                SettingsWindow(),
+                ShopJobs.SettingsWindow(),
                 SelectCharacterWindow(),
-                Make.Template("LoadingCircle")}.Concat(MinigameWindows.All()).ToArray());
+                .. ShopJobs.Windows(),
+                .. AlbumJobs.Windows(),
+                .. MinigameWindows.All()]);
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
         }
@@ -41,6 +43,7 @@ namespace Host
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
                 Make.Button("MinigamesButton", go.transform, gameplay, "ShowDebugMinigameWin");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
+                ShopJobs.Market(go.transform);
                 var offer = Make.Ui("DiscountOffer", go.transform);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
                 Make.Ui("Timer", offer.transform).AddComponent<Text>();
@@ -63,16 +66,6 @@ namespace Host
                     LocTransform = (RectTransform)Make.Button(location.ToString(), go.transform, map, "GoToLocation", location.ToString()).transform,
                 }).ToArray();
                 Make.Add<MapWindow>(go, ("_locationInfo", locations));
-            });
-        }
-
-        private static GameObject SettingsWindow()
-        {
-            return Make.Template("SettingsWindow", go =>
-            {
-                var settings = go.AddComponent<SettingsWindow>();
-                Make.Button("Close", go.transform, settings, "Close");
-                Make.Add<SettingsWindow>(go);
             });
         }
 

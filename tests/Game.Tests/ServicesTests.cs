@@ -1,0 +1,538 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using AndroidJavaPlugins;
+using DarkTonic.MasterAudio;
+using DRARITEC.Animation;
+using DRARITEC.AppodealAds;
+using DRARITEC.Audio;
+using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.Audio;
+using DRARITEC.Flurry;
+using DRARITEC.IAP;
+using DRARITEC.Model;
+using DRARITEC.NetLog;
+using DRARITEC.TimeManagement;
+using DRARITEC.UI;
+using DRARITEC.Unity;
+using DRARITEC.Unity.Platform;
+using DRARITEC.Unity.PrefabUtils;
+using DRARITEC.Zalravio.Animation;
+using QuaroLor;
+using UnityDI.SceneObjectBinding;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityUi.Localization;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The services and loose scripts: sounds, effects, pool, remote config, timers, ads, analytics, quality, helpers.</summary>
+    public class ServicesTests : IDisposable
+    {
+        private HttpListener _server;
+
+        /// <summary>Serves the files on a local server for the rest of the test; GAME_HOST_MAP points the names at it.</summary>
+        private void Serve(Dictionary<string, string> files, params string[] hosts) => _server = Engine.Serve(files, hosts);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+            _server?.Stop();
+        }
+
+        private static List<string> CaptureLog()
+        {
+            var log = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
+            return log;
+        }
+
+        /// <summary>The sound device as the host builds it: a MasterAudio object with one child group per name.</summary>
+        private static void BuildMasterAudio(params string[] groups)
+        {
+            var masterAudio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
+            foreach (var name in groups)
+            {
+                var group = new GameObject(name);
+                group.transform.SetParent(masterAudio.transform);
+                group.AddComponent<MasterAudioGroup>();
+            }
+        }
+
+        /// <summary>An effect stretched between two mount points, with particles.</summary>
+        private static PrefabFX Sparks() => EngineHost.BuildPrefab("Sparks", go =>
+        {
+            go.AddComponent<ParticleSystem>();
+            go.AddComponent<StretchFX>();
+            go.AddComponent<PrefabFX>();
+        }).GetComponent<PrefabFX>();
+
+        /// <summary>A character with a hand and a foot to mount effects on, and its FX container holding the effect.</summary>
+        private static FXContainer BuildCharacter(string name, PrefabFX sparks)
+        {
+            var character = new GameObject(name);
+            new GameObject("Hand").transform.SetParent(character.transform);
+            new GameObject("Foot").transform.SetParent(character.transform);
+            var container = character.AddComponent<FXContainer>();
+            Engine.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks } });
+            return container;
+        }
+
+        /// <summary>Leo, whose animator states play a sound and a two-point effect, restored from his saved XML settings.</summary>
+        private static (Animator, GameObject) BuildAnimatedCharacter(string xml)
+        {
+            var sparks = Sparks();
+            var character = BuildCharacter("Leo", sparks).gameObject;
+            var animator = character.AddComponent<Animator>();
+            BaseAnimationController controller = character.AddComponent<SingleActionAnimationController>();
+            var saved = (CharacterAnimationControllerXmlProxy) new XmlSerializer(typeof(CharacterAnimationControllerXmlProxy)).Deserialize(new StringReader(xml));
+            saved.LoadSettings(ref controller);
+            controller.Reinitialize();
+            return (animator, sparks.gameObject);
+        }
+
+        private class Gate : IParentalControl
+        {
+            public event Action AgeConfirmed;
+            public int Shown;
+            public void ShowParentalControl() => Shown++;
+            public void Pass() => AgeConfirmed();
+        }
+
+        /// <summary>The parental gate as the ui bundle holds it: a question and three shape buttons, under the UI.</summary>
+        private static GameObject[] OpenGate(Action<string> result)
+        {
+            var shapes = new GameObject[3];
+            var template = EngineHost.BuildPrefab("ParentControlWindow", go =>
+            {
+                var question = new GameObject("Question");
+                question.transform.SetParent(go.transform);
+                for (var i = 0; i < 3; i++)
+                {
+                    shapes[i] = new GameObject("Shape" + i);
+                    shapes[i].transform.SetParent(go.transform);
+                    shapes[i].AddComponent<Image>();
+                    shapes[i].AddComponent<ButtonListener>();
+                }
+                var window = go.AddComponent<ParentControlWindow>();
+                Engine.Set(window, "_questionLabel", question.AddComponent<Text>());
+                Engine.Set(window, "_buttonShape", shapes.Select(s => s.GetComponent<ButtonListener>()).ToArray());
+            });
+            var gate = UnityEngine.Object.Instantiate(template, GameObject.Find("UIController").transform).GetComponent<ParentControlWindow>();
+            gate.AgeConfirmed += () => result("confirmed");
+            gate.AgeFaild += () => result("failed");
+            gate.ShowParentalControl();
+            EngineHost.RunFrames(1);
+            var text = gate.GetComponentInChildren<Text>().text;
+            // The asked shape first.
+            return Enumerable.Range(0, 3).Select(i => gate.transform.Find("Shape" + i).gameObject)
+                .OrderBy(s => Localization.Get("PARENTSCONTROL_SHAPE_" + s.name.Substring(5)).Replace("{n}", "2") == text ? 0 : 1).ToArray();
+        }
+
+        [Fact]
+        public void SoundBuilderKeepsTheNumbersOfRemainingGroupsAndNumbersNewOnesAboveTheOldMaximum()
+        {
+            var folder = Engine.Start();
+            var directory = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(folder, "Assets/Scripts/Audio"));
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                BuildMasterAudio("Tap", "Splash");
+                var builder = MasterAudio.SafeInstance.gameObject.AddComponent<SoundBuilder>();
+                builder.BuildSoundsEnum();
+                UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+                new GameObject("Wind", typeof(MasterAudioGroup)).transform.SetParent(builder.transform);
+                MasterAudio.SafeInstance.gameObject.AddComponent<SoundBuilder>().BuildSoundsEnum();
+
+                var written = File.ReadAllText(Path.Combine(folder, "Assets/Scripts/Audio/Sound.cs"));
+                Assert.Contains("None=-1,\r\nTap=1,\r\nWind=2\n", written);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
+        }
+
+        [Fact]
+        public void ParentalGatePassesOnlyWhenTheAskedShapeIsHeldLongEnough()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var results = new List<string>();
+
+            EngineHost.Tap(OpenGate(results.Add)[0], 2.5f);
+            EngineHost.Tap(OpenGate(results.Add)[0], 1f);
+            EngineHost.Tap(OpenGate(results.Add)[1], 2.5f);
+
+            Assert.Equal(new[] { "confirmed", "failed", "failed" }, results);
+        }
+
+        [Fact]
+        public void ScenePlaceholdersBecomePrefabInstancesAndTheLocatorFindsListedResources()
+        {
+            Engine.Start();
+            var prefab = EngineHost.BuildPrefab("ShopWindow", go => go.AddComponent<Canvas>());
+            EngineHost.RegisterPrefab("UI/Windows/ShopWindow", prefab);
+            EngineHost.RegisterScene("Menu", () =>
+            {
+                var parent = new GameObject("Windows");
+                var placeholder = new GameObject("Shop");
+                placeholder.transform.SetParent(parent.transform);
+                placeholder.transform.localPosition = new Vector3(1, 2, 0);
+                placeholder.AddComponent<PrefabRef>().prefab = prefab;
+                var locator = parent.AddComponent<ResourcesPrefabLocator>();
+                locator.PrefabPaths.Add("UI/Windows/ShopWindow");
+            });
+            SceneManager.LoadScene("Menu");
+            EngineHost.RunFrames(1);
+
+            var shop = GameObject.Find("Windows").transform.GetChild(0);
+            Assert.Equal("Shop", shop.name);
+            Assert.NotNull(shop.GetComponent<Canvas>());
+            Assert.Null(shop.GetComponent<PrefabRef>());
+            Assert.Equal(new Vector3(1, 2, 0), shop.localPosition);
+            var locator = GameObject.Find("Windows").GetComponent<ResourcesPrefabLocator>();
+            Assert.Same(prefab, locator.GetPrefab("ShopWindow"));
+            Assert.Null(locator.GetPrefab("MapWindow"));
+        }
+
+        [Fact]
+        public void NetLoggerGreetsTheLogServerThenForwardsEachLogLine()
+        {
+            Engine.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var received = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    client.ReceiveTimeout = 5000;
+                    var reader = new BinaryReader(client.GetStream());
+                    var hello = Enumerable.Range(0, 8).Select(i => reader.ReadString()).ToList();
+                    new BinaryWriter(client.GetStream()).Write("ready");
+                    hello.Add(reader.ReadString());
+                    return hello;
+                }
+            });
+            try
+            {
+                var go = new GameObject("NetLogger");
+                go.SetActive(false);
+                var logger = go.AddComponent<NetLogger>();
+                Engine.Set(logger, "_host", "127.0.0.1");
+                Engine.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
+                Engine.Set(logger, "_sendCallStack", false);
+                go.SetActive(true);
+
+                Debug.LogWarning("tree fell");
+                EngineHost.RunFrames(1);
+
+                Assert.True(received.Wait(5000));
+                Assert.Equal(new[] { "hello", "com.example.game", "1.0" }, received.Result.Take(3));
+                Assert.Equal("[W] tree fell", received.Result.Last());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void AnalyticsStartWithTheBootSceneAndAnUnpaidPurchaseReportsNoRevenue()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var log = CaptureLog();
+            new GameObject("Flurry").AddComponent<FlurryAnalitycs>();
+            new GameObject("AppsFlyer").AddComponent<AppsFlyerManager>();
+            EngineHost.RunFrames(2);
+            Assert.Contains("[Flurry stand-in] StartSession", log);
+            Assert.Contains("[AppsFlyer stand-in] init AppsFlyerTrackerCallbacks", log);
+
+            FlurryAnalitycs.BeginTimedEvent("Minigame");
+            FlurryAnalitycs.EndTimedEvent("Minigame", new Dictionary<string, string> { ["score"] = "3" });
+            Assert.Contains("[Flurry stand-in] EndLogEvent Minigame [score, 3]", log);
+
+            var iap = (IIAPManager) typeof(IIAPManager).Assembly.GetType("DRARITEC.IAP.IAPManager").GetProperty("Instance").GetValue(null);
+            var product = iap.GetProducts().First();
+            iap.LaunchPurchase(product);
+            EngineHost.RunSeconds(1);
+            Assert.False(product.IsPurchased);
+            Assert.DoesNotContain(log, l => l.Contains("af_revenue"));
+        }
+
+        [Fact]
+        public void AppodealTakesTheFirstConfigTheCdnHasAndKeepsItsIntervals()
+        {
+            Engine.Start();
+            var log = CaptureLog();
+            Serve(new Dictionary<string, string>
+            {
+                ["/com.example.game/appodeal_config_v2.json"] = "{\"show_video_interval\":-1,\"show_interstitial_interval\":0,\"show_first\":true}",
+            }, "cdn.adconfig.example");
+            var appodeal = new GameObject("Appodeal").AddComponent<AppodealWrapper>();
+            appodeal.Init(false);
+            EngineHost.RunFrames(5);
+
+            Assert.Contains("[Appodeal stand-in] initialize 1: no ads", log);
+            Assert.Equal((0, -1, 1), (PlayerPrefs.GetInt("appodeal.interstitial_interval"), PlayerPrefs.GetInt("appodeal.video_interval"), PlayerPrefs.GetInt("appodeal.show_first_time")));
+            Assert.False(appodeal.ShowInterstitial());
+            Assert.Contains("Skip interstitial: Interstitial not loaded", log);
+        }
+
+        private const string Frequency = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
+            "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}";
+
+        /// <summary>
+        /// A second launch (not the first run) with the banner service on a local server, and
+        /// QuaroLor as the boot scene holds it: its banner prefab and root; runs one second.
+        /// </summary>
+        private QuaroLorMain StartQuaroLor(Dictionary<string, string> files)
+        {
+            Engine.Start();
+            PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
+            Serve(files, "ads.example");
+            var view = EngineHost.BuildPrefab("Banner", go =>
+            {
+                var picture = new GameObject("Picture");
+                picture.transform.SetParent(go.transform);
+                picture.AddComponent<Button>();
+                var close = new GameObject("Close").AddComponent<Button>();
+                close.transform.SetParent(go.transform);
+                var banner = go.AddComponent<BannerView>();
+                Engine.Set(banner, "_picture", picture.AddComponent<Image>());
+                Engine.Set(banner, "_closeButton", close);
+            });
+            var root = new GameObject("QuaroLor");
+            root.SetActive(false);
+            var quaroLor = root.AddComponent<QuaroLorMain>();
+            Engine.Set(quaroLor, "_bannerPrefab", view);
+            Engine.Set(quaroLor, "_bannerRoot", root.transform);
+            root.SetActive(true);
+            EngineHost.RunSeconds(1);
+            return quaroLor;
+        }
+
+        [Fact]
+        public void DownloadedBannerShowsOncePerSessionAndOpensItsLinkBehindTheParentalGate()
+        {
+            var quaroLor = StartQuaroLor(new Dictionary<string, string>
+            {
+                ["/api/v1/frequence"] = Frequency,
+                ["/api/v1/banners"] = "{\"status\":true,\"count\":1,\"campaigns\":[{\"id\":\"c1\",\"priority\":1}]," +
+                    "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
+                ["/b7.png"] = "picture",
+            });
+            var log = CaptureLog();
+            var gate = new Gate();
+            Assert.True(quaroLor.ShowBannerIfPossible(gate));
+            EngineHost.RunFrames(2);
+            var picture = GameObject.Find("Picture").GetComponent<Image>();
+            Assert.True(picture.enabled);
+            var closed = 0;
+            quaroLor.BannerClosed += () => closed++;
+
+            EngineHost.Tap(picture.gameObject);
+            Assert.Equal(1, gate.Shown);
+            Assert.DoesNotContain(log, l => l.Contains("OpenURL"));
+            gate.Pass();
+            Assert.Contains("Application.OpenURL: http://shop.example/app", log);
+            Assert.Equal(1, closed);
+            EngineHost.RunFrames(1);
+            Assert.Null(GameObject.Find("Picture"));
+            Assert.False(quaroLor.ShowBannerIfPossible(gate));
+        }
+
+        [Fact]
+        public void NoBannerShowsWhileTheBannerListHasNotArrived()
+        {
+            var quaroLor = StartQuaroLor(new Dictionary<string, string> { ["/api/v1/frequence"] = Frequency });
+
+            Assert.False(quaroLor.ShowBannerIfPossible(new Gate()));
+            Assert.False(quaroLor.CanShowAnything());
+        }
+
+        [Fact]
+        public void BootPicksTheDeviceQualityAndFrameRateAndTheLocationGetsItsEffects()
+        {
+            Engine.Start();
+            Application.targetFrameRate = -1;
+            Host.Program.Start();
+            new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            EngineHost.RunSeconds(21);
+
+            Assert.Equal(60, Application.targetFrameRate);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+            Assert.NotNull(GameObject.Find("FX_Glade(Clone)"));
+        }
+
+        [Fact]
+        public void RuntimeTimersFireOnTheBootUpdaterOnceDueUnlessCancelled()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var timer = ((UnityDI.Container) SceneObject.Builder).Resolve<IRuntimeTimer>();
+            int fired = 0, cancelled = 0;
+            Action fire = () => fired++, cancel = () => cancelled++;
+            timer.Invoke(fire, 0.05f);
+            timer.Invoke(cancel, 0.05f);
+            timer.Cancel(cancel);
+            EngineHost.RunFrames(1);
+            Assert.Equal(0, fired);
+
+            Thread.Sleep(100);
+            EngineHost.RunFrames(2);
+            Assert.Equal((1, 0), (fired, cancelled));
+        }
+
+        [Fact]
+        public void EveryPauseOfTheBootedGameSchedulesTheSameReminders()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            EngineHost.Pause(true);
+            var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
+            EngineHost.Pause(false);
+            EngineHost.Pause(true);
+
+            Assert.Contains("PUSH_RETENTION", first);
+            Assert.Contains("PUSH_DAILY_REWARD", first);
+            Assert.Equal(first, LocalNotificationService.Scheduled.Select(n => n.Message));
+        }
+
+        [Fact]
+        public void APooledEffectReusedByAnotherCharacterSpansThatCharactersMountPoints()
+        {
+            Engine.Start();
+            var sparks = Sparks();
+            var leo = BuildCharacter("Leo", sparks);
+            var tig = BuildCharacter("Tig", sparks);
+            GameObject[] Points(FXContainer c) => new[] { c.transform.Find("Hand").gameObject, c.transform.Find("Foot").gameObject };
+
+            leo.Play("Sparks", Points(leo));
+            var fx = leo.GetComponentInChildren<StretchFX>();
+            leo.Stop("Sparks");
+            tig.Play("Sparks", Points(tig));
+
+            Assert.Same(fx, tig.GetComponentInChildren<StretchFX>());
+            Assert.Same(Points(tig)[1].transform, fx.GetMountPoint(1));
+        }
+
+        [Fact]
+        public void SoundDeviceAndPlaylistOutliveTheBootSceneAndTheLocationPicksItsMusic()
+        {
+            Engine.Start();
+            Host.Program.Start();
+            var prefab = EngineHost.BuildPrefab("MasterAudio", go => go.AddComponent<MasterAudio>());
+            var boot = new GameObject("SoundController");
+            boot.SetActive(false);
+            Engine.Set(boot.AddComponent<SoundController>(), "_soundControllerPrefab", prefab);
+            var playlist = new GameObject("PlaylistController").AddComponent<PlaylistController>();
+            Engine.Set(boot.AddComponent<MusicController>(), "_playlistController", playlist);
+            boot.SetActive(true);
+
+            EngineHost.RunSeconds(21);
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.NotNull(GameObject.Find("MasterAudio(Clone)"));
+            Assert.True(playlist);
+            Assert.Equal("LOC_Glade", playlist.PlaylistName);
+        }
+
+        [Fact]
+        public void AnimatorStatesPlayTheirSoundAndPooledEffectFromSavedSettings()
+        {
+            Engine.Start();
+            new SceneObjectBuilder();
+            BuildMasterAudio("Tap");
+            var (animator, sparks) = BuildAnimatedCharacter("<CharacterAnimationControllerXmlProxy Name=\"Leo\">" +
+                "<AudioEvents><AudioEvent AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.2\" TimeToStop=\"-1\" Sound=\"Tap\"/></AudioEvents>" +
+                "<CompositeFXEvents><CompositeFX AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.5\" TimeToStop=\"-1\" FXName=\"Sparks\" MountPoints=\"Hand Foot\"/></CompositeFXEvents>" +
+                "</CharacterAnimationControllerXmlProxy>");
+            animator.stateLength = 3f;
+
+            animator.Play("Walk");
+            EngineHost.RunSeconds(1f);
+            Assert.True(Sound.Tap.IsPlaying());
+            Assert.False(GameObject.Find("Hand").GetComponentInChildren<PrefabFX>());
+
+            EngineHost.RunSeconds(1f);
+            var fx = GameObject.Find("Hand").GetComponentInChildren<StretchFX>();
+            Assert.Equal("Foot", fx.GetMountPoint(1).name);
+            Assert.True(fx.GetComponent<ParticleSystem>().isPlaying);
+
+            // Leaving the state stops both; the effect goes back to the pool and is reused next time.
+            animator.Play("Idle");
+            EngineHost.RunFrames(2);
+            Assert.False(Sound.Tap.IsPlaying());
+            Assert.False(fx.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("Hand").GetComponentInChildren<StretchFX>());
+            animator.Play("Walk");
+            EngineHost.RunSeconds(2f);
+            Assert.Same(fx, GameObject.Find("Hand").GetComponentInChildren<StretchFX>());
+            Assert.NotSame(sparks, fx.gameObject);
+        }
+
+        /// <summary>Boots the game with the CDN (and the address it pings) on a local server holding these files; returns the data folder.</summary>
+        private string BootWithCdn(Dictionary<string, string> files)
+        {
+            var folder = Engine.Start();
+            Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
+            Application.systemLanguage = SystemLanguage.English;
+            Host.Program.Start();
+            EngineHost.RunSeconds(21);
+            return folder;
+        }
+
+        [Fact]
+        public void BootDownloadsNewerTextsQuestsAndTuningFromTheCdn()
+        {
+            var quest = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Quests/LOC_Glade/Main.txt")) + "\n";
+            var folder = BootWithCdn(new Dictionary<string, string>
+            {
+                ["Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                ["Localization/Localization.txt"] = "{\"English\":{\"MESSAGE_NO_INTERNET\":\"Offline!\"}}",
+                ["CharactersEnergySettings.xml"] = "<Characters><Character Type=\"Leo\" TimeToFullRecover=\"77\"/></Characters>",
+                ["OfferSettings.xml"] = "<OfferSettings DaysToShow=\"9\"/>",
+                ["ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                ["Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+                ["Quests/LOC_Glade/Main.txt"] = quest,
+            });
+
+            Assert.Equal("Offline!", Localization.Get("MESSAGE_NO_INTERNET"));
+            var model = ((UnityDI.Container) SceneObject.Builder).Resolve<GameModel>();
+            Assert.Equal(77f, model.GameState.Characters.Single(c => c.CharacterType == CharacterType.Leo).Energy.TimeToFullRecover);
+            Assert.Equal(9, model.GameState.DiscountOfferInfo.DaysToShow);
+            ChestOfferTools.GetChestOfferSettings(out var days, out var n);
+            Assert.Equal((5, 7), (days, n));
+            Assert.Equal(quest, File.ReadAllText(Path.Combine(folder, "persistent/Quests/LOC_Glade/Main.txt")));
+            Assert.Contains("\"LOC_Glade/Main\":2", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+
+        [Fact]
+        public void FailedCdnDownloadsKeepTheOldVersionsSoTheNextBootRetries()
+        {
+            var folder = BootWithCdn(new Dictionary<string, string>
+            {
+                ["Localization/LocalizationVersionUnicode.txt"] = "{\"VersionsData\":{\"Localization/Localization\":2}}",
+                ["CharactersEnergySettings.xml"] = "<Characters/>",
+                ["OfferSettings.xml"] = "<OfferSettings/>",
+                ["ChestOfferSettings.xml"] = "<ChestOfferSettings Days=\"5\" N=\"7\"/>",
+                ["Quests/QuestsVersion.txt"] = "{\"Versions\":{\"LOC_Glade/Main\":2}}",
+            });
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.Contains("\":1", File.ReadAllText(Path.Combine(folder, "persistent/Localization/LocalizationVersion.txt")));
+            Assert.Contains("\"LOC_Glade/Main\":1", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+    }
+}
