@@ -14,13 +14,22 @@ namespace Host
     /// </summary>
     internal static class LocationJobs
     {
-        public static void Register()
+        public static Object[] Windows()
         {
-            EngineHost.RegisterAssetBundle("ui.unity3d",
+            return new Object[]
+            {
                 Window<ConfimWindow>("ConfimCharacterWindow", "Confim", "Cancel"),
                 Window<MotherCallingWindow>("MotherCalling"),
                 Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
-                Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"));
+                Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"),
+            };
+        }
+
+        /// <summary>
+        /// The forest's quest-UI bundle (its quests have no briefing).
+        /// </summary>
+        public static void Register()
+        {
             EngineHost.RegisterAssetBundle("loc_forest_questsui.unity3d");
         }
 

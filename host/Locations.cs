@@ -60,6 +60,8 @@ namespace Host
             Interactive<UserInputReleaseInteractiveObject>(SceneInteractiveObjects.Plant, 2);
             Interactive<VisualObject>(SceneInteractiveObjects.WakeFlower, 4);
             LocationJobs.BuildLocation(location);
+            AlbumJobs.SecretChest(6);
+            MinigameWindows.StartPoint(MiniGame.Labyrinth_Leo, SceneInteractiveObjects.MinigameGlade, -6);
         }
 
         private static void Interactive<T>(SceneInteractiveObjects id, float x, params (string, object)[] set) where T : VisualObject
