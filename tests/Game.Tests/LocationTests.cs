@@ -166,4 +166,42 @@ public class LocationTests
         Assert.Equal(CharacterType.Leo, view.CharacterType);
         Assert.True(Vector3.Distance(walked, view.transform.position) < 0.01f);
     }
+
+    /// <summary>
+    /// Restarts 1 s into a 4 s offer and again 1 s into its 4 s flashing: the button flashes from
+    /// the offer's end and the offer stops at its end plus ExtraLife, counted from its start.
+    /// </summary>
+    [Fact]
+    public void ResumedDiscountOfferFlashesAndStopsOnItsOwnSchedule()
+    {
+        StartTests.Boot();
+        EngineHost.Tap(Find("DebugUnlockDiscountOffer"));
+        Model.GameState.DiscountOfferInfo.Life = 4;
+        Model.GameState.DiscountOfferInfo.ExtraLife = 4;
+        Restart();
+        var start = Model.GameState.DiscountOfferInfo.StartTime;
+        Assert.NotEqual(DateTime.MinValue, start);
+
+        RunUntilClock(start.AddSeconds(1));
+        Restart();
+        RunUntilClock(start.AddSeconds(4.3));
+        Assert.Contains(new[] { 0.1f, 0.2f, 0.2f, 0.2f }, step => { EngineHost.RunSeconds(step); return !Find("DiscountOffer").transform.Find("Timer").gameObject.activeSelf; });
+
+        RunUntilClock(start.AddSeconds(5));
+        Restart();
+        RunUntilClock(start.AddSeconds(8.3));
+        EngineHost.RunFrames(2);
+        Assert.True(Model.GameState.DiscountOfferInfo.InCooldown);
+        Assert.False(Object.FindObjectOfType<GameplayInterface>().DiscountOfferGo.activeSelf);
+    }
+
+    /// <summary>Runs frames until the real clock, which the offer's timers follow, passes the time.</summary>
+    private static void RunUntilClock(DateTime utc)
+    {
+        while (DateTime.UtcNow < utc)
+        {
+            EngineHost.RunFrames(1);
+            System.Threading.Thread.Sleep(10);
+        }
+    }
 }

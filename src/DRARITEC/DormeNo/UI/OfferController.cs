@@ -184,9 +184,8 @@ namespace DRARITEC.DormeNo.UI
 
             _endOfferProgress = false;
 
-            // Flashing begins Life seconds from now, not from StartTime, so a resumed offer
-            // flashes later than its saved end.
-            RuntimeTimer.Invoke(StartFlash, GameModel.GameState.DiscountOfferInfo.Life);
+            // Flashing begins at the offer's end, also when a saved offer resumes.
+            RuntimeTimer.Invoke(StartFlash, (float)(_targetOfferTime - CurrentTimeProvider.CurrentTimeUtc).TotalSeconds);
 
             if (IsShowOfferOnStart)
             {
@@ -222,8 +221,6 @@ namespace DRARITEC.DormeNo.UI
                     (currentTime - GameModel.GameState.DiscountOfferInfo.StartTime).TotalSeconds <=
                     GameModel.GameState.DiscountOfferInfo.Life + GameModel.GameState.DiscountOfferInfo.ExtraLife)
                 {
-                    // On a resume in the flashing phase the full ExtraLife is waited again, not
-                    // just what remains of it.
                     StartFlash();
                 }
                 else if ((currentTime - GameModel.GameState.DiscountOfferInfo.StartTime).TotalSeconds > GameModel.GameState.DiscountOfferInfo.Life &&
@@ -295,8 +292,10 @@ namespace DRARITEC.DormeNo.UI
             //мигание иконки
             StartCoroutine(Flashing());
 
-            // ExtraLife is in seconds, like Life.
-            RuntimeTimer.Invoke(StopDiscountOffer, GameModel.GameState.DiscountOfferInfo.ExtraLife);
+            // The offer stops ExtraLife seconds (like Life, in seconds) after its end, also when
+            // a saved offer resumes while flashing.
+            var offer = GameModel.GameState.DiscountOfferInfo;
+            RuntimeTimer.Invoke(StopDiscountOffer, (float)(offer.StartTime.AddSeconds(offer.Life + offer.ExtraLife) - CurrentTimeProvider.CurrentTimeUtc).TotalSeconds);
         }
 
         /// <summary>
