@@ -2,6 +2,7 @@ using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.Interactivity.Character.AnimationEvents;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.UI;
 using Location = DRARITEC.DormeNo.Locations;
 
@@ -35,7 +36,7 @@ namespace Host
 
         /// <summary>
         /// The ground the characters stand on (a character with none under it is put back at the
-        /// portal), and the glade's exit to the forest: a trigger zone that runs the gate (no
+        /// portal), a rest point in a row for each character that is not active, and the glade's exit to the forest: a trigger zone that runs the gate (no
         /// minigame or comic asked) and then the exit.
         /// </summary>
         public static void BuildLocation(Location location)
@@ -43,6 +44,17 @@ namespace Host
             var ground = new GameObject("Terrain") { layer = LayerMask.NameToLayer("Ground") };
             ground.transform.position = new Vector3(0, -1, 0);
             ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+            for (var i = 4; i < 8; i++)
+            {
+                var point = new GameObject("RestPoint" + i);
+                point.AddComponent<NavMeshObstacle>();
+                point.AddComponent<HomePosition>().Location = location;
+            }
+            var rest = Object.FindObjectsOfType<HomePosition>();
+            for (var i = 0; i < rest.Length; i++)
+            {
+                rest[i].transform.position = new Vector3(-10.5f + 3 * i, 0, 6);
+            }
             if (location != Location.LOC_Glade)
             {
                 return;
@@ -59,8 +71,9 @@ namespace Host
         }
 
         /// <summary>
-        /// A character walks by its walk clip's root motion and turns while moving; resting, a tap
-        /// on it offers it as the active character.
+        /// A character walks by its walk clip's root motion and turns while moving. Once the tree
+        /// has fallen (when characters rest at the rest points), a tap on its zone (off while it
+        /// is active, and hidden with its graphics) offers it as the active character.
         /// </summary>
         public static void BuildCharacter(GameObject character, CharacterType type)
         {
@@ -68,9 +81,14 @@ namespace Host
             var animator = character.GetComponent<Animator>();
             animator.behaviours.Add(ScriptableObject.CreateInstance<RotationMode>());
             animator.defaultState = "Locomotion";
+            if (PlayerPrefs.GetInt("TreeIsFallen") != 1)
+            {
+                return;
+            }
             var rest = new GameObject("Rest");
-            rest.transform.SetParent(character.transform, false);
-            rest.AddComponent<BoxCollider>();
+            rest.transform.SetParent(character.transform.Find("Graphics"), false);
+            rest.AddComponent<SphereCollider>().radius = 1;
+            rest.AddComponent<SceneInteractiveZone>();
             rest.AddComponent<RestCharacterInteractive>().InteractiveObjectId = (SceneInteractiveObjects)System.Enum.Parse(typeof(SceneInteractiveObjects), type.ToString());
         }
 

@@ -33,7 +33,7 @@ public class LocationTests
         Assert.True(done());
     }
 
-    /// <summary>Hides the briefing, then drags a finger from the screen's centre, the way a player walks.</summary>
+    /// <summary>Hides the briefing, then drags a finger away from the screen's centre, the way a player walks.</summary>
     private static void Walk(float dx, float dy, int times)
     {
         if (((GameplayInterface)Ui.OpenedInterface).NpcWindow.IsBriefingVisible)
@@ -44,9 +44,12 @@ public class LocationTests
         var center = new Vector2(Screen.width / 2, Screen.height / 2);
         for (var i = 0; i < times && Touch() != null; i++)
         {
-            EngineHost.Drag(Touch(), center, center + new Vector2(dx, dy), 10);
+            EngineHost.Drag(Touch(), center + new Vector2(dx, dy) / 2, center + new Vector2(dx, dy), 10);
         }
     }
+
+    private static GameObject Resting(CharacterType type) =>
+        Object.FindObjectsOfType<DRARITEC.DormeNo.View.CharacterView>().Single(c => c.CharacterType == type).transform.Find("Graphics/Rest").gameObject;
 
     private static bool Loaded(string scene) =>
         SceneManager.GetActiveScene().name == scene && Ui.OpenedInterface is GameplayInterface && !Ui.IsSceneLoading;
@@ -203,5 +206,29 @@ public class LocationTests
             EngineHost.RunFrames(1);
             System.Threading.Thread.Sleep(10);
         }
+    }
+
+    [Fact]
+    public void TappingARestingCharacterOffersTheAlbumOrAsksToConfirmIt()
+    {
+        StartTests.Boot();
+        PlayerPrefs.SetInt("TreeIsFallen", 1);
+        Restart();
+        EngineHost.RunSeconds(20);
+        EngineHost.Tap(Resting(CharacterType.Kino));
+        EngineHost.RunSeconds(1);
+        Assert.NotNull(Object.FindObjectOfType<AlbumOfferWindow>());
+        EngineHost.Tap(Object.FindObjectOfType<AlbumOfferWindow>().transform.Find("Close").gameObject);
+        EngineHost.RunSeconds(1);
+
+        EngineHost.Tap(Resting(CharacterType.Yara));
+        EngineHost.RunSeconds(1);
+        Assert.Equal(CharacterType.Leo, Model.ActiveCharacter.CharacterType);
+        EngineHost.Tap(Object.FindObjectOfType<ConfimWindow>().transform.Find("Confim").gameObject);
+        EngineHost.RunSeconds(3);
+
+        Assert.Equal(CharacterType.Yara, Model.ActiveCharacter.CharacterType);
+        Assert.Equal(CharacterType.Yara, Object.FindObjectOfType<DRARITEC.DormeNo.View.LocationView>().ActiveCharacterView.CharacterType);
+        Assert.Null(Object.FindObjectOfType<ConfimWindow>());
     }
 }
