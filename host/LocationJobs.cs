@@ -1,8 +1,11 @@
+using System.Linq;
 using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.SpawnPoints;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.Interactivity.Character.AnimationEvents;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Location = DRARITEC.DormeNo.Locations;
 
@@ -23,6 +26,9 @@ namespace Host
                 Window<MotherCallingWindow>("MotherCalling"),
                 Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
                 Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"),
+                ChestOffer("ChestsOfferWindow"),
+                ChestOffer("ChestsOfferWindowInfo"),
+                ShopJobs.BuyMeWindow("MartikOfferWindow"),
             };
         }
 
@@ -36,8 +42,10 @@ namespace Host
 
         /// <summary>
         /// The ground the characters stand on (a character with none under it is put back at the
-        /// portal), a rest point in a row for each character that is not active, and the glade's exit to the forest: a trigger zone that runs the gate (no
-        /// minigame or comic asked) and then the exit.
+        /// portal), a rest point in a row for each character that is not active, the glade's exit
+        /// to the forest (a trigger zone that runs the gate, no minigame or comic asked, and then
+        /// the exit), and the glade's guest portal that offers Martik and, once he is bought,
+        /// leads to the forest.
         /// </summary>
         public static void BuildLocation(Location location)
         {
@@ -68,6 +76,14 @@ namespace Host
                 ("_targetLocation", Location.LOC_Forest), ("_testZoneExit", test));
             zone.OnEnter.AddListener(test.Exit);
             zone.OnEnter.AddListener(exit.Exit);
+
+            var portal = new GameObject("GuestPortal");
+            portal.transform.position = new Vector3(-8, 0, 0);
+            portal.AddComponent<BoxCollider>();
+            var spawn = Make.Add<CustomSpawnPoint>(portal, ("_baseLocation", Location.LOC_Forest));
+            var click = new UnityEvent();
+            click.AddListener(spawn.Click);
+            Make.Add<UserInputClickInteractiveObject>(portal, ("clickEvents", click));
         }
 
         /// <summary>
@@ -93,11 +109,35 @@ namespace Host
         }
 
         /// <summary>
-        /// The debug panel's button that unlocks the discount offer.
+        /// The debug panel's button that unlocks the discount offer, and the cross-promotion
+        /// buttons, one shown at a time.
         /// </summary>
         public static void BuildGameplay(GameObject go, GameplayInterface gameplay)
         {
             Make.Button("DebugUnlockDiscountOffer", go.transform, gameplay, "DebugUnlockDiscountOffer");
+            var apps = Make.Ui("AppsMult", go.transform, true, 0);
+            var offers = new[] { "MultOffer1", "MultOffer2" }.Select(name =>
+            {
+                var offer = Make.Ui(name, apps.transform, true, 0).AddComponent<MultOffer>();
+                Make.Button("Show", offer.transform, offer, "ShowMultBanner");
+                return offer.gameObject.AddComponent<Animator>();
+            }).ToArray();
+            Make.Add<AppsMultController>(apps, ("_btns", offers), ("_time", 60f));
+        }
+
+        /// <summary>
+        /// The album's chest offer (the name tells the offer from the plain info): a buy button
+        /// with the chest's price.
+        /// </summary>
+        private static GameObject ChestOffer(string name)
+        {
+            return Make.Template(name, go =>
+            {
+                var window = go.AddComponent<BuyChest>();
+                Make.Button("Close", go.transform, window, "Close");
+                var product = Make.Ui("Chest", go.transform, true, 0).AddComponent<BuyProduct>();
+                Make.Add<BuyChest>(go, ("_buyProduct", Make.Add<BuyProduct>(product.gameObject, ("_buyButton", Make.Button("Buy", product.transform, product, "BuyMe").gameObject))));
+            });
         }
 
         private static GameObject Window<T>(string name, params string[] buttons) where T : Component

@@ -25,9 +25,9 @@ namespace Host
         /// <summary>
         /// One character's offer: its buy button and the buy-all button.
         /// </summary>
-        private static GameObject BuyMeWindow()
+        internal static GameObject BuyMeWindow(string name = "BuyMeWindow")
         {
-            return Make.Template("BuyMeWindow", go =>
+            return Make.Template(name, go =>
             {
                 var window = go.AddComponent<BuyCharacter>();
                 Make.Button("Close", go.transform, window, "Cancel");

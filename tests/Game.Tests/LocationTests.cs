@@ -73,6 +73,24 @@ public class LocationTests
     }
 
     [Fact]
+    public void TheGuestPortalOffersItsUnboughtCharacterAndLeadsNowhere()
+    {
+        StartTests.Boot();
+        PlayerPrefs.SetInt("TreeIsFallen", 1);
+        Restart();
+        EngineHost.RunSeconds(20);
+        EngineHost.Tap(Find("GuestPortal"));
+        EngineHost.RunSeconds(1);
+        var offer = Object.FindObjectsOfType<BuyCharacter>().Single();
+        Assert.Equal("MartikOfferWindow(Clone)", offer.name);
+
+        EngineHost.Tap(offer.transform.Find("Close").gameObject);
+        EngineHost.RunSeconds(3);
+        Assert.True(Loaded("LOC_Glade"));
+        Assert.False(DRARITEC.DormeNo.SpawnPoints.CustomSpawnPoint.IsUsingCustomSpawnPoint);
+    }
+
+    [Fact]
     public void DraggingWalksTheActiveCharacterAndTappingAnObjectUsesIt()
     {
         StartTests.Boot();
