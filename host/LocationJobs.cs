@@ -42,10 +42,9 @@ namespace Host
 
         /// <summary>
         /// The ground the characters stand on (a character with none under it is put back at the
-        /// portal), a rest point in a row for each character that is not active, the glade's exit
-        /// to the forest (a trigger zone that runs the gate, no minigame or comic asked, and then
-        /// the exit), and the glade's guest portal that offers Martik and, once he is bought,
-        /// leads to the forest.
+        /// portal), a rest point in a row for each character that is not active, the exits between
+        /// the glade and the forest (the way back asks for Leo's labyrinth), and the glade's guest
+        /// portal that offers Martik and, once he is bought, leads to the forest.
         /// </summary>
         public static void BuildLocation(Location location)
         {
@@ -65,17 +64,10 @@ namespace Host
             }
             if (location != Location.LOC_Glade)
             {
+                Exit("ExitToGlade", Location.LOC_Glade, MiniGame.Labyrinth_Leo);
                 return;
             }
-            var gate = new GameObject("ExitToForest");
-            gate.transform.position = new Vector3(6, 0, 0);
-            gate.AddComponent<SphereCollider>().isTrigger = true;
-            var zone = Make.Add<SceneInteractiveZone>(gate);
-            var test = Make.Add<TestZoneExit>(gate, ("_transition", new TestZoneExit.Transition { TransitionId = TestZoneExit.TransitionBetweenLocations.BetweenGladeAndForest }));
-            var exit = Make.Add<LocationExit>(Make.Ui("LocationExit", gate.transform, true, 0),
-                ("_targetLocation", Location.LOC_Forest), ("_testZoneExit", test));
-            zone.OnEnter.AddListener(test.Exit);
-            zone.OnEnter.AddListener(exit.Exit);
+            Exit("ExitToForest", Location.LOC_Forest, MiniGame.None);
 
             var portal = new GameObject("GuestPortal");
             portal.transform.position = new Vector3(-8, 0, 0);
@@ -84,6 +76,22 @@ namespace Host
             var click = new UnityEvent();
             click.AddListener(spawn.Click);
             Make.Add<UserInputClickInteractiveObject>(portal, ("clickEvents", click));
+        }
+
+        /// <summary>
+        /// A trigger zone that runs the gate between the glade and the forest (which asks for the
+        /// minigame, if any, before letting the character through) and then the exit.
+        /// </summary>
+        private static void Exit(string name, Location target, MiniGame game)
+        {
+            var gate = new GameObject(name);
+            gate.transform.position = new Vector3(6, 0, 0);
+            gate.AddComponent<SphereCollider>().isTrigger = true;
+            var zone = Make.Add<SceneInteractiveZone>(gate);
+            var test = Make.Add<TestZoneExit>(gate, ("_miniGame", game), ("_transition", new TestZoneExit.Transition { TransitionId = TestZoneExit.TransitionBetweenLocations.BetweenGladeAndForest }));
+            var exit = Make.Add<LocationExit>(Make.Ui("LocationExit", gate.transform, true, 0), ("_targetLocation", target), ("_testZoneExit", test));
+            zone.OnEnter.AddListener(test.Exit);
+            zone.OnEnter.AddListener(exit.Exit);
         }
 
         /// <summary>

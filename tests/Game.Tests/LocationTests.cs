@@ -73,6 +73,28 @@ public class LocationTests
     }
 
     [Fact]
+    public void TheForestsExitAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    {
+        StartTests.Boot();
+        Walk(300, 0, 5);
+        RunUntil(() => Loaded("LOC_Forest"));
+        EngineHost.RunSeconds(2);
+        Walk(300, 0, 5);
+        Assert.NotNull(Object.FindObjectOfType<ChallengeWindow>());
+        Assert.Equal("LOC_Forest", SceneManager.GetActiveScene().name);
+
+        EngineHost.Tap(Object.FindObjectOfType<ChallengeWindow>().transform.Find("Cancel").gameObject);
+        EngineHost.RunSeconds(1);
+        var gate = Find("ExitToGlade");
+        Assert.True(Vector3.Distance(gate.transform.position, Model.ActiveCharacter.Position) > gate.GetComponent<SphereCollider>().radius);
+        Assert.False(PlayerPrefs.HasKey("BetweenGladeAndForestIsPassed"));
+
+        Walk(300, 0, 5);
+        EngineHost.Tap(Object.FindObjectOfType<ChallengeWindow>().transform.Find("Confirm").gameObject);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Labyrinth_Leo");
+    }
+
+    [Fact]
     public void TheGuestPortalOffersItsUnboughtCharacterAndLeadsNowhere()
     {
         StartTests.Boot();
