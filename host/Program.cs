@@ -32,16 +32,21 @@ namespace Host
             EngineHost.Quit();
         }
 
-        /// <summary>
-        /// Resets the engine, registers what the game loads by name, loads the boot scene and runs
-        /// one frame.
-        /// </summary>
         public static void Start()
         {
             EngineHost.Reset();
+            Boot();
+        }
+
+        /// <summary>
+        /// Registers what the game loads by name, loads the first scene and runs two frames (the
+        /// first scene loads the boot scene).
+        /// </summary>
+        public static void Boot()
+        {
             Scenes.Register();
-            SceneManager.LoadScene(Scenes.Boot);
-            EngineHost.RunFrames(1);
+            SceneManager.LoadScene(Services.Preload);
+            EngineHost.RunFrames(2);
         }
 
         public static void Run(string line)

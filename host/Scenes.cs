@@ -19,13 +19,14 @@ namespace Host
     /// </summary>
     internal static class Scenes
     {
-        public const string Boot = "Boot";
+        public const string Boot = "_Start";
 
         public static void Register()
         {
             EngineHost.RegisterScene(Boot, BuildBoot);
             Bundles.Register();
             Locations.Register();
+            Services.Register();
         }
 
         private static void BuildBoot()
@@ -68,6 +69,7 @@ namespace Host
                     Make.Template<LoadingInterface>("GameLogoInterface"),
                     Make.Template<HeadphonesAdviseInterface>("Headphones_Advise"),
                 }));
+            Services.Build(ui);
         }
 
         private static Fader Fader(string name)

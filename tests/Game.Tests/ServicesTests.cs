@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
@@ -250,11 +251,8 @@ namespace Game.Tests
         public void AnalyticsStartWithTheBootSceneAndAnUnpaidPurchaseReportsNoRevenue()
         {
             Engine.Start();
-            Host.Program.Start();
             var log = CaptureLog();
-            new GameObject("Flurry").AddComponent<FlurryAnalitycs>();
-            new GameObject("AppsFlyer").AddComponent<AppsFlyerManager>();
-            EngineHost.RunFrames(2);
+            Host.Program.Boot();
             Assert.Contains("[Flurry stand-in] StartSession", log);
             Assert.Contains("[AppsFlyer stand-in] init AppsFlyerTrackerCallbacks", log);
 
@@ -293,33 +291,19 @@ namespace Game.Tests
             "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}";
 
         /// <summary>
-        /// A second launch (not the first run) with the banner service on a local server, and
-        /// QuaroLor as the boot scene holds it: its banner prefab and root; runs one second.
+        /// A second launch (not the first run) of the game with the banner service on a local
+        /// server; runs one second.
         /// </summary>
         private QuaroLorMain StartQuaroLor(Dictionary<string, string> files)
         {
             Engine.Start();
             PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
             Serve(files, "ads.example");
-            var view = EngineHost.BuildPrefab("Banner", go =>
-            {
-                var picture = new GameObject("Picture");
-                picture.transform.SetParent(go.transform);
-                picture.AddComponent<Button>();
-                var close = new GameObject("Close").AddComponent<Button>();
-                close.transform.SetParent(go.transform);
-                var banner = go.AddComponent<BannerView>();
-                Engine.Set(banner, "_picture", picture.AddComponent<Image>());
-                Engine.Set(banner, "_closeButton", close);
-            });
-            var root = new GameObject("QuaroLor");
-            root.SetActive(false);
-            var quaroLor = root.AddComponent<QuaroLorMain>();
-            Engine.Set(quaroLor, "_bannerPrefab", view);
-            Engine.Set(quaroLor, "_bannerRoot", root.transform);
-            root.SetActive(true);
+            // An earlier boot in this process, reset mid-download, may have left the download flag set.
+            typeof(QuaroLorMain).Assembly.GetType("QuaroLor.FrequencySettings").GetField("_updateInProgress", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Host.Program.Boot();
             EngineHost.RunSeconds(1);
-            return quaroLor;
+            return QuaroLorMain.Instance;
         }
 
         [Fact]
@@ -366,8 +350,7 @@ namespace Game.Tests
         {
             Engine.Start();
             Application.targetFrameRate = -1;
-            Host.Program.Start();
-            new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            Host.Program.Boot();
             EngineHost.RunSeconds(21);
 
             Assert.Equal(60, Application.targetFrameRate);
@@ -436,9 +419,8 @@ namespace Game.Tests
             var boot = new GameObject("SoundController");
             boot.SetActive(false);
             Engine.Set(boot.AddComponent<SoundController>(), "_soundControllerPrefab", prefab);
-            var playlist = new GameObject("PlaylistController").AddComponent<PlaylistController>();
-            Engine.Set(boot.AddComponent<MusicController>(), "_playlistController", playlist);
             boot.SetActive(true);
+            var playlist = UnityEngine.Object.FindObjectOfType<PlaylistController>();
 
             EngineHost.RunSeconds(21);
 

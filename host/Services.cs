@@ -1,0 +1,49 @@
+using DarkTonic.MasterAudio;
+using DRARITEC.DormeNo.Audio;
+using DRARITEC.Unity.Platform;
+using QuaroLor;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The first scene (the storage permission, which then loads the boot scene) and the boot
+    /// scene's services: quality, music, cross-promotion banners, AppsFlyer.
+    /// </summary>
+    internal static class Services
+    {
+        public const string Preload = "Preload";
+
+        public static void Register()
+        {
+            EngineHost.RegisterScene(Preload, () => new GameObject("PreloadPermission").AddComponent<PreloadPermission>());
+        }
+
+        public static void Build(GameObject ui)
+        {
+            new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            // Under the UI, so it outlives the boot scene; the playlist is a root object it keeps.
+            var music = new GameObject("Music");
+            music.transform.SetParent(ui.transform, false);
+            Make.Add<MusicController>(music, ("_playlistController", new GameObject("PlaylistController").AddComponent<PlaylistController>()));
+            music.AddComponent<VolumeController>();
+            var quaroLor = new GameObject("QuaroLor");
+            quaroLor.AddComponent<AppodealAdapter>();
+            Make.Add<QuaroLorMain>(quaroLor, ("_bannerPrefab", Banner()), ("_bannerRoot", ui.transform));
+            new GameObject("AppsFlyer").AddComponent<AppsFlyerManager>();
+        }
+
+        private static GameObject Banner()
+        {
+            return Make.Template("Banner", go =>
+            {
+                var picture = Make.Ui("Picture", go.transform).AddComponent<Image>();
+                picture.gameObject.AddComponent<Button>();
+                var close = Make.Ui("Close", go.transform, true, 100);
+                close.AddComponent<Image>();
+                Make.Add<BannerView>(go, ("_picture", picture), ("_closeButton", close.AddComponent<Button>()));
+            });
+        }
+    }
+}
