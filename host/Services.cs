@@ -9,7 +9,7 @@ namespace Host
 {
     /// <summary>
     /// The first scene (the storage permission, which then loads the boot scene) and the boot
-    /// scene's services: quality, music, cross-promotion banners, AppsFlyer.
+    /// scene's services: quality, music, cross-promotion banners, AppsFlyer, the debug HUD.
     /// </summary>
     internal static class Services
     {
@@ -32,6 +32,25 @@ namespace Host
             quaroLor.AddComponent<AppodealAdapter>();
             Make.Add<QuaroLorMain>(quaroLor, ("_bannerPrefab", Banner()), ("_bannerRoot", ui.transform));
             new GameObject("AppsFlyer").AddComponent<AppsFlyerManager>();
+            Make.Add<HUDMenu>(new GameObject("HUDMenu"), ("menuSkin", ScriptableObject.CreateInstance<GUISkin>()), ("components", new[]
+            {
+                Widget("FPS", Make.Template<HUDWidget.FPS>("FPS")),
+                Widget("Heap", Make.Template<HUDWidget.Heap>("Heap")),
+                Widget("Console", Make.Template<HUDWidget.Console>("Console",
+                    ("consoleSkin", ScriptableObject.CreateInstance<GUISkin>()),
+                    ("buttonStyle", new GUIStyle()),
+                    ("scrollViewStyle", new GUIStyle()),
+                    ("consoleText", new GUIStyle()),
+                    ("outputColor", new HUDWidget.Console.OutputColor()))),
+            }));
+        }
+
+        /// <summary>
+        /// A debug HUD widget, on from the start (the menu's toggles can't be pressed here).
+        /// </summary>
+        private static HUDComponents Widget(string name, Component prefab)
+        {
+            return new HUDComponents { button_name = name, prefab = prefab.transform, isActive = true };
         }
 
         private static GameObject Banner()

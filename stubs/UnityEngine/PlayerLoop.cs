@@ -1,4 +1,4 @@
-// Engine stand-in: the object registry and the player loop (Awake/OnEnable/Start, the updates, coroutines, destroys).
+// Engine stand-in: the object registry and the player loop (Awake/OnEnable/Start, the updates, OnGUI, coroutines, destroys).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,6 +173,7 @@ namespace UnityEngine
             Coroutines.Resume("update");
             Modules.AfterUpdate();
             foreach (var c in Live()) if (c._started && c._live) c.DoLateUpdate();
+            foreach (var c in Live()) if (c._started && c._live && c is MonoBehaviour) Messages.Send(c, "OnGUI");
             Coroutines.Resume("end");
 
             foreach (var (obj, at) in _timedDestroys.Where(d => d.at <= Time.time).ToArray())

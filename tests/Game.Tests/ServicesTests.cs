@@ -268,6 +268,24 @@ namespace Game.Tests
             Assert.DoesNotContain(log, l => l.Contains("af_revenue"));
         }
 
+        private static object Private(object target, string field) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+
+        [Fact]
+        public void DebugHudOfTheBootSceneMeasuresTheFrameRateAndCollectsTheLogWithoutErrors()
+        {
+            Engine.Start();
+            Host.Program.Boot();
+            Debug.LogWarning("tree fell");
+            EngineHost.RunSeconds(1);
+
+            Assert.Equal("30.0", Private(UnityEngine.Object.FindObjectOfType<HUDWidget.FPS>(), "sFPS"));
+            var console = UnityEngine.Object.FindObjectOfType<HUDWidget.Console>();
+            Assert.Contains(((System.Collections.IEnumerable) Private(console, "logResults")).Cast<object>(), l => (string) Private(l, "message") == "tree fell");
+            // The widgets' OnGUI ran each frame; an exception there would count as an error.
+            Assert.Equal(0, Private(console, "errorCount"));
+        }
+
         [Fact]
         public void AppodealTakesTheFirstConfigTheCdnHasAndKeepsItsIntervals()
         {
