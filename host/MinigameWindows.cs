@@ -63,7 +63,7 @@ namespace Host
             var animator = go.AddComponent<Animator>();
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
             var animationEvent = ScriptableObject.CreateInstance<MechanimAnimationEvent>();
-            Minigames.Set(animationEvent, "_frameToRaiseEvent", eventFrame);
+            Make.Set(animationEvent, "_frameToRaiseEvent", eventFrame);
             animator.behaviours.Add(animationEvent);
             return animator;
         }

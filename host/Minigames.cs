@@ -14,6 +14,7 @@ using DRARITEC.DormeNo.Minigames.TRC;
 using DRARITEC.UserInput;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Make;
 
 namespace Host
 {
@@ -78,22 +79,6 @@ namespace Host
             var root = Make.Ui(name, null, false);
             root.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             return root;
-        }
-
-        public static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            return Make.Ui(name, parent.transform, true, 100).AddComponent<T>();
-        }
-
-        /// <summary>Sets a serialized field, declared on the type or a base type.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            Make.Field(target.GetType(), field).SetValue(target, value);
-        }
-
-        public static object Get(object target, string field)
-        {
-            return Make.Field(target.GetType(), field).GetValue(target);
         }
 
         private static ScorePanel ScorePanel(GameObject parent)

@@ -14,8 +14,8 @@ namespace Game.Tests
             var go = new GameObject("fader", typeof(RectTransform));
             var image = go.AddComponent<Image>();
             var tween = go.AddComponent<TweenAlpha>();
-            Engine.Set(tween, "_tweenDelay", 1f);
-            Engine.Set(tween, "_tweenTime", 0.5f);
+            Host.Make.Set(tween, "_tweenDelay", 1f);
+            Host.Make.Set(tween, "_tweenTime", 0.5f);
             int completed = 0;
             tween.OnComplete(() => completed++);
             EngineHost.RunFrames(1);

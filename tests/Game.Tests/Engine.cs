@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using System.IO;
-using System.Reflection;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 
 namespace Game.Tests
 {
-    /// <summary>Test setup: a fresh engine over a fresh data folder, and the inspector's part (serialized fields).</summary>
+    /// <summary>Test setup: a fresh engine over a fresh data folder, the log, and a local server.</summary>
     internal static class Engine
     {
         public static string Start()
@@ -22,38 +21,77 @@ namespace Game.Tests
             return folder;
         }
 
-        public static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-
-        /// <summary>A local HTTP server answering the given paths (404 otherwise); GAME_HOST_MAP points the names at it.</summary>
-        public static HttpListener Serve(Dictionary<string, string> files, params string[] hosts)
+        /// <summary>The log lines from now until the next reset.</summary>
+        public static List<string> CaptureLog()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint) probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            Task.Run(async () =>
+            var log = new List<string>();
+            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
+            return log;
+        }
+
+        /// <summary>The sound device: a MasterAudio object with one child group per name.</summary>
+        public static void Sounds(params string[] groups)
+        {
+            var masterAudio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
+            foreach (var name in groups)
             {
-                while (server.IsListening)
+                new GameObject(name, typeof(MasterAudioGroup)).transform.SetParent(masterAudio.transform);
+            }
+        }
+
+        /// <summary>
+        /// An HTTP server on 127.0.0.1 that GAME_HOST_MAP names for the hosts; answers each path with
+        /// the body given (404 for null) and records the paths asked. Stopped and unmapped on
+        /// dispose.
+        /// </summary>
+        public sealed class LocalServer : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly List<string> Asked = new List<string>();
+
+            public LocalServer(Dictionary<string, string> files, params string[] hosts)
+                : this(path => files.TryGetValue(path, out var body) ? body : null, hosts)
+            {
+            }
+
+            public LocalServer(Func<string, string> answer, params string[] hosts)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                _listener.Start();
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", string.Join(",", Array.ConvertAll(hosts, h => h + "=127.0.0.1:" + port)));
+                Task.Run(() =>
                 {
-                    var context = await server.GetContextAsync();
-                    if (files.TryGetValue(context.Request.Url.AbsolutePath, out var text))
+                    while (_listener.IsListening)
                     {
-                        var bytes = Encoding.UTF8.GetBytes(text);
+                        HttpListenerContext context;
+                        try
+                        {
+                            context = _listener.GetContext();
+                        }
+                        catch (HttpListenerException)
+                        {
+                            return;
+                        }
+                        var path = context.Request.Url.AbsolutePath;
+                        lock (Asked) Asked.Add(path);
+                        var body = answer(path);
+                        context.Response.StatusCode = body == null ? 404 : 200;
+                        var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
                         context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
                     }
-                    else
-                    {
-                        context.Response.StatusCode = 404;
-                    }
-                    context.Response.Close();
-                }
-            });
-            Environment.SetEnvironmentVariable("GAME_HOST_MAP", string.Join(",", hosts.Select(h => h + "=127.0.0.1:" + port)));
-            return server;
+                });
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
+                _listener.Close();
+            }
         }
     }
 }

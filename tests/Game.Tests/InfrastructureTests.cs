@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Text;
 using DRARITEC.Album;
 using DRARITEC.Banner;
@@ -12,6 +10,7 @@ using DRARITEC.State;
 using DRARITEC.TimeManagement;
 using DRARITEC.UI;
 using DRARITEC.Zalravio.Animation;
+using Game.Tests;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,17 +19,10 @@ using Xunit;
 
 public class InfrastructureTests
 {
-    private static void NewEngine()
-    {
-        EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "InfrastructureTests", Guid.NewGuid().ToString());
-        EngineHost.Reset();
-        Application.systemLanguage = SystemLanguage.English;
-    }
-
     [Fact]
     public void BuildUpFillsSceneObjectThroughSingletonsThatDependOnIt()
     {
-        NewEngine();
+        Engine.Start();
         var builder = new SceneObjectBuilder();
         var go = new GameObject("UIController");
         go.SetActive(false);
@@ -65,7 +57,7 @@ public class InfrastructureTests
     [Fact]
     public void EffectEndsWhenAnimatorLeavesActionState()
     {
-        NewEngine();
+        Engine.Start();
         new SceneObjectBuilder();
         var go = new GameObject("Effect");
         var animator = go.AddComponent<Animator>();
@@ -89,20 +81,27 @@ public class InfrastructureTests
     [Fact]
     public void QuestTextComesFromDownloadedTableInDeviceLanguage()
     {
-        NewEngine();
+        Engine.Start();
         Localization.UpdateLocalizationFile(Encoding.UTF8.GetBytes(
             "{\"English\":{\"QUEST_BERRIES\":\"Find the berries\"},\"Russian\":{\"QUEST_BERRIES\":\"Найди ягоды\"}}"));
         var go = new GameObject("QuestContent");
         var text = go.AddComponent<Text>();
         var content = go.AddComponent<QuestWindowContent>();
 
-        Application.systemLanguage = SystemLanguage.Russian;
-        content.Init("QUEST_BERRIES");
-        Assert.Equal("Найди ягоды", text.text);
+        try
+        {
+            Application.systemLanguage = SystemLanguage.Russian;
+            content.Init("QUEST_BERRIES");
+            Assert.Equal("Найди ягоды", text.text);
 
-        Application.systemLanguage = SystemLanguage.German;
-        content.Init("QUEST_BERRIES");
-        Assert.Equal("Find the berries", text.text);
+            Application.systemLanguage = SystemLanguage.German;
+            content.Init("QUEST_BERRIES");
+            Assert.Equal("Find the berries", text.text);
+        }
+        finally
+        {
+            Application.systemLanguage = SystemLanguage.English;
+        }
 
         content.Init("QUEST_UNKNOWN");
         Assert.Equal("QUEST_UNKNOWN", text.text);

@@ -16,7 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Host.Minigames;
+using static Host.Make;
 
 namespace Game.Tests
 {
@@ -59,16 +59,6 @@ namespace Game.Tests
             PlayerPrefs.SetInt(game + "TutorialCompleted", 1);
         }
 
-        /// <summary>The sound groups whose end a game waits for.</summary>
-        private static void Sounds(params string[] groups)
-        {
-            var audio = new GameObject("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
-            foreach (var group in groups)
-            {
-                Child<DarkTonic.MasterAudio.MasterAudioGroup>(audio.gameObject, group);
-            }
-        }
-
         private void PlayUntilDone(int seconds)
         {
             for (int i = 0; i < seconds && _done == 0; i++)
@@ -80,7 +70,7 @@ namespace Game.Tests
 
         private int SavedScore(MiniGame game) => _model.GameState.Games.First(g => g.MiniGameType == game).Score;
 
-        private static T Get<T>(object target, string field) => (T)Host.Minigames.Get(target, field);
+        private static T Get<T>(object target, string field) => (T)Host.Make.Get(target, field);
 
         /// <summary>The engine's part of an animator: enters the state, then leaves it on the next frame.</summary>
         private static void PlayState(Animator animator, string state)
@@ -178,7 +168,7 @@ namespace Game.Tests
             var labyrinth = Build<Labyrinth>(MiniGame.Labyrinth_Leo);
             _builder.RegisterInstance(labyrinth);
             var pad = labyrinth.transform.Find("Pad").gameObject;
-            var back = Host.Minigames.Child<DRARITEC.DormeNo.UI.MiniGameInterface>(labyrinth.gameObject, "Interface");
+            var back = Child<DRARITEC.DormeNo.UI.MiniGameInterface>(labyrinth.gameObject, "Interface");
             labyrinth.gameObject.SetActive(true);
             EngineHost.RunSeconds(1);
 
@@ -223,7 +213,7 @@ namespace Game.Tests
         public void FindPath_TurningTheTileLetsTheSquirrelRunUntilTimeRunsOut()
         {
             Services(MiniGame.FindPath);
-            Sounds("FindpathFail");
+            Engine.Sounds("FindpathFail");
             var game = Build<FindPathGame>(MiniGame.FindPath);
             game.gameObject.SetActive(true);
             EngineHost.RunSeconds(4);
@@ -301,7 +291,7 @@ namespace Game.Tests
         public void Snakes_LevelWonWhenEverySnakeReachesItsFruitAndLostWhenTimeRunsOut()
         {
             Services(MiniGame.Snakes);
-            Sounds("SnakesWin", "SnakesFail1");
+            Engine.Sounds("SnakesWin", "SnakesFail1");
             var game = Build<SnakesMinigame>(MiniGame.Snakes);
             game.gameObject.SetActive(true);
             EngineHost.RunSeconds(4);
@@ -342,7 +332,7 @@ namespace Game.Tests
             Services(MiniGame.Snowfall);
             var snowfall = Host.Minigames.Snowfall(true);
             PlayerPrefs.DeleteKey("SnowfallTutorialCompleted");
-            Sounds("Tutorial1", "Tutorial2");
+            Engine.Sounds("Tutorial1", "Tutorial2");
             // Nothing is caught: the flakes stay where they spawn, above the player.
             snowfall.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
             var root = snowfall;

@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using DRARITEC.Album;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Model;
 using DRARITEC.Model;
 using DRARITEC.State;
+using Game.Tests;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +13,7 @@ public class ModelTests
 {
     private static GameModel NewGame()
     {
-        EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "ModelTests", Guid.NewGuid().ToString());
-        EngineHost.Reset();
+        Engine.Start();
         var model = new GameModel { StateSerializer = new FileStateSerializer() };
         model.OnInjected();
         return model;

@@ -9,18 +9,6 @@ namespace Game.Tests
     /// <summary>src jobs that run through the plug-in replacements (DOTween, Master Audio).</summary>
     public class PluginsTests
     {
-        /// <summary>The sound device as the host builds it: a MasterAudio object with one child group per name.</summary>
-        private static void BuildMasterAudio(params string[] groups)
-        {
-            var masterAudio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
-            foreach (var name in groups)
-            {
-                var group = new GameObject(name);
-                group.transform.SetParent(masterAudio.transform);
-                group.AddComponent<MasterAudioGroup>();
-            }
-        }
-
         [Fact]
         public void SimpleAnimationMovesAlongItsPathAfterTheDelayAndRaisesMoveCompleted()
         {
@@ -30,10 +18,10 @@ namespace Game.Tests
             var second = new GameObject("p2");
             second.transform.position = new Vector3(2, 4, 0);
             var animation = new GameObject("hand").AddComponent<SimpleAnimation>();
-            Engine.Set(animation, "_movePath", new[] { first, second });
-            Engine.Set(animation, "_moveDuration", 1f);
-            Engine.Set(animation, "_moveOnStartDelay", 0.5f);
-            Engine.Set(animation, "_scaleOnStartDelay", -1f);
+            Host.Make.Set(animation, "_movePath", new[] { first, second });
+            Host.Make.Set(animation, "_moveDuration", 1f);
+            Host.Make.Set(animation, "_moveOnStartDelay", 0.5f);
+            Host.Make.Set(animation, "_scaleOnStartDelay", -1f);
             var completed = 0;
             animation.MoveCompleted += () => completed++;
 
@@ -53,7 +41,7 @@ namespace Game.Tests
         public void APlayedSoundPlaysForItsLengthAndAMissingGroupPlaysNothing()
         {
             Engine.Start();
-            BuildMasterAudio("Tap");
+            Engine.Sounds("Tap");
 
             Sound.Tap.Play();
             Assert.True(Sound.Tap.IsPlaying());

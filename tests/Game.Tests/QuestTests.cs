@@ -89,7 +89,7 @@ namespace Game.Tests
             visualObject.InteractiveObjectId = id;
             // The inspector's part: serialized events are never null.
             if (visualObject is UserInputClickInteractiveObject)
-                Engine.Set(visualObject, "clickEvents", new UnityEvent());
+                Host.Make.Set(visualObject, "clickEvents", new UnityEvent());
             var drag = visualObject as UserInputDragInteractiveObject;
             if (drag != null)
             {

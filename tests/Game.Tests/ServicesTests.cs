@@ -38,35 +38,12 @@ namespace Game.Tests
     /// <summary>The services and loose scripts: sounds, effects, pool, remote config, timers, ads, analytics, quality, helpers.</summary>
     public class ServicesTests : IDisposable
     {
-        private HttpListener _server;
+        private IDisposable _server;
 
         /// <summary>Serves the files on a local server for the rest of the test; GAME_HOST_MAP points the names at it.</summary>
-        private void Serve(Dictionary<string, string> files, params string[] hosts) => _server = Engine.Serve(files, hosts);
+        private void Serve(Dictionary<string, string> files, params string[] hosts) => _server = new Engine.LocalServer(files, hosts);
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-            _server?.Stop();
-        }
-
-        private static List<string> CaptureLog()
-        {
-            var log = new List<string>();
-            Application.logMessageReceived += (condition, stackTrace, type) => log.Add(condition);
-            return log;
-        }
-
-        /// <summary>The sound device as the host builds it: a MasterAudio object with one child group per name.</summary>
-        private static void BuildMasterAudio(params string[] groups)
-        {
-            var masterAudio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
-            foreach (var name in groups)
-            {
-                var group = new GameObject(name);
-                group.transform.SetParent(masterAudio.transform);
-                group.AddComponent<MasterAudioGroup>();
-            }
-        }
+        public void Dispose() => _server?.Dispose();
 
         /// <summary>An effect stretched between two mount points, with particles.</summary>
         private static PrefabFX Sparks() => EngineHost.BuildPrefab("Sparks", go =>
@@ -83,7 +60,7 @@ namespace Game.Tests
             new GameObject("Hand").transform.SetParent(character.transform);
             new GameObject("Foot").transform.SetParent(character.transform);
             var container = character.AddComponent<FXContainer>();
-            Engine.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks } });
+            Host.Make.Set(container, "_containerEntries", new List<FXContainerEntry> { new FXContainerEntry { EntryName = "Sparks", PrefabFX = sparks } });
             return container;
         }
 
@@ -100,44 +77,6 @@ namespace Game.Tests
             return (animator, sparks.gameObject);
         }
 
-        private class Gate : IParentalControl
-        {
-            public event Action AgeConfirmed;
-            public int Shown;
-            public void ShowParentalControl() => Shown++;
-            public void Pass() => AgeConfirmed();
-        }
-
-        /// <summary>The parental gate as the ui bundle holds it: a question and three shape buttons, under the UI.</summary>
-        private static GameObject[] OpenGate(Action<string> result)
-        {
-            var shapes = new GameObject[3];
-            var template = EngineHost.BuildPrefab("ParentControlWindow", go =>
-            {
-                var question = new GameObject("Question");
-                question.transform.SetParent(go.transform);
-                for (var i = 0; i < 3; i++)
-                {
-                    shapes[i] = new GameObject("Shape" + i);
-                    shapes[i].transform.SetParent(go.transform);
-                    shapes[i].AddComponent<Image>();
-                    shapes[i].AddComponent<ButtonListener>();
-                }
-                var window = go.AddComponent<ParentControlWindow>();
-                Engine.Set(window, "_questionLabel", question.AddComponent<Text>());
-                Engine.Set(window, "_buttonShape", shapes.Select(s => s.GetComponent<ButtonListener>()).ToArray());
-            });
-            var gate = UnityEngine.Object.Instantiate(template, GameObject.Find("UIController").transform).GetComponent<ParentControlWindow>();
-            gate.AgeConfirmed += () => result("confirmed");
-            gate.AgeFaild += () => result("failed");
-            gate.ShowParentalControl();
-            EngineHost.RunFrames(1);
-            var text = gate.GetComponentInChildren<Text>().text;
-            // The asked shape first.
-            return Enumerable.Range(0, 3).Select(i => gate.transform.Find("Shape" + i).gameObject)
-                .OrderBy(s => Localization.Get("PARENTSCONTROL_SHAPE_" + s.name.Substring(5)).Replace("{n}", "2") == text ? 0 : 1).ToArray();
-        }
-
         [Fact]
         public void SoundBuilderKeepsTheNumbersOfRemainingGroupsAndNumbersNewOnesAboveTheOldMaximum()
         {
@@ -147,7 +86,7 @@ namespace Game.Tests
             Environment.CurrentDirectory = folder;
             try
             {
-                BuildMasterAudio("Tap", "Splash");
+                Engine.Sounds("Tap", "Splash");
                 var builder = MasterAudio.SafeInstance.gameObject.AddComponent<SoundBuilder>();
                 builder.BuildSoundsEnum();
                 UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
@@ -161,20 +100,6 @@ namespace Game.Tests
             {
                 Environment.CurrentDirectory = directory;
             }
-        }
-
-        [Fact]
-        public void ParentalGatePassesOnlyWhenTheAskedShapeIsHeldLongEnough()
-        {
-            Engine.Start();
-            Host.Program.Start();
-            var results = new List<string>();
-
-            EngineHost.Tap(OpenGate(results.Add)[0], 2.5f);
-            EngineHost.Tap(OpenGate(results.Add)[0], 1f);
-            EngineHost.Tap(OpenGate(results.Add)[1], 2.5f);
-
-            Assert.Equal(new[] { "confirmed", "failed", "failed" }, results);
         }
 
         [Fact]
@@ -229,9 +154,9 @@ namespace Game.Tests
                 var go = new GameObject("NetLogger");
                 go.SetActive(false);
                 var logger = go.AddComponent<NetLogger>();
-                Engine.Set(logger, "_host", "127.0.0.1");
-                Engine.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
-                Engine.Set(logger, "_sendCallStack", false);
+                Host.Make.Set(logger, "_host", "127.0.0.1");
+                Host.Make.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
+                Host.Make.Set(logger, "_sendCallStack", false);
                 go.SetActive(true);
 
                 Debug.LogWarning("tree fell");
@@ -248,10 +173,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnalyticsStartWithTheBootSceneAndAnUnpaidPurchaseReportsNoRevenue()
+        public void AnalyticsStartWithTheBootSceneAndLogTimedEvents()
         {
             Engine.Start();
-            var log = CaptureLog();
+            var log = Engine.CaptureLog();
             Host.Program.Boot();
             Assert.Contains("[Flurry stand-in] StartSession", log);
             Assert.Contains("[AppsFlyer stand-in] init AppsFlyerTrackerCallbacks", log);
@@ -259,17 +184,7 @@ namespace Game.Tests
             FlurryAnalitycs.BeginTimedEvent("Minigame");
             FlurryAnalitycs.EndTimedEvent("Minigame", new Dictionary<string, string> { ["score"] = "3" });
             Assert.Contains("[Flurry stand-in] EndLogEvent Minigame [score, 3]", log);
-
-            var iap = (IIAPManager) typeof(IIAPManager).Assembly.GetType("DRARITEC.IAP.IAPManager").GetProperty("Instance").GetValue(null);
-            var product = iap.GetProducts().First();
-            iap.LaunchPurchase(product);
-            EngineHost.RunSeconds(1);
-            Assert.False(product.IsPurchased);
-            Assert.DoesNotContain(log, l => l.Contains("af_revenue"));
         }
-
-        private static object Private(object target, string field) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
         [Fact]
         public void DebugHudOfTheBootSceneMeasuresTheFrameRateAndCollectsTheLogWithoutErrors()
@@ -279,18 +194,18 @@ namespace Game.Tests
             Debug.LogWarning("tree fell");
             EngineHost.RunSeconds(1);
 
-            Assert.Equal("30.0", Private(UnityEngine.Object.FindObjectOfType<HUDWidget.FPS>(), "sFPS"));
+            Assert.Equal("30.0", Host.Make.Get(UnityEngine.Object.FindObjectOfType<HUDWidget.FPS>(), "sFPS"));
             var console = UnityEngine.Object.FindObjectOfType<HUDWidget.Console>();
-            Assert.Contains(((System.Collections.IEnumerable) Private(console, "logResults")).Cast<object>(), l => (string) Private(l, "message") == "tree fell");
+            Assert.Contains(((System.Collections.IEnumerable) Host.Make.Get(console, "logResults")).Cast<object>(), l => (string) Host.Make.Get(l, "message") == "tree fell");
             // The widgets' OnGUI ran each frame; an exception there would count as an error.
-            Assert.Equal(0, Private(console, "errorCount"));
+            Assert.Equal(0, Host.Make.Get(console, "errorCount"));
         }
 
         [Fact]
         public void AppodealTakesTheFirstConfigTheCdnHasAndKeepsItsIntervals()
         {
             Engine.Start();
-            var log = CaptureLog();
+            var log = Engine.CaptureLog();
             Serve(new Dictionary<string, string>
             {
                 ["/com.example.game/appodeal_config_v2.json"] = "{\"show_video_interval\":-1,\"show_interstitial_interval\":0,\"show_first\":true}",
@@ -303,6 +218,14 @@ namespace Game.Tests
             Assert.Equal((0, -1, 1), (PlayerPrefs.GetInt("appodeal.interstitial_interval"), PlayerPrefs.GetInt("appodeal.video_interval"), PlayerPrefs.GetInt("appodeal.show_first_time")));
             Assert.False(appodeal.ShowInterstitial());
             Assert.Contains("Skip interstitial: Interstitial not loaded", log);
+        }
+
+        private class Gate : IParentalControl
+        {
+            public event Action AgeConfirmed;
+            public int Shown;
+            public void ShowParentalControl() => Shown++;
+            public void Pass() => AgeConfirmed();
         }
 
         private const string Frequency = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
@@ -334,7 +257,7 @@ namespace Game.Tests
                     "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
                 ["/b7.png"] = "picture",
             });
-            var log = CaptureLog();
+            var log = Engine.CaptureLog();
             var gate = new Gate();
             Assert.True(quaroLor.ShowBannerIfPossible(gate));
             EngineHost.RunFrames(2);
@@ -368,12 +291,19 @@ namespace Game.Tests
         {
             Engine.Start();
             Application.targetFrameRate = -1;
-            Host.Program.Boot();
-            EngineHost.RunSeconds(21);
+            try
+            {
+                Host.Program.Boot();
+                EngineHost.RunSeconds(21);
 
-            Assert.Equal(60, Application.targetFrameRate);
-            Assert.Equal(0, QualitySettings.GetQualityLevel());
-            Assert.NotNull(GameObject.Find("FX_Glade(Clone)"));
+                Assert.Equal(60, Application.targetFrameRate);
+                Assert.Equal(0, QualitySettings.GetQualityLevel());
+                Assert.NotNull(GameObject.Find("FX_Glade(Clone)"));
+            }
+            finally
+            {
+                Application.targetFrameRate = 30;
+            }
         }
 
         [Fact]
@@ -396,17 +326,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EveryPauseOfTheBootedGameSchedulesTheSameReminders()
+        public void EveryPauseOfTheBootedGameSchedulesTheSameRemindersOutsideTheNightAndResumeCancelsThem()
         {
             Engine.Start();
             Host.Program.Start();
             EngineHost.Pause(true);
             var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
-            EngineHost.Pause(false);
-            EngineHost.Pause(true);
-
             Assert.Contains("PUSH_RETENTION", first);
             Assert.Contains("PUSH_DAILY_REWARD", first);
+            Assert.All(LocalNotificationService.Scheduled, n => Assert.InRange(DateTimeOffset.FromUnixTimeMilliseconds(n.Time).LocalDateTime.Hour, 9, 20));
+
+            EngineHost.Pause(false);
+            Assert.Empty(LocalNotificationService.Scheduled);
+            EngineHost.Pause(true);
             Assert.Equal(first, LocalNotificationService.Scheduled.Select(n => n.Message));
         }
 
@@ -436,7 +368,7 @@ namespace Game.Tests
             var prefab = EngineHost.BuildPrefab("MasterAudio", go => go.AddComponent<MasterAudio>());
             var boot = new GameObject("SoundController");
             boot.SetActive(false);
-            Engine.Set(boot.AddComponent<SoundController>(), "_soundControllerPrefab", prefab);
+            Host.Make.Set(boot.AddComponent<SoundController>(), "_soundControllerPrefab", prefab);
             boot.SetActive(true);
             var playlist = UnityEngine.Object.FindObjectOfType<PlaylistController>();
 
@@ -453,7 +385,7 @@ namespace Game.Tests
         {
             Engine.Start();
             new SceneObjectBuilder();
-            BuildMasterAudio("Tap");
+            Engine.Sounds("Tap");
             var (animator, sparks) = BuildAnimatedCharacter("<CharacterAnimationControllerXmlProxy Name=\"Leo\">" +
                 "<AudioEvents><AudioEvent AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.2\" TimeToStop=\"-1\" Sound=\"Tap\"/></AudioEvents>" +
                 "<CompositeFXEvents><CompositeFX AnimationName=\"Base Layer.Walk\" TimeToPlay=\"0.5\" TimeToStop=\"-1\" FXName=\"Sparks\" MountPoints=\"Hand Foot\"/></CompositeFXEvents>" +
@@ -487,7 +419,6 @@ namespace Game.Tests
         {
             var folder = Engine.Start();
             Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
-            Application.systemLanguage = SystemLanguage.English;
             Host.Program.Start();
             EngineHost.RunSeconds(21);
             return folder;

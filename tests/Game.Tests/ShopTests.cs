@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using DarkTonic.MasterAudio;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.InAppPurchase;
@@ -35,11 +31,6 @@ namespace Game.Tests
             }
         }
 
-        private static string Shown()
-        {
-            return Host.Program.Show();
-        }
-
         /// <summary>
         /// Taps the carousel's Tig, its buy button and the offer's buy button.
         /// </summary>
@@ -53,16 +44,16 @@ namespace Game.Tests
         {
             StartTests.Boot();
             BuyTig();
-            Assert.Contains("No internet connection", Shown());
+            Assert.Contains("No internet connection", Host.Program.Show());
 
-            using (var server = new LocalServer("api-mobile.store-validation.example", _ => "{\"success\":true}"))
+            using (var server = new Engine.LocalServer(_ => "{\"success\":true}", "api-mobile.store-validation.example"))
             {
                 StartTests.Boot();
                 BuyTig();
-                Assert.Contains("LoadingCircle", Shown());
+                Assert.Contains("LoadingCircle", Host.Program.Show());
                 Run("wait 1");
-                Assert.Contains("The purchase failed.", Shown());
-                Assert.DoesNotContain("LoadingCircle", Shown());
+                Assert.Contains("The purchase failed.", Host.Program.Show());
+                Assert.DoesNotContain("LoadingCircle", Host.Program.Show());
                 Assert.Contains("/api/ping", server.Asked);
                 Assert.False(Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
             }
@@ -75,7 +66,7 @@ namespace Game.Tests
             StandInStore.SetPurchased(TigStoreId, JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = "1", Payload = payload }));
             try
             {
-                using (var server = new LocalServer("api-mobile.store-validation.example", _ => "{\"success\":true,\"valid\":true}"))
+                using (var server = new Engine.LocalServer(_ => "{\"success\":true,\"valid\":true}", "api-mobile.store-validation.example"))
                 {
                     StartTests.Boot();
                     var packs = Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount;
@@ -85,9 +76,9 @@ namespace Game.Tests
                     Assert.Contains("/api/apps/YOUR_VALIDATION_APP_ID/products/" + TigStoreId + "/transactions/validate", server.Asked);
                     Assert.False(Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
                     Assert.Equal(packs, Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount);
-                    Assert.Contains("LoadingCircle", Shown());
+                    Assert.Contains("LoadingCircle", Host.Program.Show());
                     Run("wait 60");
-                    Assert.Contains("The purchase failed.", Shown());
+                    Assert.Contains("The purchase failed.", Host.Program.Show());
                 }
             }
             finally
@@ -105,16 +96,16 @@ namespace Game.Tests
             // button's call is made here.
             var settings = UnityEngine.Object.FindObjectOfType<SettingsWindow>();
             settings.Restore();
-            Assert.Contains("No internet connection", Shown());
+            Assert.Contains("No internet connection", Host.Program.Show());
 
-            using (new LocalServer("cdn.studio.example", _ => null))
+            using (new Engine.LocalServer(_ => null, "cdn.studio.example"))
             {
                 StartTests.Boot();
                 Run("tap SettingsButton", "wait 1");
                 UnityEngine.Object.FindObjectOfType<SettingsWindow>().Restore();
                 Run("wait 1");
-                Assert.Contains("Purchases restored.", Shown());
-                Assert.DoesNotContain("LoadingCircle", Shown());
+                Assert.Contains("Purchases restored.", Host.Program.Show());
+                Assert.DoesNotContain("LoadingCircle", Host.Program.Show());
             }
         }
 
@@ -143,7 +134,7 @@ namespace Game.Tests
         {
             StartTests.Boot();
             Run("tap SettingsButton", "wait 1");
-            Assert.Contains("Version 1.0.0", Shown());
+            Assert.Contains("Version 1.0.0", Host.Program.Show());
 
             Run("tap SettingsWindow/Music", "tap SettingsWindow/Sound");
             Assert.True(PersistentAudioSettings.MusicMuted == true);
@@ -157,12 +148,12 @@ namespace Game.Tests
         {
             StartTests.Boot();
             Run("wait 7", "tap Berry", "drag Water 187 0", "hold Plant 2.5", "wait 1");
-            Assert.Contains("Do you like the game?", Shown());
+            Assert.Contains("Do you like the game?", Host.Program.Show());
 
             Run("tap RattingWindow/Ok");
-            Assert.Contains("Please rate us in the store!", Shown());
+            Assert.Contains("Please rate us in the store!", Host.Program.Show());
             Run("tap RattingWindow/Ok", "wait 1");
-            Assert.DoesNotContain("RattingWindow", Shown());
+            Assert.DoesNotContain("RattingWindow", Host.Program.Show());
             Assert.Equal(1, PlayerPrefs.GetInt("RattingDialogShow"));
             Assert.True(PlayerPrefs.HasKey("LOC_GladeQuestsCompleted"));
         }
@@ -172,14 +163,14 @@ namespace Game.Tests
         {
             StartTests.Boot();
             Run("tap ShopButton");
-            Assert.Contains("No internet connection", Shown());
+            Assert.Contains("No internet connection", Host.Program.Show());
 
             var files = new Dictionary<string, string>
             {
                 ["/com.example.game/MarketV2/en/android_files.json"] = "{\"index.html\":1,\"logo.png\":1}",
                 ["/com.example.game/MarketV2/en/index.html"] = "<html>shop</html>",
             };
-            using (new LocalServer("cdn.studio.example", path => files.TryGetValue(path, out var body) ? body : null))
+            using (new Engine.LocalServer(files, "cdn.studio.example"))
             {
                 StartTests.Boot();
                 Run("tap ShopButton", "wait 1");
@@ -196,56 +187,6 @@ namespace Game.Tests
         private static T Resolve<T>()
         {
             return ((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<T>();
-        }
-
-        /// <summary>
-        /// An HTTP server on 127.0.0.1 that GAME_HOST_MAP names for the host; answers each path with
-        /// the body given (404 for null) and records the paths asked. Stopped and unmapped on
-        /// dispose.
-        /// </summary>
-        private sealed class LocalServer : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly List<string> Asked = new List<string>();
-
-            public LocalServer(string host, Func<string, string> answer)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                _listener.Start();
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", host + "=127.0.0.1:" + port);
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = _listener.GetContext();
-                        }
-                        catch (HttpListenerException)
-                        {
-                            return;
-                        }
-                        var path = context.Request.Url.AbsolutePath;
-                        lock (Asked) Asked.Add(path);
-                        var body = answer(path);
-                        context.Response.StatusCode = body == null ? 404 : 200;
-                        var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                Environment.SetEnvironmentVariable("GAME_HOST_MAP", null);
-                _listener.Close();
-            }
         }
     }
 }

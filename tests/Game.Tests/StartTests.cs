@@ -45,8 +45,14 @@ public class StartTests
 
         var notSaved = Boot();
         GameMain.DontSaveOnQuit = true;
-        EngineHost.Quit();
-        GameMain.DontSaveOnQuit = false;
+        try
+        {
+            EngineHost.Quit();
+        }
+        finally
+        {
+            GameMain.DontSaveOnQuit = false;
+        }
         Assert.False(File.Exists(notSaved));
     }
 }
