@@ -141,11 +141,6 @@ namespace Game.Tests
             return glade;
         }
 
-        private static void ClickBerry(Glade glade)
-        {
-            glade.Berry.ClickInteractiveObject();
-        }
-
         private static void PlayAfterBerry(Glade glade)
         {
             glade.Bush1.ClickInteractiveObject();
@@ -167,7 +162,7 @@ namespace Game.Tests
             WriteGladeQuests();
             var glade = Boot();
 
-            ClickBerry(glade);
+            glade.Berry.ClickInteractiveObject();
             PlayAfterBerry(glade);
 
             Assert.Equal(1, glade.Completed);
@@ -184,7 +179,7 @@ namespace Game.Tests
         {
             Engine.Start();
             WriteGladeQuests();
-            ClickBerry(Boot());
+            Boot().Berry.ClickInteractiveObject();
 
             EngineHost.Reset();
             var glade = Boot();
@@ -201,7 +196,7 @@ namespace Game.Tests
             var glade = Boot();
 
             glade.QuestSystem.Init("LOC_Glade");
-            ClickBerry(glade);
+            glade.Berry.ClickInteractiveObject();
             PlayAfterBerry(glade);
 
             Assert.Equal(1, glade.Completed);
@@ -213,7 +208,7 @@ namespace Game.Tests
             Engine.Start();
             WriteGladeQuests();
             var glade = Boot();
-            ClickBerry(glade);
+            glade.Berry.ClickInteractiveObject();
             PlayAfterBerry(glade);
 
             glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(3);
