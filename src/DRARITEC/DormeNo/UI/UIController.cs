@@ -84,12 +84,11 @@ namespace DRARITEC.DormeNo.UI
                 var tmpAlbumInterface = albumInterfacePrefab.GetComponent<Interface>();
                 OnInterfaceLoadingStarted(tmpAlbumInterface);
                 _loadingInterfacePrefab = tmpAlbumInterface;
-                _loadingInterfacePrefab = null;
                 ShowFader(true).OnComplete(() =>
                 {
                     SceneManager.LoadSceneAsync(sceneName).AsObservable().DoOnCompleted(() =>
                     {
-                        ShowOpeningInterface();
+                        ShowOpeningInterface(() => { StartCoroutine(OpenAlbumCoroutine()); obs.OnCompleted(); });
                     }).Subscribe();
                 });
                 return Disposable.Empty;
