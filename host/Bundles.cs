@@ -40,6 +40,7 @@ namespace Host
                 Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
+                Make.Button("AlbumButton", go.transform, gameplay, "ButtonAlbumClicked");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 ShopJobs.Market(go.transform);
                 var offer = Make.Ui("DiscountOffer", go.transform);

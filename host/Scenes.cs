@@ -26,6 +26,7 @@ namespace Host
             EngineHost.RegisterScene(Boot, BuildBoot);
             Bundles.Register();
             Locations.Register();
+            AlbumJobs.Register();
         }
 
         private static void BuildBoot()
