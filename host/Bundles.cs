@@ -24,7 +24,8 @@ namespace Host
                 ShopJobs.SettingsWindow(),
                 SelectCharacterWindow(),
                 .. ShopJobs.Windows(),
-                .. AlbumJobs.Windows()]);
+                .. AlbumJobs.Windows(),
+                .. MinigameWindows.All()]);
             EngineHost.RegisterAssetBundle("loc_glade_questsui.unity3d", Content("GladeQuest1"));
             EngineHost.RegisterAssetBundle("fx_graphics.unity3d", System.Enum.GetNames(typeof(FxLocationNames)).Select(name => (Object)Make.Template(name)).ToArray());
         }
@@ -41,6 +42,7 @@ namespace Host
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
                 Make.Button("AlbumButton", go.transform, gameplay, "ButtonAlbumClicked");
+                Make.Button("MinigamesButton", go.transform, gameplay, "ShowDebugMinigameWin");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 ShopJobs.Market(go.transform);
                 var offer = Make.Ui("DiscountOffer", go.transform);

@@ -32,16 +32,21 @@ namespace Host
             EngineHost.Quit();
         }
 
-        /// <summary>
-        /// Resets the engine, registers what the game loads by name, loads the boot scene and runs
-        /// one frame.
-        /// </summary>
         public static void Start()
         {
             EngineHost.Reset();
+            Boot();
+        }
+
+        /// <summary>
+        /// Registers what the game loads by name, loads the first scene and runs two frames (the
+        /// first scene loads the boot scene).
+        /// </summary>
+        public static void Boot()
+        {
             Scenes.Register();
-            SceneManager.LoadScene(Scenes.Boot);
-            EngineHost.RunFrames(1);
+            SceneManager.LoadScene(Services.Preload);
+            EngineHost.RunFrames(2);
         }
 
         public static void Run(string line)
@@ -92,6 +97,7 @@ namespace Host
             var text = "scene " + SceneManager.GetActiveScene().name + "\n";
             var screens = new Component[] { ui == null ? null : ui.OpenedInterface }
                 .Concat(UnityEngine.Object.FindObjectsOfType<Window>())
+                .Concat(UnityEngine.Object.FindObjectsOfType<DRARITEC.DormeNo.MinigameBase>())
                 .Where(c => c != null && c.gameObject.activeInHierarchy);
             foreach (var screen in screens)
             {

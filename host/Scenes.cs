@@ -19,7 +19,7 @@ namespace Host
     /// </summary>
     internal static class Scenes
     {
-        public const string Boot = "Boot";
+        public const string Boot = "_Start";
 
         public static void Register()
         {
@@ -27,6 +27,8 @@ namespace Host
             Bundles.Register();
             Locations.Register();
             AlbumJobs.Register();
+            Minigames.Register();
+            Services.Register();
         }
 
         private static void BuildBoot()
@@ -46,7 +48,7 @@ namespace Host
             var audio = new GameObject("MasterAudio");
             audio.transform.SetParent(ui.transform, false);
             audio.AddComponent<MasterAudio>();
-            foreach (var name in System.Enum.GetNames(typeof(Sound)).Append("Vo_GladeQuest1"))
+            foreach (var name in System.Enum.GetNames(typeof(Sound)).Append("Vo_GladeQuest1").Concat(Minigames.Voices))
             {
                 var group = new GameObject(name);
                 group.transform.SetParent(audio.transform, false);
@@ -69,6 +71,7 @@ namespace Host
                     Make.Template<LoadingInterface>("GameLogoInterface"),
                     Make.Template<HeadphonesAdviseInterface>("Headphones_Advise"),
                 }));
+            Services.Build(ui);
         }
 
         private static Fader Fader(string name)

@@ -1,4 +1,4 @@
-// Engine stand-in: the object registry and the player loop (Awake/OnEnable/Start, the updates, coroutines, destroys).
+// Engine stand-in: the object registry and the player loop (Awake/OnEnable/Start, the updates, OnGUI, coroutines, destroys).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,6 +78,8 @@ namespace UnityEngine
         {
             foreach (var g in Roots().ToArray()) Refresh(g);
         }
+
+        internal static bool Destroying(Object obj) => _destroyQueue.Contains(obj);
 
         internal static void DestroyLater(Object obj, float delay)
         {
@@ -173,6 +175,7 @@ namespace UnityEngine
             Coroutines.Resume("update");
             Modules.AfterUpdate();
             foreach (var c in Live()) if (c._started && c._live) c.DoLateUpdate();
+            foreach (var c in Live()) if (c._started && c._live && c is MonoBehaviour) Messages.Send(c, "OnGUI");
             Coroutines.Resume("end");
 
             foreach (var (obj, at) in _timedDestroys.Where(d => d.at <= Time.time).ToArray())
