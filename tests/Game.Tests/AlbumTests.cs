@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using DRARITEC.Album;
+using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.DormeNo.View;
 using DRARITEC.UI;
@@ -68,6 +69,70 @@ namespace Game.Tests
             Restart();
             Assert.True(OpenAlbum().GetSlot(id).IsSticked);
             Assert.Contains(id, File.ReadAllText(saved));
+        }
+
+        [Theory]
+        [InlineData(30, AlbumPrizes.Chest30)]
+        [InlineData(60, AlbumPrizes.Kino, AlbumPrizes.Chest30)]
+        [InlineData(114, AlbumPrizes.Kuba, AlbumPrizes.Chest30, AlbumPrizes.Kino, AlbumPrizes.Chest80, AlbumPrizes.Chest100)]
+        public void TheStickerThatReachesAPrizeCountGivesThePrize(int count, AlbumPrizes prize, params AlbumPrizes[] earlier)
+        {
+            var album = AlbumWith(count - 1, earlier);
+            Assert.DoesNotContain(prize, AlbumState().Data.AlbumPrizes);
+
+            Stick(album.StickersPanel.GetComponentInChildren<StickerView>(), album.GetSlot(string.Format("S{0:000}", count)));
+            Assert.Equal(count, AlbumState().StikerCount);
+            Assert.Contains(prize, AlbumState().Data.AlbumPrizes);
+            Assert.Equal(prize == AlbumPrizes.Chest30, AlbumState().Data.StickerPacksStack.Any(p => p.IsPremium));
+        }
+
+        [Fact]
+        public void AStickerDroppedOnAnotherSlotGoesBackToThePanel()
+        {
+            var album = AlbumWith(0);
+            var sticker = album.StickersPanel.GetComponentInChildren<StickerView>();
+
+            Stick(sticker, album.GetSlot("S002"));
+            Assert.Equal(0, AlbumState().StikerCount);
+            Assert.False(album.GetSlot("S002").IsSticked);
+            Assert.Equal(album.StickersPanel, sticker.transform.parent);
+        }
+
+        [Fact]
+        public void TwentyDuplicatesGiveOneRandomPackWithACollectRewardWindow()
+        {
+            StartTests.Boot();
+            var state = AlbumState();
+            state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[0]) { StickerState = StickerStates.Sticked });
+            for (var pack = 0; pack < 7; pack++)
+            {
+                state.Data.StickerPacksStack.Add(new StaticStickerPackData { Stickers = new[] { "S001", "S001", "S001" } });
+            }
+            var duplicates = Enumerable.Range(0, 7).SelectMany(_ => state.OpenNextPack()).ToList();
+
+            duplicates.Take(19).ToList().ForEach(sticker => sticker.ProcessAfterOpening());
+            Assert.Empty(state.Data.StickerPacksStack);
+            duplicates[19].ProcessAfterOpening();
+            Assert.IsType<RandomStickerPackData>(Assert.Single(state.Data.StickerPacksStack));
+            Assert.Equal(0, state.DuplicatesProgress);
+            EngineHost.RunSeconds(1);
+            Assert.Equal("CollectRewardContent(Clone)", Object.FindObjectOfType<RewardWindow>().Content.name);
+        }
+
+        /// <summary>
+        /// Boots with the first stickers of the catalogue stuck and the next one opened, the
+        /// prizes already given, and opens the album.
+        /// </summary>
+        private static AlbumWindow AlbumWith(int stuck, params AlbumPrizes[] prizes)
+        {
+            StartTests.Boot();
+            var state = AlbumState();
+            for (var i = 0; i <= stuck; i++)
+            {
+                state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[i]) { StickerState = i < stuck ? StickerStates.Sticked : StickerStates.Opened });
+            }
+            state.Data.AlbumPrizes.AddRange(prizes);
+            return OpenAlbum();
         }
 
         private static void Restart()
