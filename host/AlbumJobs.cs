@@ -41,6 +41,7 @@ namespace Host
                 Make.Template<AlbumInterface>("AlbumInterface").gameObject,
                 Make.Template("Sticker", Sticker),
                 OpenChestWindow(),
+                ChestOffer("ChestsOfferWindow"), ChestOffer("ChestsOfferWindowInfo"),
             };
         }
 
@@ -100,6 +101,22 @@ namespace Host
                     ("_stackPrizes", Enumerable.Range(0, 5).Select(i => Grouped("StackPrize" + i, stack.transform)).ToArray()),
                     ("_activePrizes", Objects("ActivePrize", go.transform, 5)),
                     ("_nonActivePrizes", Objects("NonActivePrize", go.transform, 5)));
+            });
+        }
+
+        /// <summary>
+        /// The chest offer that the album's chest button opens when no pack is left: it sells
+        /// packs through the billing stand-in.
+        /// </summary>
+        private static GameObject ChestOffer(string name)
+        {
+            return Make.Template(name, go =>
+            {
+                var window = go.AddComponent<BuyChest>();
+                Make.Button("Close", go.transform, window, "Cancel");
+                var product = Make.Ui("BuyChest", go.transform, true, 0).AddComponent<BuyProduct>();
+                Make.Add<BuyProduct>(product.gameObject, ("_buyButton", Make.Button("Buy", product.transform, product, "BuyMe").gameObject));
+                Make.Add<BuyChest>(go, ("_buyProduct", product));
             });
         }
 
