@@ -41,6 +41,7 @@ namespace Host
                 Make.Button("MapButton", go.transform, gameplay, "ButtonMapClicked");
                 Make.Button("SettingsButton", go.transform, gameplay, "ButtonSettingsClicked");
                 Make.Button("CharacterButton", go.transform, gameplay, "SelectNewCaharcter");
+                Make.Button("AlbumButton", go.transform, gameplay, "ButtonAlbumClicked");
                 Make.Button("MinigamesButton", go.transform, gameplay, "ShowDebugMinigameWin");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 ShopJobs.Market(go.transform);

@@ -26,6 +26,7 @@ namespace Host
             EngineHost.RegisterScene(Boot, BuildBoot);
             Bundles.Register();
             Locations.Register();
+            AlbumJobs.Register();
             Minigames.Register();
             Services.Register();
         }
