@@ -19,15 +19,17 @@ namespace Host
     /// </summary>
     internal static class Scenes
     {
-        public const string Boot = "Boot";
+        public const string Boot = "_Start";
 
         public static void Register()
         {
             EngineHost.RegisterScene(Boot, BuildBoot);
             Bundles.Register();
             Locations.Register();
+            AlbumJobs.Register();
             LocationJobs.Register();
             Minigames.Register();
+            Services.Register();
         }
 
         private static void BuildBoot()
@@ -70,6 +72,7 @@ namespace Host
                     Make.Template<LoadingInterface>("GameLogoInterface"),
                     Make.Template<HeadphonesAdviseInterface>("Headphones_Advise"),
                 }));
+            Services.Build(ui);
         }
 
         private static Fader Fader(string name)

@@ -1,7 +1,12 @@
 using System.IO;
+using System.Linq;
 using DRARITEC.Album;
+using DRARITEC.DormeNo;
+using DRARITEC.DormeNo.UI;
+using DRARITEC.DormeNo.View;
 using DRARITEC.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -27,6 +32,111 @@ namespace Game.Tests
             Host.Program.Run("wait 4");
             Assert.True(reward == null);
 
+            Restart();
+            Assert.Null(GameObject.Find("SecretChest"));
+            Assert.Single(AlbumState().Data.StickerPacksStack);
+        }
+
+        [Fact]
+        public void APackOpenedInTheAlbumGivesAStickerThatStaysStuckOnItsSlot()
+        {
+            var saved = Path.Combine(Path.GetDirectoryName(StartTests.Boot()), "Album.json");
+            Host.Program.Run("wait 7");
+            Host.Program.Run("tap SecretChest");
+            Host.Program.Run("wait 5");
+            var album = OpenAlbum();
+            Host.Program.Run("tap ChestButton");
+            Host.Program.Run("wait 1");
+            for (var i = 1; i <= 3; i++)
+            {
+                Host.Program.Run("tap Sticker" + i);
+                Host.Program.Run("wait 1.5");
+            }
+            Assert.Null(Object.FindObjectOfType<OpenChestWindow>());
+            Assert.Empty(AlbumState().Data.StickerPacksStack);
+
+            var sticker = album.StickersPanel.GetChild(album.StickersPanel.childCount - 1).GetComponent<StickerView>();
+            var id = sticker.StickerDataModel.Data.Id;
+            Stick(sticker, album.GetSlot(id));
+            Assert.Equal(1, AlbumState().StikerCount);
+            Assert.Contains("stickedCount: 1", Host.Program.Show());
+            Host.Program.Run("tap AlbumWindowNew_/Close");
+            Host.Program.Run("wait 5");
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.IsType<GameplayInterface>(Object.FindObjectOfType<UIController>().OpenedInterface);
+            Assert.Null(Object.FindObjectOfType<AlbumWindow>());
+
+            Restart();
+            Assert.True(OpenAlbum().GetSlot(id).IsSticked);
+            Assert.Contains(id, File.ReadAllText(saved));
+        }
+
+        [Theory]
+        [InlineData(30, AlbumPrizes.Chest30)]
+        [InlineData(60, AlbumPrizes.Kino, AlbumPrizes.Chest30)]
+        [InlineData(114, AlbumPrizes.Kuba, AlbumPrizes.Chest30, AlbumPrizes.Kino, AlbumPrizes.Chest80, AlbumPrizes.Chest100)]
+        public void TheStickerThatReachesAPrizeCountGivesThePrize(int count, AlbumPrizes prize, params AlbumPrizes[] earlier)
+        {
+            var album = AlbumWith(count - 1, earlier);
+            Assert.DoesNotContain(prize, AlbumState().Data.AlbumPrizes);
+
+            Stick(album.StickersPanel.GetComponentInChildren<StickerView>(), album.GetSlot(string.Format("S{0:000}", count)));
+            Assert.Equal(count, AlbumState().StikerCount);
+            Assert.Contains(prize, AlbumState().Data.AlbumPrizes);
+            Assert.Equal(prize == AlbumPrizes.Chest30, AlbumState().Data.StickerPacksStack.Any(p => p.IsPremium));
+        }
+
+        [Fact]
+        public void AStickerDroppedOnAnotherSlotGoesBackToThePanel()
+        {
+            var album = AlbumWith(0);
+            var sticker = album.StickersPanel.GetComponentInChildren<StickerView>();
+
+            Stick(sticker, album.GetSlot("S002"));
+            Assert.Equal(0, AlbumState().StikerCount);
+            Assert.False(album.GetSlot("S002").IsSticked);
+            Assert.Equal(album.StickersPanel, sticker.transform.parent);
+        }
+
+        [Fact]
+        public void TwentyDuplicatesGiveOneRandomPackWithACollectRewardWindow()
+        {
+            StartTests.Boot();
+            var state = AlbumState();
+            state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[0]) { StickerState = StickerStates.Sticked });
+            for (var pack = 0; pack < 7; pack++)
+            {
+                state.Data.StickerPacksStack.Add(new StaticStickerPackData { Stickers = new[] { "S001", "S001", "S001" } });
+            }
+            var duplicates = Enumerable.Range(0, 7).SelectMany(_ => state.OpenNextPack()).ToList();
+
+            duplicates.Take(19).ToList().ForEach(sticker => sticker.ProcessAfterOpening());
+            Assert.Empty(state.Data.StickerPacksStack);
+            duplicates[19].ProcessAfterOpening();
+            Assert.IsType<RandomStickerPackData>(Assert.Single(state.Data.StickerPacksStack));
+            Assert.Equal(0, state.DuplicatesProgress);
+            EngineHost.RunSeconds(1);
+            Assert.Equal("CollectRewardContent(Clone)", Object.FindObjectOfType<RewardWindow>().Content.name);
+        }
+
+        /// <summary>
+        /// Boots with the first stickers of the catalogue stuck and the next one opened, the
+        /// prizes already given, and opens the album.
+        /// </summary>
+        private static AlbumWindow AlbumWith(int stuck, params AlbumPrizes[] prizes)
+        {
+            StartTests.Boot();
+            var state = AlbumState();
+            for (var i = 0; i <= stuck; i++)
+            {
+                state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[i]) { StickerState = i < stuck ? StickerStates.Sticked : StickerStates.Opened });
+            }
+            state.Data.AlbumPrizes.AddRange(prizes);
+            return OpenAlbum();
+        }
+
+        private static void Restart()
+        {
             EngineHost.Quit();
             Host.Program.Start();
             for (var frame = 0; frame < 1800 && GameObject.Find("LocationView") == null; frame++)
@@ -34,8 +144,30 @@ namespace Game.Tests
                 EngineHost.RunFrames(1);
             }
             EngineHost.RunSeconds(1);
-            Assert.Null(GameObject.Find("SecretChest"));
-            Assert.Single(((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<AlbumState>().Data.StickerPacksStack);
+        }
+
+        private static AlbumState AlbumState()
+        {
+            return ((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<AlbumState>();
+        }
+
+        private static AlbumWindow OpenAlbum()
+        {
+            Host.Program.Run("tap AlbumButton");
+            Host.Program.Run("wait 4");
+            Assert.Equal("AlbumScene", SceneManager.GetActiveScene().name);
+            return Object.FindObjectOfType<AlbumWindow>();
+        }
+
+        /// <summary>
+        /// Taps the sticker (the album turns to its page), then drags it onto the slot.
+        /// </summary>
+        private static void Stick(StickerView sticker, StickerSlotView slot)
+        {
+            EngineHost.Tap(sticker.gameObject);
+            EngineHost.RunSeconds(1);
+            EngineHost.Drag(sticker.gameObject, sticker.transform.position, slot.transform.position, 10);
+            EngineHost.RunSeconds(1);
         }
     }
 }
