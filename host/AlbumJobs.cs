@@ -113,7 +113,7 @@ namespace Host
             return Make.Template(name, go =>
             {
                 var window = go.AddComponent<BuyChest>();
-                Make.Button("Close", go.transform, window, "Cancel");
+                Make.Button("Close", go.transform, window, "Close");
                 var product = Make.Ui("BuyChest", go.transform, true, 0).AddComponent<BuyProduct>();
                 Make.Add<BuyProduct>(product.gameObject, ("_buyButton", Make.Button("Buy", product.transform, product, "BuyMe").gameObject));
                 Make.Add<BuyChest>(go, ("_buyProduct", product));

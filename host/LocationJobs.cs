@@ -26,8 +26,6 @@ namespace Host
                 Window<MotherCallingWindow>("MotherCalling"),
                 Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
                 Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"),
-                ChestOffer("ChestsOfferWindow"),
-                ChestOffer("ChestsOfferWindowInfo"),
                 ShopJobs.BuyMeWindow("MartikOfferWindow"),
             };
         }
@@ -131,21 +129,6 @@ namespace Host
                 return offer.gameObject.AddComponent<Animator>();
             }).ToArray();
             Make.Add<AppsMultController>(apps, ("_btns", offers), ("_time", 60f));
-        }
-
-        /// <summary>
-        /// The album's chest offer (the name tells the offer from the plain info): a buy button
-        /// with the chest's price.
-        /// </summary>
-        private static GameObject ChestOffer(string name)
-        {
-            return Make.Template(name, go =>
-            {
-                var window = go.AddComponent<BuyChest>();
-                Make.Button("Close", go.transform, window, "Close");
-                var product = Make.Ui("Chest", go.transform, true, 0).AddComponent<BuyProduct>();
-                Make.Add<BuyChest>(go, ("_buyProduct", Make.Add<BuyProduct>(product.gameObject, ("_buyButton", Make.Button("Buy", product.transform, product, "BuyMe").gameObject))));
-            });
         }
 
         private static GameObject Window<T>(string name, params string[] buttons) where T : Component
