@@ -26,6 +26,7 @@ namespace Host
                 Window<MotherCallingWindow>("MotherCalling"),
                 Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
                 Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"),
+                Window<BuddyPopUp>("BuddyPopUp", "BuyCharacter", "Close"),
                 ShopJobs.BuyMeWindow("MartikOfferWindow"),
             };
         }
@@ -78,7 +79,8 @@ namespace Host
 
         /// <summary>
         /// A trigger zone that runs the gate between the glade and the forest (which asks for the
-        /// minigame, if any, before letting the character through) and then the exit.
+        /// minigame, if any, before letting the character through) and then the exit; near a
+        /// minigame's gate its character's popup shows.
         /// </summary>
         private static void Exit(string name, Location target, MiniGame game)
         {
@@ -90,6 +92,16 @@ namespace Host
             var exit = Make.Add<LocationExit>(Make.Ui("LocationExit", gate.transform, true, 0), ("_targetLocation", target), ("_testZoneExit", test));
             zone.OnEnter.AddListener(test.Exit);
             zone.OnEnter.AddListener(exit.Exit);
+            if (game != MiniGame.None)
+            {
+                var near = Make.Ui("ChallengeZone", gate.transform, true, 0);
+                var sphere = near.AddComponent<SphereCollider>();
+                sphere.radius = 3;
+                sphere.isTrigger = true;
+                var nearZone = Make.Add<SceneInteractiveZone>(near);
+                nearZone.OnEnter.AddListener(test.ChallengeExit);
+                nearZone.OnExit.AddListener(test.LeaveChallenge);
+            }
         }
 
         /// <summary>

@@ -73,13 +73,14 @@ public class LocationTests
     }
 
     [Fact]
-    public void TheForestsExitAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    public void TheForestsExitShowsItsCharacterAsksForTheMinigameAndCancelSendsTheCharacterBack()
     {
         StartTests.Boot();
         Walk(300, 0, 5);
         RunUntil(() => Loaded("LOC_Forest"));
         EngineHost.RunSeconds(2);
         Walk(300, 0, 5);
+        Assert.NotNull(Object.FindObjectOfType<BuddyPopUp>());
         Assert.NotNull(Object.FindObjectOfType<ChallengeWindow>());
         Assert.Equal("LOC_Forest", SceneManager.GetActiveScene().name);
 
