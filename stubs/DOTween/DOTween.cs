@@ -12,18 +12,13 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<Vector3>(null, getter, setter, endValue, duration, Lerp));
+            return DOTweenComponent.Add(new ValueTweener<Vector3>(null, getter, setter, endValue, duration, Vector3.Lerp));
         }
 
         public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<float>(null, () => startValue, setter, endValue, duration, Lerp));
+            return DOTweenComponent.Add(new ValueTweener<float>(null, () => startValue, setter, endValue, duration, Mathf.Lerp));
         }
-
-        internal static float Lerp(float a, float b, float t) => a + (b - a) * t;
-        internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        internal static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
-        internal static Color Lerp(Color a, Color b, float t) => new Color(Lerp(a.r, b.r, t), Lerp(a.g, b.g, t), Lerp(a.b, b.b, t), Lerp(a.a, b.a, t));
     }
 
     public static class DOVirtual

@@ -9,7 +9,7 @@ namespace DG.Tweening
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
         {
             return DOTweenComponent.Add(new ValueTweener<Vector2>(target, () => target.anchoredPosition, v => target.anchoredPosition = v,
-                endValue, duration, DOTween.Lerp));
+                endValue, duration, Vector2.Lerp));
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
@@ -31,7 +31,7 @@ namespace DG.Tweening
 
         public static Tweener DOColor(this Image target, Color endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<Color>(target, () => target.color, c => target.color = c, endValue, duration, DOTween.Lerp));
+            return DOTweenComponent.Add(new ValueTweener<Color>(target, () => target.color, c => target.color = c, endValue, duration, Color.Lerp));
         }
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)

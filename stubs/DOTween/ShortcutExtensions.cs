@@ -64,12 +64,12 @@ namespace DG.Tweening
 
         internal static Tweener Float(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<float>(target, getter, setter, endValue, duration, DOTween.Lerp));
+            return DOTweenComponent.Add(new ValueTweener<float>(target, getter, setter, endValue, duration, Mathf.Lerp));
         }
 
         internal static Tweener Vector(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<Vector3>(target, getter, setter, endValue, duration, DOTween.Lerp));
+            return DOTweenComponent.Add(new ValueTweener<Vector3>(target, getter, setter, endValue, duration, Vector3.Lerp));
         }
     }
 }

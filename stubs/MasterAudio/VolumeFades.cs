@@ -40,7 +40,7 @@ namespace DarkTonic.MasterAudio
                 if (!_fades.Contains(fade)) continue;
                 fade.Elapsed += UnityEngine.Time.unscaledDeltaTime;
                 var t = Mathf.Clamp01(fade.Elapsed / fade.Time);
-                fade.Set(fade.From + (fade.To - fade.From) * t);
+                fade.Set(Mathf.Lerp(fade.From, fade.To, t));
                 if (t < 1) continue;
                 _fades.Remove(fade);
                 fade.Done?.Invoke();
