@@ -74,9 +74,7 @@ namespace UniRx
                 disposable.Dispose();
                 return disposable;
             }
-            var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
-            if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
-            trigger.AddDisposableOnDestroy(disposable);
+            ObservableTriggerExtensions.GetOrAdd<ObservableDestroyTrigger>(gameObject).AddDisposableOnDestroy(disposable);
             return disposable;
         }
     }

@@ -41,7 +41,7 @@ namespace UniRx.Triggers
             return GetOrAdd<ObservableVisibleTrigger>(component.gameObject).OnBecameInvisibleAsObservable();
         }
 
-        private static T GetOrAdd<T>(GameObject gameObject) where T : Component
+        internal static T GetOrAdd<T>(GameObject gameObject) where T : Component
         {
             var component = gameObject.GetComponent<T>();
             return component != null ? component : gameObject.AddComponent<T>();
