@@ -25,7 +25,7 @@ namespace UnityEngine
         // Calls the message if the object has it; exceptions are logged as the engine does. Returns whether it was found.
         public static bool Send(object target, string name, object arg = null)
         {
-            var m = Find(target.GetType(), name, arg != null || name == "OnApplicationPause" || name == "OnApplicationFocus");
+            var m = Find(target.GetType(), name, arg != null);
             if (m == null) return false;
             Invoke(target, m, arg);
             return true;
