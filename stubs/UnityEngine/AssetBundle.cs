@@ -15,13 +15,13 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            var entry = _registered.FirstOrDefault(r => System.IO.Path.GetFileName(path.Replace('\\', '/')) == r.Key);
-            if (entry.Key == null)
+            var fileName = System.IO.Path.GetFileName(path.Replace('\\', '/'));
+            if (!_registered.TryGetValue(fileName, out var assets))
             {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            return new AssetBundle { _assets = entry.Value, name = entry.Key };
+            return new AssetBundle { _assets = assets, name = fileName };
         }
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
