@@ -6,16 +6,14 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
+        public Bounds bounds => WorldBox(transform, LocalCenter, LocalSize);
+
         /// <summary>World box: the local center and size scaled by the transform's lossy scale.</summary>
-        public Bounds bounds
+        internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
         {
-            get
-            {
-                var scale = transform.lossyScale;
-                var size = Vector3.Scale(LocalSize, scale);
-                return new Bounds(transform.position + Vector3.Scale(LocalCenter, scale),
-                    new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
-            }
+            var scale = t.lossyScale;
+            size = Vector3.Scale(size, scale);
+            return new Bounds(t.position + Vector3.Scale(center, scale), new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
         }
 
         internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
@@ -53,16 +51,7 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
 
-        public Bounds bounds
-        {
-            get
-            {
-                var scale = transform.lossyScale;
-                var size = Vector3.Scale(LocalSize, scale);
-                return new Bounds(transform.position + Vector3.Scale(offset, scale),
-                    new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), 0f));
-            }
-        }
+        public Bounds bounds => Collider.WorldBox(transform, offset, LocalSize);
 
         internal virtual Vector2 LocalSize { get { return Vector2.one; } }
     }
