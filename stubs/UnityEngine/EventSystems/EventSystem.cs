@@ -69,27 +69,20 @@ namespace UnityEngine.EventSystems
         /// <summary>Calls the handlers of the first object from go up its parents that has an enabled one; returns that object.</summary>
         internal static GameObject ExecuteHierarchy<T>(GameObject go, System.Action<T> call) where T : class, IEventSystemHandler
         {
-            for (var t = go != null ? go.transform : null; t != null; t = t.parent)
-            {
-                var handlers = new List<T>();
-                foreach (var c in t.gameObject.GetComponents<Component>())
-                {
-                    var b = c as Behaviour;
-                    if (c is T h && (b == null || b.isActiveAndEnabled)) handlers.Add(h);
-                }
-                if (handlers.Count == 0) continue;
-                foreach (var h in handlers) call(h);
-                return t.gameObject;
-            }
-            return null;
+            var target = HandlerOf<T>(go);
+            if (target != null) foreach (var h in Handlers<T>(target)) call(h);
+            return target;
         }
 
         internal static GameObject HandlerOf<T>(GameObject go) where T : class, IEventSystemHandler
         {
             for (var t = go != null ? go.transform : null; t != null; t = t.parent)
-                foreach (var c in t.gameObject.GetComponents<Component>())
-                    if (c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)) return t.gameObject;
+                if (Handlers<T>(t.gameObject).Length > 0) return t.gameObject;
             return null;
         }
+
+        // the enabled handlers on the object itself
+        private static T[] Handlers<T>(GameObject go) where T : class, IEventSystemHandler =>
+            System.Array.FindAll(go.GetComponents<T>(), h => !(h is Behaviour b) || b.isActiveAndEnabled);
     }
 }
