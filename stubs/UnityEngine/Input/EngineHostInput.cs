@@ -88,18 +88,22 @@ namespace UnityEngine
         private static GameObject PointerTarget(GameObject go, Vector2 position)
         {
             if (EventSystem.HandlerOf<IEventSystemHandler>(go) != null) return go;
-            var hits = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = position }, hits);
-            foreach (var hit in hits)
+            foreach (var hit in HitsAt(position))
                 if (EventSystem.HandlerOf<IEventSystemHandler>(hit.gameObject) != null) return hit.gameObject;
             return go;
         }
 
         private static GameObject UnderPoint(Vector2 position)
         {
+            var hits = HitsAt(position);
+            return hits.Count > 0 ? hits[0].gameObject : null;
+        }
+
+        private static List<RaycastResult> HitsAt(Vector2 position)
+        {
             var hits = new List<RaycastResult>();
             EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = position }, hits);
-            return hits.Count > 0 ? hits[0].gameObject : null;
+            return hits;
         }
     }
 }
