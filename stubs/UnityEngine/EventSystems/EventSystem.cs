@@ -26,7 +26,7 @@ namespace UnityEngine.EventSystems
             var roots = new List<Transform>();
             foreach (var g in FindObjectsOfType<Graphic>())
             {
-                if (!g.isActiveAndEnabled || !g.raycastTarget || !BlocksRaycasts(g.transform)) continue;
+                if (!g.isActiveAndEnabled || !g.raycastTarget || !CanvasGroup.Allows(g.transform, c => c.blocksRaycasts)) continue;
                 if (!ScreenRect(g.transform).Contains(eventData.position)) continue;
                 hits.Add(g);
                 var root = g.transform;
@@ -44,16 +44,6 @@ namespace UnityEngine.EventSystems
             foreach (var g in t.gameObject.GetComponents<Graphic>())
                 if (hits.Contains(g)) into.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = position });
             for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), hits, into, position);
-        }
-
-        private static bool BlocksRaycasts(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.blocksRaycasts) return false;
-            }
-            return true;
         }
 
         /// <summary>UI positions count as screen pixels: the rect around the pivot, scaled by the parents' scales.</summary>

@@ -13,16 +13,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerUp(PointerEventData eventData) { }
 
         /// <summary>interactable, and no enclosing CanvasGroup turns interaction off.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.interactable) return false;
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => interactable && CanvasGroup.Allows(transform, g => g.interactable);
     }
 
     public class Button : Selectable, IPointerClickHandler
