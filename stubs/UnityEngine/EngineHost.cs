@@ -1,7 +1,6 @@
 // Engine stand-in: EngineHost, the stand-in-only entry through which the host and the tests drive the engine.
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -101,8 +100,7 @@ namespace UnityEngine
 
         private static void Broadcast(string message, object arg)
         {
-            foreach (var c in Engine.Objects().ToArray().SelectMany(g => g._components.OfType<MonoBehaviour>().ToArray()))
-                if (Object.Alive(c) && c._live) Messages.Send(c, message, arg);
+            foreach (var c in Engine.Live()) if (c is MonoBehaviour) Messages.Send(c, message, arg);
         }
     }
 }

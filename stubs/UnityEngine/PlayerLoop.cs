@@ -143,7 +143,7 @@ namespace UnityEngine
             foreach (var g in Roots().Where(g => !g._dontDestroy).ToArray()) DestroyNow(g);
         }
 
-        private static IEnumerable<Component> Live() =>
+        internal static IEnumerable<Component> Live() =>
             Objects().ToArray().SelectMany(g => g._components.ToArray()).Where(c => c._live && Object.Alive(c));
 
         internal static void Frame()
