@@ -158,7 +158,7 @@ namespace UnityEngine
             Modules.BeginFrame();
             foreach (var op in Operations.ToArray()) op.Step();
             foreach (var c in Live())
-                if (!c._started && c._live && Object.Alive(c))
+                if (!c._started)
                 {
                     c._started = true;
                     c.DoStart();
@@ -166,16 +166,16 @@ namespace UnityEngine
             while (Time.timeScale > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
-                foreach (var c in Live()) if (c._started && c._live) c.DoFixedUpdate();
+                foreach (var c in Live()) if (c._started) c.DoFixedUpdate();
                 Modules.FixedStep();
                 Coroutines.Resume("fixed");
             }
-            foreach (var c in Live()) if (c._started && c._live) c.DoUpdate();
+            foreach (var c in Live()) if (c._started) c.DoUpdate();
             Invoker.Run();
             Coroutines.Resume("update");
             Modules.AfterUpdate();
-            foreach (var c in Live()) if (c._started && c._live) c.DoLateUpdate();
-            foreach (var c in Live()) if (c._started && c._live && c is MonoBehaviour) Messages.Send(c, "OnGUI");
+            foreach (var c in Live()) if (c._started) c.DoLateUpdate();
+            foreach (var c in Live()) if (c._started && c is MonoBehaviour) Messages.Send(c, "OnGUI");
             Coroutines.Resume("end");
 
             foreach (var (obj, at) in _timedDestroys.Where(d => d.at <= Time.time).ToArray())
