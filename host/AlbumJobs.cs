@@ -7,7 +7,6 @@ using DRARITEC.DormeNo.UI;
 using DRARITEC.DormeNo.View;
 using DRARITEC.UI;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Host
@@ -181,14 +180,9 @@ namespace Host
         /// </summary>
         public static void SecretChest(float x)
         {
-            var go = new GameObject("SecretChest");
-            go.transform.position = new Vector3(x, 3, 0);
-            new GameObject("Graphics").transform.SetParent(go.transform, false);
-            go.AddComponent<BoxCollider>();
+            var go = Locations.Prop("SecretChest", x);
             var chest = Make.Add<AddSecretChest>(go, ("_isOneTime", true), ("_chestId", "Glade"));
-            var click = new UnityEvent();
-            click.AddListener(chest.AddChest);
-            Make.Add<UserInputClickInteractiveObject>(go, ("clickEvents", click), ("InteractiveObjectId", SceneInteractiveObjects.None));
+            Locations.Clicked(go, chest.AddChest, SceneInteractiveObjects.None);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using DRARITEC.DormeNo.UI;
 using DRARITEC.Interactivity.Character.AnimationEvents;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Location = DRARITEC.DormeNo.Locations;
 
@@ -72,9 +71,7 @@ namespace Host
             portal.transform.position = new Vector3(-8, 0, 0);
             portal.AddComponent<BoxCollider>();
             var spawn = Make.Add<CustomSpawnPoint>(portal, ("_baseLocation", Location.LOC_Forest));
-            var click = new UnityEvent();
-            click.AddListener(spawn.Click);
-            Make.Add<UserInputClickInteractiveObject>(portal, ("clickEvents", click));
+            Locations.Clicked(portal, spawn.Click, SceneInteractiveObjects.None);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using DRARITEC.DormeNo.View;
 using DRARITEC.Interactivity.Character;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.Events;
 
 namespace Host
 {
@@ -66,11 +67,25 @@ namespace Host
 
         private static void Interactive<T>(SceneInteractiveObjects id, float x, params (string, object)[] set) where T : VisualObject
         {
-            var go = new GameObject(id.ToString());
+            Make.Add<T>(Prop(id.ToString(), x), set.Append(("InteractiveObjectId", id)).ToArray());
+        }
+
+        /// <summary>An object of the location at (x, 3): its graphics and a collider.</summary>
+        public static GameObject Prop(string name, float x)
+        {
+            var go = new GameObject(name);
             go.transform.position = new Vector3(x, 3, 0);
             new GameObject("Graphics").transform.SetParent(go.transform, false);
             go.AddComponent<BoxCollider>();
-            Make.Add<T>(go, set.Append(("InteractiveObjectId", id)).ToArray());
+            return go;
+        }
+
+        /// <summary>A tap on the object calls the action (its click event, as the inspector binds it).</summary>
+        public static void Clicked(GameObject go, UnityAction action, SceneInteractiveObjects id)
+        {
+            var click = new UnityEvent();
+            click.AddListener(action);
+            Make.Add<UserInputClickInteractiveObject>(go, ("clickEvents", click), ("InteractiveObjectId", id));
         }
     }
 }

@@ -4,7 +4,6 @@ using DRARITEC.DormeNo.Minigames;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.UI;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Host
 {
@@ -109,14 +108,9 @@ namespace Host
         /// <summary>The location's object that starts the minigame when tapped (its click event calls MiniGameStartPoint.GoToMiniGame).</summary>
         public static void StartPoint(MiniGame game, SceneInteractiveObjects id, float x)
         {
-            var go = new GameObject(id.ToString());
-            go.transform.position = new Vector3(x, 3, 0);
-            new GameObject("Graphics").transform.SetParent(go.transform, false);
-            go.AddComponent<BoxCollider>();
+            var go = Locations.Prop(id.ToString(), x);
             var start = Make.Add<MiniGameStartPoint>(go, ("_miniGame", game));
-            var clickEvents = new UnityEvent();
-            clickEvents.AddListener(start.GoToMiniGame);
-            Make.Add<UserInputClickInteractiveObject>(go, ("InteractiveObjectId", id), ("clickEvents", clickEvents));
+            Locations.Clicked(go, start.GoToMiniGame, id);
         }
     }
 
