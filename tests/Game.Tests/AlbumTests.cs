@@ -34,7 +34,7 @@ namespace Game.Tests
 
             Restart();
             Assert.Null(GameObject.Find("SecretChest"));
-            Assert.Single(AlbumState().Data.StickerPacksStack);
+            Assert.Single(Engine.Resolve<AlbumState>().Data.StickerPacksStack);
         }
 
         [Fact]
@@ -53,12 +53,12 @@ namespace Game.Tests
                 Host.Program.Run("wait 1.5");
             }
             Assert.Null(Object.FindObjectOfType<OpenChestWindow>());
-            Assert.Empty(AlbumState().Data.StickerPacksStack);
+            Assert.Empty(Engine.Resolve<AlbumState>().Data.StickerPacksStack);
 
             var sticker = album.StickersPanel.GetChild(album.StickersPanel.childCount - 1).GetComponent<StickerView>();
             var id = sticker.StickerDataModel.Data.Id;
             Stick(sticker, album.GetSlot(id));
-            Assert.Equal(1, AlbumState().StikerCount);
+            Assert.Equal(1, Engine.Resolve<AlbumState>().StikerCount);
             Assert.Contains("stickedCount: 1", Host.Program.Show());
             Host.Program.Run("tap AlbumWindowNew_/Close");
             Host.Program.Run("wait 5");
@@ -78,12 +78,12 @@ namespace Game.Tests
         public void TheStickerThatReachesAPrizeCountGivesThePrize(int count, AlbumPrizes prize, params AlbumPrizes[] earlier)
         {
             var album = AlbumWith(count - 1, earlier);
-            Assert.DoesNotContain(prize, AlbumState().Data.AlbumPrizes);
+            Assert.DoesNotContain(prize, Engine.Resolve<AlbumState>().Data.AlbumPrizes);
 
             Stick(album.StickersPanel.GetComponentInChildren<StickerView>(), album.GetSlot(string.Format("S{0:000}", count)));
-            Assert.Equal(count, AlbumState().StikerCount);
-            Assert.Contains(prize, AlbumState().Data.AlbumPrizes);
-            Assert.Equal(prize == AlbumPrizes.Chest30, AlbumState().Data.StickerPacksStack.Any(p => p.IsPremium));
+            Assert.Equal(count, Engine.Resolve<AlbumState>().StikerCount);
+            Assert.Contains(prize, Engine.Resolve<AlbumState>().Data.AlbumPrizes);
+            Assert.Equal(prize == AlbumPrizes.Chest30, Engine.Resolve<AlbumState>().Data.StickerPacksStack.Any(p => p.IsPremium));
         }
 
         [Fact]
@@ -93,7 +93,7 @@ namespace Game.Tests
             var sticker = album.StickersPanel.GetComponentInChildren<StickerView>();
 
             Stick(sticker, album.GetSlot("S002"));
-            Assert.Equal(0, AlbumState().StikerCount);
+            Assert.Equal(0, Engine.Resolve<AlbumState>().StikerCount);
             Assert.False(album.GetSlot("S002").IsSticked);
             Assert.Equal(album.StickersPanel, sticker.transform.parent);
         }
@@ -102,7 +102,7 @@ namespace Game.Tests
         public void TwentyDuplicatesGiveOneRandomPackWithACollectRewardWindow()
         {
             StartTests.Boot();
-            var state = AlbumState();
+            var state = Engine.Resolve<AlbumState>();
             state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[0]) { StickerState = StickerStates.Sticked });
             for (var pack = 0; pack < 7; pack++)
             {
@@ -126,7 +126,7 @@ namespace Game.Tests
         private static AlbumWindow AlbumWith(int stuck, params AlbumPrizes[] prizes)
         {
             StartTests.Boot();
-            var state = AlbumState();
+            var state = Engine.Resolve<AlbumState>();
             for (var i = 0; i <= stuck; i++)
             {
                 state.Data.AllStickers.Add(new Sticker(state.AlbumSettings.Stickers[i]) { StickerState = i < stuck ? StickerStates.Sticked : StickerStates.Opened });
@@ -139,16 +139,8 @@ namespace Game.Tests
         {
             EngineHost.Quit();
             Host.Program.Start();
-            for (var frame = 0; frame < 1800 && GameObject.Find("LocationView") == null; frame++)
-            {
-                EngineHost.RunFrames(1);
-            }
+            Engine.RunUntil(() => GameObject.Find("LocationView") != null, 1800);
             EngineHost.RunSeconds(1);
-        }
-
-        private static AlbumState AlbumState()
-        {
-            return ((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<AlbumState>();
         }
 
         private static AlbumWindow OpenAlbum()

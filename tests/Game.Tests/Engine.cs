@@ -21,6 +21,22 @@ namespace Game.Tests
             return folder;
         }
 
+        /// <summary>The game's service of that type, from the scene's container.</summary>
+        public static T Resolve<T>()
+        {
+            return ((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<T>();
+        }
+
+        /// <summary>Runs frames until done (at most the given number); tells whether it is done.</summary>
+        public static bool RunUntil(Func<bool> done, int frames)
+        {
+            for (var frame = 0; frame < frames && !done(); frame++)
+            {
+                EngineHost.RunFrames(1);
+            }
+            return done();
+        }
+
         /// <summary>The log lines from now until the next reset.</summary>
         public static List<string> CaptureLog()
         {

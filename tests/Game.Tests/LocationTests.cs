@@ -3,6 +3,7 @@ using System.Linq;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.Model;
+using Game.Tests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,14 +25,7 @@ public class LocationTests
     private static GameObject Touch() =>
         Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "TouchGameInput" && t.gameObject.activeInHierarchy)?.gameObject;
 
-    private static void RunUntil(Func<bool> done, int frames = 900)
-    {
-        for (var frame = 0; frame < frames && !done(); frame++)
-        {
-            EngineHost.RunFrames(1);
-        }
-        Assert.True(done());
-    }
+    private static void RunUntil(Func<bool> done, int frames = 900) => Assert.True(Engine.RunUntil(done, frames));
 
     /// <summary>Hides the briefing, then drags a finger away from the screen's centre, the way a player walks.</summary>
     private static void Walk(float dx, float dy, int times)

@@ -169,7 +169,7 @@ namespace Game.Tests
             Assert.True(glade.WakeFlower.transform.Find("Graphics").gameObject.activeSelf);
             Assert.False(glade.ExitZone.GetComponent<Collider>().enabled);
             Assert.Equal(new Vector3(3, 0, 0), glade.Pandiga.transform.position);
-            Assert.Equal(0f, ((Container) SceneObject.Builder).Resolve<GameModel>().ActiveCharacter.Energy.Amount);
+            Assert.Equal(0f, Engine.Resolve<GameModel>().ActiveCharacter.Energy.Amount);
             Assert.True(PlayerPrefs.HasKey("LOC_GladeQuestsCompleted"));
             Assert.False(PlayerPrefs.HasKey("LOC_GladeQuests"));
         }

@@ -311,7 +311,7 @@ namespace Game.Tests
         {
             Engine.Start();
             Host.Program.Start();
-            var timer = ((UnityDI.Container) SceneObject.Builder).Resolve<IRuntimeTimer>();
+            var timer = Engine.Resolve<IRuntimeTimer>();
             int fired = 0, cancelled = 0;
             Action fire = () => fired++, cancel = () => cancelled++;
             timer.Invoke(fire, 0.05f);
@@ -440,7 +440,7 @@ namespace Game.Tests
             });
 
             Assert.Equal("Offline!", Localization.Get("MESSAGE_NO_INTERNET"));
-            var model = ((UnityDI.Container) SceneObject.Builder).Resolve<GameModel>();
+            var model = Engine.Resolve<GameModel>();
             Assert.Equal(77f, model.GameState.Characters.Single(c => c.CharacterType == CharacterType.Leo).Energy.TimeToFullRecover);
             Assert.Equal(9, model.GameState.DiscountOfferInfo.DaysToShow);
             ChestOfferTools.GetChestOfferSettings(out var days, out var n);

@@ -55,7 +55,7 @@ namespace Game.Tests
                 Assert.Contains("The purchase failed.", Host.Program.Show());
                 Assert.DoesNotContain("LoadingCircle", Host.Program.Show());
                 Assert.Contains("/api/ping", server.Asked);
-                Assert.False(Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
+                Assert.False(Engine.Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
             }
         }
 
@@ -69,13 +69,13 @@ namespace Game.Tests
                 using (var server = new Engine.LocalServer(_ => "{\"success\":true,\"valid\":true}", "api-mobile.store-validation.example"))
                 {
                     StartTests.Boot();
-                    var packs = Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount;
+                    var packs = Engine.Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount;
                     BuyTig();
                     Run("wait 2");
 
                     Assert.Contains("/api/apps/YOUR_VALIDATION_APP_ID/products/" + TigStoreId + "/transactions/validate", server.Asked);
-                    Assert.False(Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
-                    Assert.Equal(packs, Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount);
+                    Assert.False(Engine.Resolve<IInAppPurchases>().IsPurchasedCharacter(CharacterType.Tig));
+                    Assert.Equal(packs, Engine.Resolve<DRARITEC.Album.AlbumState>().UnopenedChestsCount);
                     Assert.Contains("LoadingCircle", Host.Program.Show());
                     Run("wait 60");
                     Assert.Contains("The purchase failed.", Host.Program.Show());
@@ -182,11 +182,6 @@ namespace Game.Tests
                 Assert.Equal("file://" + Application.persistentDataPath + "/MarketV2/en/index.html", webView.url);
                 Assert.Contains("index.html", PlayerPrefs.GetString("marketFiles_en"));
             }
-        }
-
-        private static T Resolve<T>()
-        {
-            return ((UnityDI.Container)UnityDI.SceneObjectBinding.SceneObject.Builder).Resolve<T>();
         }
     }
 }

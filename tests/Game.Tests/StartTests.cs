@@ -16,10 +16,7 @@ public class StartTests
         var folder = Engine.Start();
         Host.Program.Start();
         var ui = Object.FindObjectOfType<UIController>();
-        for (var frame = 0; frame < 1800 && !(ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible); frame++)
-        {
-            EngineHost.RunFrames(1);
-        }
+        Engine.RunUntil(() => ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible, 1800);
         return Path.Combine(folder, "persistent", "GameState.json");
     }
 
