@@ -93,7 +93,7 @@ namespace Game.Tests
         public void PlayerEntersTheLabyrinthFromTheGladeAndComesBackWithTheScoreSaved()
         {
             Engine.Start();
-            Host.Program.Start();
+            Host.Program.Boot();
             EngineHost.RunSeconds(21);
             Host.Program.Run("tap MinigameGlade");
             EngineHost.RunSeconds(5);

@@ -310,7 +310,7 @@ namespace Game.Tests
         public void RuntimeTimersFireOnTheBootUpdaterOnceDueUnlessCancelled()
         {
             Engine.Start();
-            Host.Program.Start();
+            Host.Program.Boot();
             var timer = Engine.Resolve<IRuntimeTimer>();
             int fired = 0, cancelled = 0;
             Action fire = () => fired++, cancel = () => cancelled++;
@@ -329,7 +329,7 @@ namespace Game.Tests
         public void EveryPauseOfTheBootedGameSchedulesTheSameRemindersOutsideTheNightAndResumeCancelsThem()
         {
             Engine.Start();
-            Host.Program.Start();
+            Host.Program.Boot();
             EngineHost.Pause(true);
             var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
             Assert.Contains("PUSH_RETENTION", first);
@@ -364,7 +364,7 @@ namespace Game.Tests
         public void SoundDeviceAndPlaylistOutliveTheBootSceneAndTheLocationPicksItsMusic()
         {
             Engine.Start();
-            Host.Program.Start();
+            Host.Program.Boot();
             var prefab = EngineHost.BuildPrefab("MasterAudio", go => go.AddComponent<MasterAudio>());
             var boot = new GameObject("SoundController");
             boot.SetActive(false);
@@ -419,7 +419,7 @@ namespace Game.Tests
         {
             var folder = Engine.Start();
             Serve(files.ToDictionary(f => "/com.example.game/Update3/" + f.Key, f => f.Value), "8.8.8.8", "cdn.gamestudio.example");
-            Host.Program.Start();
+            Host.Program.Boot();
             EngineHost.RunSeconds(21);
             return folder;
         }

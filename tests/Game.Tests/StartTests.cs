@@ -14,7 +14,7 @@ public class StartTests
     internal static string Boot()
     {
         var folder = Engine.Start();
-        Host.Program.Start();
+        Host.Program.Boot();
         var ui = Object.FindObjectOfType<UIController>();
         Engine.RunUntil(() => ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible, 1800);
         return Path.Combine(folder, "persistent", "GameState.json");
