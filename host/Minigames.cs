@@ -159,7 +159,7 @@ namespace Host
             Set(labyrinth, "_labyrinthDraw", draw);
             Set(labyrinth, "_backGround", Child<Image>(root, "Back"));
             Set(labyrinth, "_fader", Child<Image>(root, "Fader"));
-            Set(labyrinth, "_details", new[] { "Hero", "Road", "Wall" }.Select(n => EngineHost.BuildPrefab(n, go => go.AddComponent<RectTransform>())).ToArray());
+            Set(labyrinth, "_details", new[] { "Hero", "Road", "Wall" }.Select(Art).ToArray());
             Set(labyrinth, "_scorePanel", ScorePanel(root));
             Child<Image>(root, "Pad");
             return root;
