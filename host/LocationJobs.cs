@@ -4,7 +4,6 @@ using DRARITEC.DormeNo.SpawnPoints;
 using DRARITEC.DormeNo.UI;
 using DRARITEC.Interactivity.Character.AnimationEvents;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.UI;
 using Location = DRARITEC.DormeNo.Locations;
 
@@ -40,26 +39,15 @@ namespace Host
 
         /// <summary>
         /// The ground the characters stand on (a character with none under it is put back at the
-        /// portal), a rest point in a row for each character that is not active, the exits between
-        /// the glade and the forest (the way back asks for Leo's labyrinth), and the glade's guest
-        /// portal that offers Martik and, once he is bought, leads to the forest.
+        /// portal), the exits between the glade and the forest (the way back asks for Leo's
+        /// labyrinth), and the glade's guest portal that offers Martik and, once he is bought, leads
+        /// to the forest.
         /// </summary>
         public static void BuildLocation(Location location)
         {
             var ground = new GameObject("Terrain") { layer = LayerMask.NameToLayer("Ground") };
             ground.transform.position = new Vector3(0, -1, 0);
             ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-            for (var i = 4; i < 8; i++)
-            {
-                var point = new GameObject("RestPoint" + i);
-                point.AddComponent<NavMeshObstacle>();
-                point.AddComponent<HomePosition>().Location = location;
-            }
-            var rest = Object.FindObjectsOfType<HomePosition>();
-            for (var i = 0; i < rest.Length; i++)
-            {
-                rest[i].transform.position = new Vector3(-10.5f + 3 * i, 0, 6);
-            }
             if (location != Location.LOC_Glade)
             {
                 Exit("ExitToGlade", Location.LOC_Glade, MiniGame.Labyrinth_Leo);

@@ -49,9 +49,11 @@ namespace Host
             Make.Add<FollowTargetAutoOffset>(camera);
             camera.transform.position = new Vector3(0, 0, -10);
             new GameObject("LocationView").AddComponent<LocationView>();
-            for (var i = 0; i < 4; i++)
+            // A rest point in a row for each character that is not active.
+            for (var i = 0; i < 8; i++)
             {
                 var rest = new GameObject("RestPoint" + i);
+                rest.transform.position = new Vector3(-10.5f + 3 * i, 0, 6);
                 rest.AddComponent<NavMeshObstacle>();
                 rest.AddComponent<HomePosition>().Location = location;
             }
