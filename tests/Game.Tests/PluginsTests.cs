@@ -56,14 +56,13 @@ namespace Game.Tests
         [Fact]
         public void AudioSettingsKeepTheMuteChoicesAcrossARestart()
         {
-            var folder = Engine.Start();
+            Engine.Start();
             var settings = new AudioSettings();
             Assert.True(settings.IsMusicOn());
             Assert.True(settings.IsSoundOn());
 
             settings.ChangeMusicSettings(false);
             PlayerPrefs.Save();
-            EngineHost.DataFolder = folder;
             EngineHost.Reset();
 
             Assert.False(settings.IsMusicOn());
