@@ -14,12 +14,9 @@ public class StartTests
     internal static string Boot()
     {
         var folder = Engine.Start();
-        Host.Program.Start();
+        Host.Program.Boot();
         var ui = Object.FindObjectOfType<UIController>();
-        for (var frame = 0; frame < 1800 && !(ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible); frame++)
-        {
-            EngineHost.RunFrames(1);
-        }
+        Engine.RunUntil(() => ui.OpenedInterface is GameplayInterface gameplay && gameplay.NpcWindow.IsBriefingVisible, 1800);
         return Path.Combine(folder, "persistent", "GameState.json");
     }
 
