@@ -90,12 +90,13 @@ namespace Host
             return panel;
         }
 
-        private static Sprite[] Sprites(int count)
+        /// <summary>Blank pictures named name1, name2... (show names a revealed card's face).</summary>
+        private static Sprite[] Sprites(string name, int count)
         {
-            return Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+            return Enumerable.Range(1, count).Select(i => Sprite.Create(new Texture2D(1, 1) { name = name + i }, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
         }
 
-        /// <summary>A picture the tutorials place (a hand, an arrow, a target).</summary>
+        /// <summary>A picture the tutorials place (an arrow, a target).</summary>
         private static GameObject Art(string name)
         {
             return EngineHost.BuildPrefab(name, go => go.AddComponent<RectTransform>());
@@ -117,8 +118,11 @@ namespace Host
                 go.AddComponent<BoxCollider2D>();
                 var c = go.AddComponent<MemoryCard>();
                 Set(c, "cardBack", Child<RectTransform>(go, "Back").gameObject);
+                // Face down: only the back shows.
                 Set(c, "card", Child<RectTransform>(go, "Front").gameObject);
                 Set(c, "character", Child<Image>(go, "Character"));
+                c.transform.Find("Front").gameObject.SetActive(false);
+                c.transform.Find("Character").gameObject.SetActive(false);
             });
             var root = Root(game.ToString());
             var memory = root.AddComponent<MemoryController>();
@@ -126,10 +130,11 @@ namespace Host
             Set(tutorial, "tutorialTarget", Child<RectTransform>(root, "Target").transform);
             Set(memory, "currentGame", game);
             Set(memory, "originalCard", cardPrefab.GetComponent<MemoryCard>());
-            Set(memory, "images", Sprites(6));
-            Set(memory, "specialCard", Sprites(3));
-            Set(memory, "gameParent", Child<RectTransform>(root, "Board").transform);
-            var grid = Child<GridLayoutGroup>(root, "Grid");
+            Set(memory, "images", Sprites("Face", 6));
+            Set(memory, "specialCard", Sprites("Special", 3));
+            // The cards are the board's children, laid out by its grid.
+            var grid = Child<GridLayoutGroup>(root, "Board");
+            Set(memory, "gameParent", grid.transform);
             grid.constraint = GridLayoutGroup.Constraint.FixedRowCount;
             Set(memory, "gameGrid", grid);
             Set(memory, "_scorePanel", ScorePanel(root));

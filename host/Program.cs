@@ -104,11 +104,16 @@ namespace Host
                 text += (screen is Window ? "window " : "interface ") + Path(screen.transform) + "\n";
                 foreach (var label in screen.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
                 {
-                    text += "  text " + Path(label.transform) + ": " + label.text + "\n";
+                    text += "  text " + Named(label.transform) + ": " + label.text + "\n";
                 }
                 foreach (var button in screen.GetComponentsInChildren<Button>())
                 {
-                    text += "  button " + Path(button.transform) + "\n";
+                    text += "  button " + Named(button.transform) + "\n";
+                }
+                foreach (var piece in screen.GetComponentsInChildren<Transform>().Where(Piece))
+                {
+                    text += "  piece " + Named(piece) + string.Concat(piece.GetComponentsInChildren<Image>()
+                        .Where(i => i.sprite != null && i.sprite.name != "").Select(i => " " + i.sprite.name)) + "\n";
                 }
             }
             return text;
@@ -124,15 +129,34 @@ namespace Host
             return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }
 
+        /// <summary>The path, and "#N" when other active objects share it (N counts them in Find's order).</summary>
+        private static string Named(Transform t)
+        {
+            var same = Active().Where(o => o.name == t.name && Path(o) == Path(t)).ToList();
+            return Path(t) + (same.Count > 1 ? "#" + (same.IndexOf(t) + 1) : "");
+        }
+
+        private static System.Collections.Generic.IEnumerable<Transform> Active()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>A game's piece that takes taps (a 2D collider) or drags (a pointer handler other than a control): a Memory card, a snake's ghost.</summary>
+        private static bool Piece(Transform t)
+        {
+            return t.GetComponent<Selectable>() == null
+                && (t.GetComponent<Collider2D>() != null || t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null);
+        }
+
         /// <summary>
         /// An object by its path from a root ("UIController/GameplayInterface/NpcButton"; "(Clone)"
-        /// may be left out), or by its name alone.
+        /// may be left out), or by its name alone; "#N" at the end takes the N-th match ("Card#3").
         /// </summary>
         private static GameObject Find(string path)
         {
-            var found = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .Where(t => t.gameObject.activeInHierarchy)
-                .FirstOrDefault(t => Matches(t, path.Split('/')));
+            var parts = path.Split('#');
+            var found = Active().Where(t => Matches(t, parts[0].Split('/')))
+                .Skip(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0).FirstOrDefault();
             if (found == null)
             {
                 throw new ArgumentException("no object " + path);

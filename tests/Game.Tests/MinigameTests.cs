@@ -81,6 +81,23 @@ namespace Game.Tests
             EngineHost.RunFrames(2);
         }
 
+        /// <summary>A new player (or, with its tutorial done, a returning one) opens the game from the glade's debug minigame window.</summary>
+        private static T Open<T>(MiniGame game, bool tutorialDone = false) where T : MinigameBase
+        {
+            Engine.Start();
+            if (tutorialDone)
+            {
+                PlayerPrefs.SetInt(game + "TutorialComplete", 1);
+            }
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            Host.Program.Run("tap MinigamesButton");
+            EngineHost.RunSeconds(2);
+            Host.Program.Run("tap DebugMiniGameWin/" + game);
+            EngineHost.RunSeconds(8);
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
         /// <summary>A minigame built by the host, watched for its end.</summary>
         private T Build<T>(MiniGame game) where T : MinigameBase
         {
@@ -115,6 +132,29 @@ namespace Game.Tests
             Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
             var model = UnityEngine.Object.FindObjectOfType<DRARITEC.DormeNo.UI.UIController>().GameModel;
             Assert.Equal(1, model.GameState.Games.First(g => g.MiniGameType == MiniGame.Labyrinth_Leo).Score);
+        }
+
+        [Fact]
+        public void Memory_AWrongPairTurnsBackAndCostsAStep()
+        {
+            var memory = Open<MemoryController>(MiniGame.Memory_Leo, true);
+            var cards = memory.MemoryCards;
+            int Other(MemoryCard card, bool same) => cards.FindIndex(c => c != card && c.IsActive && (c.Id == card.Id) == same) + 1;
+
+            // The board's grid lays the cards out; Card#N is the N-th card dealt.
+            Assert.Equal(6, cards.Select(c => c.transform.position).Distinct().Count());
+            // The first card and its partner, then a wrong pair.
+            Host.Program.Run("tap Card#1");
+            Host.Program.Run("tap Card#" + Other(cards[0], true));
+            EngineHost.RunSeconds(1);
+            var first = cards.First(c => c.IsActive);
+            Host.Program.Run("tap Card#" + (cards.IndexOf(first) + 1));
+            Host.Program.Run("tap Card#" + Other(first, false));
+            Assert.Contains("Card(Clone)#" + (cards.IndexOf(first) + 1) + " Face", Host.Program.Show());
+            EngineHost.RunSeconds(1);
+            Assert.DoesNotContain(" Face", Host.Program.Show());
+            Assert.Contains("Steps: 2/10", Host.Program.Show());
+            Assert.Contains("Score: 1", Host.Program.Show());
         }
 
         [Fact]
