@@ -268,6 +268,16 @@ namespace Host
             Set(game, "_points", Child<Text>(Child<RectTransform>(root, "PointsPanel").gameObject, "Points"));
         }
 
+        /// <summary>The animator controller's part: the trigger enters the state, which plays for its length, then Idle.</summary>
+        private static void Plays(Animator animator, string trigger, string state)
+        {
+            animator.defaultState = "Idle";
+            var triggered = ScriptableObject.CreateInstance<Triggered>();
+            triggered.Trigger = trigger;
+            triggered.State = state;
+            animator.behaviours.Add(triggered);
+        }
+
         /// <summary>Cells to tap (each turns its tile), the squirrel, and the food at the exit.</summary>
         public static GameObject FindPath()
         {
@@ -275,7 +285,7 @@ namespace Host
             {
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Button>();
-                go.AddComponent<Animator>();
+                Plays(go.AddComponent<Animator>(), "LoseGame", "LoseGame");
                 go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
                 var cell = go.AddComponent<FindPathCell>();
                 foreach (var part in new[] { "_cellBody", "_typeCorner", "_typeLine", "_entry", "_exit", "_exitOffset",
@@ -294,7 +304,7 @@ namespace Host
             var nut = EngineHost.BuildPrefab("nut", go =>
             {
                 go.AddComponent<RectTransform>();
-                go.AddComponent<Animator>();
+                Plays(go.AddComponent<Animator>(), "Win", "PrizeFindPath");
                 go.AddComponent<DRARITEC.Animation.BaseAnimationController>();
             });
 
@@ -460,6 +470,26 @@ namespace Host
             Set(rafting, "_leftSideObjects", new[] { bank });
             Set(rafting, "_rightSideObjects", new[] { bank });
             return rafting.gameObject;
+        }
+    }
+
+    /// <summary>A trigger's transition into its state, and the state's exit to Idle once played.</summary>
+    internal class Triggered : StateMachineBehaviour
+    {
+        public string Trigger;
+        public string State;
+
+        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (animator.GetBool(Trigger))
+            {
+                animator.SetBool(Trigger, false);
+                animator.Play(State);
+            }
+            else if (stateInfo.fullPathHash == Animator.StringToHash("Base Layer." + State) && stateInfo.normalizedTime >= 1)
+            {
+                animator.Play("Idle");
+            }
         }
     }
 }

@@ -72,15 +72,6 @@ namespace Game.Tests
 
         private static T Get<T>(object target, string field) => (T)Host.Make.Get(target, field);
 
-        /// <summary>The engine's part of an animator: enters the state, then leaves it on the next frame.</summary>
-        private static void PlayState(Animator animator, string state)
-        {
-            animator.Play(state);
-            EngineHost.RunFrames(2);
-            animator.Play("Base Layer.Idle");
-            EngineHost.RunFrames(2);
-        }
-
         /// <summary>A new player (or, with its tutorial done, a returning one) opens the game from the glade's debug minigame window.</summary>
         private static T Open<T>(MiniGame game, bool tutorialDone = false) where T : MinigameBase
         {
@@ -96,6 +87,16 @@ namespace Game.Tests
             Host.Program.Run("tap DebugMiniGameWin/" + game);
             EngineHost.RunSeconds(8);
             return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Closes the result screen that shows the score; the score the glade's model saved.</summary>
+        private static int Closed(MiniGame game, int score)
+        {
+            Assert.Contains("scoreLabel: " + score, Host.Program.Show());
+            Host.Program.Run("tap MinigameResultScreen_end/Close");
+            EngineHost.RunSeconds(5);
+            var model = UnityEngine.Object.FindObjectOfType<DRARITEC.DormeNo.UI.UIController>().GameModel;
+            return model.GameState.Games.First(g => g.MiniGameType == game).Score;
         }
 
         /// <summary>A minigame built by the host, watched for its end.</summary>
@@ -250,34 +251,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FindPath_TurningTheTileLetsTheSquirrelRunUntilTimeRunsOut()
+        public void FindPath_AWonLevelLoadsTheNextAndRunningOutOfTimeEndsTheGame()
         {
-            Services(MiniGame.FindPath);
-            Engine.Sounds("FindpathFail");
-            var game = Build<FindPathGame>(MiniGame.FindPath);
-            game.gameObject.SetActive(true);
-            EngineHost.RunSeconds(4);
+            var game = Open<FindPathGame>(MiniGame.FindPath);
 
             // Pack 1: entry, a vertical line, exit along the top row; one turn of the line joins them.
-            var line = game.CellsOnGamefield.First(c => c.CellData.Number == 2);
-            EngineHost.Tap(line.gameObject);
-            EngineHost.RunSeconds(2);
+            Host.Program.Run("tap Cell#2");
+            EngineHost.RunSeconds(10);
             Assert.Equal("1", game.Points.text);
-            PlayState(game.GetComponentsInChildren<Animator>().Last(a => a.name.StartsWith("nut")), "Base Layer.PrizeFindPath");
-            EngineHost.RunSeconds(4);
+            Assert.Equal(FindPathElementType.line, game.CellsOnGamefield.First(c => c.CellData.Number == 4).CellData.ElementType);
 
             // Pack 2 is left unsolved until its time runs out; the path tiles then snow over.
-            Assert.Equal(FindPathElementType.line, game.CellsOnGamefield.First(c => c.CellData.Number == 4).CellData.ElementType);
-            EngineHost.RunSeconds(62);
-            foreach (var cell in game.CellsOnGamefield.Where(c => c.CellData.ElementType == FindPathElementType.line
-                         || c.CellData.ElementType == FindPathElementType.corner))
-            {
-                PlayState(cell.GetComponent<Animator>(), "Base Layer.LoseGame");
-            }
-            EngineHost.RunSeconds(2);
-
-            Assert.Equal(1, _done);
-            Assert.Equal(1, SavedScore(MiniGame.FindPath));
+            EngineHost.RunSeconds(70);
+            Assert.Equal(1, Closed(MiniGame.FindPath, 1));
         }
 
         /// <summary>Holds the pointer over the right edge of the screen, the way a player walks right.</summary>
