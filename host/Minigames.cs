@@ -224,7 +224,7 @@ namespace Host
             Set(parser, "_segmentPrefab", segmentPrefab);
             Set(parser, "_coinPrefab", coinPrefab);
             Set(parser, "_obstaclesGO", new List<GameObject> { Obstacle("Block", 3), Obstacle("Barrier", 1.2f) });
-            Set(parser, "_segmentsGO", new List<GameObject> { EngineHost.BuildPrefab("DecorCave1", go => { }) });
+            Set(parser, "_segmentsGO", new[] { "DecorCave1", "DecorHill1" }.Select(name => EngineHost.BuildPrefab(name, go => { })).ToList());
             Set(parser, "_moneyCurve", curve);
 
             var moved = new GameObject("Moved");
@@ -377,7 +377,8 @@ namespace Host
 
             var root = Root(MiniGame.Snakes.ToString());
             var game = root.AddComponent<SnakesMinigame>();
-            Make.Add<SnakesTutorial>(root, ("_hand", Art("Hand")), ("_arrowGameObject", Art("Arrow")), ("_arrowPosition", root.transform));
+            var hand = EngineHost.BuildPrefab("Hand", go => go.AddComponent<RectTransform>().gameObject.AddComponent<Image>());
+            Make.Add<SnakesTutorial>(root, ("_hand", hand), ("_arrowGameObject", Art("Arrow")), ("_arrowPosition", root.transform));
             CellularFields(game, root, cellPrefab.GetComponent<SnakesCellController>());
             Set(game, "currentGame", MiniGame.Snakes);
             Set(game, "_ghostPrefab", ghostPrefab.GetComponent<SnakeGhostController>());
