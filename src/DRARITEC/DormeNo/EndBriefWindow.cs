@@ -232,13 +232,10 @@ namespace DRARITEC.DormeNo
                 AddChest(_chestList[step + i]);
             }
 
-            if(lastStep + 1 <= _chestList.Count)
-            {
-                // The step is clamped to the last entry so a later Init still finds a goal to
-                // index.
-                var newStep = lastStep < _minigame.ScoreList.Count - 1 ? lastStep : _minigame.ScoreList.Count - 1;
-                _minigameModel.ChestStep = newStep;
-            }
+            // The step is clamped to the last entry so a later Init still finds a goal to
+            // index.
+            var newStep = lastStep < _minigame.ScoreList.Count - 1 ? lastStep : _minigame.ScoreList.Count - 1;
+            _minigameModel.ChestStep = newStep;
 
             IAPLoggingHelper.LogIAPEvent(IAPGroups.Minigame, _minigameModel.MiniGameType.ToString(), _minigameModel.ChestStep.ToString());
         }

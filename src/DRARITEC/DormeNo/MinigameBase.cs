@@ -56,6 +56,7 @@ namespace DRARITEC.DormeNo
 
         private EndBriefWindow _gameresult;
         private PauseWindow _gamepause;
+        private bool _done;
 
         /// <summary>
         /// Throws when the config has no entry for currentGame.
@@ -81,6 +82,12 @@ namespace DRARITEC.DormeNo
 
         public virtual void Done()
         {
+            // A game is done once (a replay loads a new one), however many ends reach it.
+            if (_done)
+            {
+                return;
+            }
+            _done = true;
             if (MinigameDone != null)
             {
                 MinigameDone(this);
