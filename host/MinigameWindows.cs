@@ -72,10 +72,14 @@ namespace Host
             return Make.Template("MinigameResultScreen_end", go =>
             {
                 var window = go.AddComponent<EndBriefWindow>();
-                Make.Ui("Animation", go.transform).AddComponent<ResultScreenAnimationProxy>();
+                var animation = Make.Ui("Animation", go.transform);
+                animation.AddComponent<ResultScreenAnimationProxy>();
+                var animator = animation.AddComponent<Animator>();
+                animator.defaultState = "Open";
+                animator.behaviours.Add(ScriptableObject.CreateInstance<ResultClips>());
                 Make.Button("Replay", go.transform, window, "Replay");
                 Make.Button("Close", go.transform, window, "Cancel");
-                Make.Add<EndBriefWindow>(go);
+                Make.Add<EndBriefWindow>(go, ("_chestToAlbum", animator));
             });
         }
 
@@ -111,6 +115,68 @@ namespace Host
             var go = Locations.Prop(id.ToString(), x);
             var start = Make.Add<MiniGameStartPoint>(go, ("_miniGame", game));
             Locations.Clicked(go, start.GoToMiniGame, id);
+        }
+    }
+
+    /// <summary>
+    /// The result screen's animator controller: each state raises its first event (a method of
+    /// ResultScreenAnimationProxy) on entry and its second when it has played, then takes the
+    /// first transition whose parameter is on, using the parameter up. Open readies the chest (the
+    /// window freezes the game) and hands over to the fail or the chest path; each flight of a
+    /// chest ends on the album; both paths end by showing the replay button.
+    /// </summary>
+    internal class ResultClips : StateMachineBehaviour
+    {
+        private static readonly (string state, string enter, string end, string[] next)[] States =
+        {
+            ("Open", "CheastReady", "CheastEnd", new[] { "FailReplay", "Fail", "GetOne", "Chest" }),
+            ("Fail", "FailIdleStart", "ReplayButtonShow", new string[0]),
+            ("Chest", "OnceChestStart", "ChestFlyEnd", new[] { "One", "Fly", "ChestEnd", "End" }),
+            ("Fly", null, "ChestFlyEnd", new[] { "One", "Fly", "ChestEnd", "End" }),
+            ("End", null, "ReplayButtonShow", new string[0]),
+        };
+        private bool _ended;
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            _ended = false;
+            Raise(animator, State(stateInfo).enter);
+        }
+
+        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (stateInfo.normalizedTime < 1)
+            {
+                return;
+            }
+            var state = State(stateInfo);
+            if (!_ended)
+            {
+                _ended = true;
+                Raise(animator, state.end);
+            }
+            for (var i = 0; i < state.next.Length; i += 2)
+            {
+                if (animator.GetBool(state.next[i]))
+                {
+                    animator.SetBool(state.next[i], false);
+                    animator.Play(state.next[i + 1]);
+                    return;
+                }
+            }
+        }
+
+        private static (string state, string enter, string end, string[] next) State(AnimatorStateInfo stateInfo)
+        {
+            return States.First(s => Animator.StringToHash(s.state) == stateInfo.shortNameHash);
+        }
+
+        private static void Raise(Animator animator, string method)
+        {
+            if (method != null)
+            {
+                animator.gameObject.SendMessage(method);
+            }
         }
     }
 

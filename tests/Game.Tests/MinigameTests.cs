@@ -118,6 +118,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheResultFreezesTheGameAwardsEachGoalOnceAndClosesByItselfAfterItsAnimation()
+        {
+            Engine.Start();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            var album = Engine.Resolve<DRARITEC.Album.AlbumState>();
+            // Runner_Tig's goals are 10, 25 and 50: 75 points reach all three, then the step stays on the last.
+            foreach (var (score, packs) in new[] { (75, 3), (11, 3) })
+            {
+                Host.Program.Run("tap MinigamesButton");
+                EngineHost.RunSeconds(1);
+                Host.Program.Run("tap DebugMiniGameWin/Runner_Tig");
+                EngineHost.RunSeconds(6);
+                var runner = Object.FindObjectOfType<DRARITEC.DormeNo.Minigames.Runner.RunnerController>();
+                Set(runner, "CurrentScore", score);
+                Host.Program.Run("back");
+                EngineHost.RunSeconds(1.5f);
+                Assert.Equal(0f, Time.timeScale);
+                // Quitting with the result open finishes nothing again.
+                runner.OnApplicationQuit();
+                EngineHost.RunSeconds(12);
+
+                Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Equal(packs, album.UnopenedChestsCount);
+                var saved = Engine.Resolve<GameModel>().GameState.Games.First(g => g.MiniGameType == MiniGame.Runner_Tig);
+                Assert.Equal((75, 2), (saved.Score, saved.ChestStep));
+            }
+        }
+
+        [Fact]
         public void Memory_PairsScoreUntilTheStepsRunOut()
         {
             Services(MiniGame.Memory_Leo);
