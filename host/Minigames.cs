@@ -35,6 +35,7 @@ namespace Host
         {
             "SND_MEMORY_TUTOR_1", "SND_MEMORY_TUTOR_2", "SND_FINDPATH_TUTOR_1", "SND_FINDPATH_TUTOR_2", "SND_FINDPATH_TUTOR_3",
             "SND_SNAKES_TUTOR_1", "SND_SNAKES_TUTOR_2", "SND_SNAKES_TUTOR_3", "SND_SNAKES_TUTOR_4",
+            "SND_SNOWFALL_TUTOR_1", "SND_SNOWFALL_TUTOR_2", "SND_RAFTING_TUTOR_1", "SND_RAFTING_TUTOR_2",
         };
 
         public static void Register()
@@ -59,7 +60,7 @@ namespace Host
                 case MiniGame.Runner_Yara:
                     return Runner(game);
                 case MiniGame.Snowfall:
-                    return Snowfall(false);
+                    return Snowfall();
                 case MiniGame.Rafting:
                     return Rafting();
                 case MiniGame.FindPath:
@@ -377,6 +378,7 @@ namespace Host
             {
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Animator>().behaviours.Add(ScriptableObject.CreateInstance<UniRx.Triggers.ObservableStateMachineTrigger>());
+                go.AddComponent<Fall>();
                 var flake = go.AddComponent<T>();
                 flake.IsGood = good;
                 var part = Child<BoxCollider2D>(go, "Body");
@@ -386,25 +388,51 @@ namespace Host
         }
 
         /// <summary>
-        /// A falling objects game: spawn points 500 px left and right of the center, the player
-        /// under the left one, its box big enough to catch whatever spawns, and an "Input" over the
-        /// screen (the player walks toward the side held); the tutorial, if asked, wakes first.
+        /// The engine's part of a falling object's animator: its clip (5 s at the animator's speed)
+        /// moves the moving part down 600 px, from its spawn point to the player's level, then the
+        /// animator enters its ground state.
         /// </summary>
-        private static T FallingObjects<T, TPlayer>(MiniGame game, bool tutorial, params BaseFallingObject[] objects)
+        private class Fall : MonoBehaviour
+        {
+            private float _time;
+
+            public void Update()
+            {
+                var animator = GetComponent<Animator>();
+                if (_time >= 5)
+                {
+                    return;
+                }
+                _time += Time.deltaTime * animator.speed;
+                GetComponent<BaseFallingObject>().MovingPart.transform.localPosition = new Vector3(0, -120 * Mathf.Min(_time, 5), 0);
+                if (_time >= 5)
+                {
+                    animator.Play("Ground");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A falling objects game: spawn points 500 px left and right of the center, the player
+        /// under the left one, its box wide enough to catch whatever falls to its level, and an "Input" over the
+        /// screen (the player walks toward the side held); the tutorial wakes first, with its voice
+        /// lines, its pointer and its two buttons hidden until it shows them.
+        /// </summary>
+        private static T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
             where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
         {
             var root = Root(game.ToString());
-            if (tutorial)
-            {
-                root.AddComponent<FallingObjectsTutorial>();
-            }
+            var voice = "SND_" + game.ToString().ToUpper() + "_TUTOR_";
+            Make.Add<FallingObjectsTutorial>(root, ("_tutorialSounds", new[] { voice + 1, voice + 2 }),
+                ("_tutorialTarget", Make.Ui("Pointer", root.transform, false, 100)),
+                ("_tutorialButtonLeft", TutorialButton(root, "Left", -700)), ("_tutorialButtonRight", TutorialButton(root, "Right", 700)));
             var minigame = root.AddComponent<T>();
             Set(minigame, "currentGame", game);
             minigame.Config = new BaseFallingObjectMinigame.FallingObjectsConfig
             {
                 Levels = new List<BaseFallingObjectMinigame.DifficultyLevel>
                 {
-                    new BaseFallingObjectMinigame.DifficultyLevel { NumberOfGoodObjects = 2, NumberOfBadObjects = 1, ObjectTimeToReachGround = 2, SpawnInterval = 2, NumberOfRepeats = 1 }
+                    new BaseFallingObjectMinigame.DifficultyLevel { NumberOfGoodObjects = 2, NumberOfBadObjects = 1, ObjectTimeToReachGround = 2, SpawnInterval = 1, NumberOfRepeats = 1 }
                 },
                 CharacterNormalSpeed = 0.5f,
                 CharacterHalfSpeed = 0.25f,
@@ -419,7 +447,7 @@ namespace Host
             var player = Make.Ui("Player", root.transform, true, 100);
             player.transform.localPosition = new Vector3(-500, -300, 0);
             player.AddComponent<Rigidbody2D>();
-            player.AddComponent<BoxCollider2D>().size = new Vector2(2000, 2000);
+            player.AddComponent<BoxCollider2D>().size = new Vector2(2000, 100);
             var playerObject = player.AddComponent<TPlayer>();
             Set(playerObject, "_animator", player.AddComponent<Animator>());
             if (playerObject is SnowfallPlayerObject)
@@ -430,16 +458,26 @@ namespace Host
             return minigame;
         }
 
-        public static GameObject Snowfall(bool tutorial)
+        /// <summary>A tutorial's button near the bottom, x px from the center, with its highlight; both hidden.</summary>
+        private static TutorialObject TutorialButton(GameObject root, string name, float x)
         {
-            return FallingObjects<SnowfallMinigame, SnowfallPlayerObject>(MiniGame.Snowfall, tutorial,
+            var go = Make.Ui(name, root.transform, false, 200);
+            go.transform.localPosition = new Vector3(x, -400, 0);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            return Make.Add<TutorialObject>(go, ("_highlight", Make.Ui("Highlight", go.transform, false)));
+        }
+
+        public static GameObject Snowfall()
+        {
+            return FallingObjects<SnowfallMinigame, SnowfallPlayerObject>(MiniGame.Snowfall,
                 Flake<SnowfallFallingObject>("Flake", true), Flake<SnowfallFallingObject>("Ice", false)).gameObject;
         }
 
         /// <summary>Snowfall's loop on a river: banks of scenery that scroll down and stop on a fatal hit.</summary>
         public static GameObject Rafting()
         {
-            var rafting = FallingObjects<RaftingMinigame, RaftingPlayerObject>(MiniGame.Rafting, false,
+            var rafting = FallingObjects<RaftingMinigame, RaftingPlayerObject>(MiniGame.Rafting,
                 Flake<RaftingFallingObject>("Star", true), Flake<RaftingFallingObject>("Rock", false));
             var bank = EngineHost.BuildPrefab("Bank", go =>
             {

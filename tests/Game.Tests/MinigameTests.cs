@@ -340,13 +340,6 @@ namespace Game.Tests
             Assert.Equal(1, SavedScore(MiniGame.Snakes));
         }
 
-        private static TutorialObject TutorialButton(GameObject parent, string name)
-        {
-            var button = Child<TutorialObject>(parent, name);
-            Set(button, "_highlight", Child<RectTransform>(button.gameObject, "Highlight").gameObject);
-            return button;
-        }
-
         /// <summary>Waits for the highlighted tutorial button.</summary>
         private static GameObject Highlighted(params TutorialObject[] buttons)
         {
@@ -361,20 +354,14 @@ namespace Game.Tests
         public void Snowfall_TutorialFreezesPlayUntilEachHighlightedButtonIsPressed()
         {
             Services(MiniGame.Snowfall);
-            var snowfall = Host.Minigames.Snowfall(true);
+            var root = Host.Minigames.Snowfall();
             PlayerPrefs.DeleteKey("SnowfallTutorialCompleted");
-            Engine.Sounds("Tutorial1", "Tutorial2");
-            // Nothing is caught: the flakes stay where they spawn, above the player.
-            snowfall.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
-            var root = snowfall;
-            var tutorial = root.GetComponent<FallingObjectsTutorial>();
-            var pointer = Child<RectTransform>(root, "Pointer").gameObject;
-            var left = TutorialButton(root, "Left");
-            var right = TutorialButton(root, "Right");
-            Set(tutorial, "_tutorialSounds", new[] { "Tutorial1", "Tutorial2" });
-            Set(tutorial, "_tutorialTarget", pointer);
-            Set(tutorial, "_tutorialButtonLeft", left);
-            Set(tutorial, "_tutorialButtonRight", right);
+            Engine.Sounds("SND_SNOWFALL_TUTOR_1", "SND_SNOWFALL_TUTOR_2");
+            // Nothing is caught: the flakes fall past the player.
+            root.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
+            var pointer = root.transform.Find("Pointer").gameObject;
+            var buttons = root.GetComponentsInChildren<TutorialObject>(true);
+            var (left, right) = (buttons[0], buttons[1]);
             root.SetActive(true);
 
             // Step 1 points at the first flake and waits, time frozen, for the button toward it.
