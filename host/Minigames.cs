@@ -414,9 +414,9 @@ namespace Host
 
         /// <summary>
         /// A falling objects game: spawn points 500 px left and right of the center, the player
-        /// under the left one, its box wide enough to catch whatever falls to its level, and an "Input" over the
-        /// screen (the player walks toward the side held); the tutorial wakes first, with its voice
-        /// lines, its pointer and its two buttons hidden until it shows them.
+        /// under the left one, its box wide enough to catch whatever falls to its level, and an
+        /// "Input" over the screen (the player walks toward the side held); the tutorial wakes
+        /// first, with its voice lines, its pointer and its two buttons hidden until it shows them.
         /// </summary>
         private static T FallingObjects<T, TPlayer>(MiniGame game, params BaseFallingObject[] objects)
             where T : BaseFallingObjectMinigame where TPlayer : BasePlayerObject
