@@ -159,6 +159,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheResultFreezesTheGameAwardsEachGoalOnceAndClosesByItselfAfterItsAnimation()
+        {
+            Engine.Start();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            var album = Engine.Resolve<DRARITEC.Album.AlbumState>();
+            // Runner_Tig's goals are 10, 25 and 50: 75 points reach all three, then the step stays on the last.
+            foreach (var (score, packs) in new[] { (75, 3), (11, 3) })
+            {
+                Host.Program.Run("tap MinigamesButton");
+                EngineHost.RunSeconds(1);
+                Host.Program.Run("tap DebugMiniGameWin/Runner_Tig");
+                EngineHost.RunSeconds(6);
+                var runner = Object.FindObjectOfType<DRARITEC.DormeNo.Minigames.Runner.RunnerController>();
+                Set(runner, "CurrentScore", score);
+                Host.Program.Run("back");
+                EngineHost.RunSeconds(1.5f);
+                Assert.Equal(0f, Time.timeScale);
+                // Quitting with the result open finishes nothing again.
+                runner.OnApplicationQuit();
+                EngineHost.RunSeconds(12);
+
+                Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Equal(packs, album.UnopenedChestsCount);
+                var saved = Engine.Resolve<GameModel>().GameState.Games.First(g => g.MiniGameType == MiniGame.Runner_Tig);
+                Assert.Equal((75, 2), (saved.Score, saved.ChestStep));
+            }
+        }
+
+        [Fact]
         public void Memory_PairsScoreUntilTheStepsRunOut()
         {
             Services(MiniGame.Memory_Leo);
@@ -262,7 +293,7 @@ namespace Game.Tests
             Assert.Equal(FindPathElementType.line, game.CellsOnGamefield.First(c => c.CellData.Number == 4).CellData.ElementType);
 
             // Pack 2 is left unsolved until its time runs out; the path tiles then snow over.
-            EngineHost.RunSeconds(70);
+            Assert.True(Engine.RunUntil(() => Host.Program.Show().Contains("scoreLabel: 1"), 70 * 30));
             Assert.Equal(1, Closed(MiniGame.FindPath, 1));
         }
 
@@ -335,13 +366,6 @@ namespace Game.Tests
             Assert.Equal(1, SavedScore(MiniGame.Snakes));
         }
 
-        private static TutorialObject TutorialButton(GameObject parent, string name)
-        {
-            var button = Child<TutorialObject>(parent, name);
-            Set(button, "_highlight", Child<RectTransform>(button.gameObject, "Highlight").gameObject);
-            return button;
-        }
-
         /// <summary>Waits for the highlighted tutorial button.</summary>
         private static GameObject Highlighted(params TutorialObject[] buttons)
         {
@@ -356,20 +380,14 @@ namespace Game.Tests
         public void Snowfall_TutorialFreezesPlayUntilEachHighlightedButtonIsPressed()
         {
             Services(MiniGame.Snowfall);
-            var snowfall = Host.Minigames.Snowfall(true);
+            var root = Host.Minigames.Snowfall();
             PlayerPrefs.DeleteKey("SnowfallTutorialCompleted");
-            Engine.Sounds("Tutorial1", "Tutorial2");
-            // Nothing is caught: the flakes stay where they spawn, above the player.
-            snowfall.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
-            var root = snowfall;
-            var tutorial = root.GetComponent<FallingObjectsTutorial>();
-            var pointer = Child<RectTransform>(root, "Pointer").gameObject;
-            var left = TutorialButton(root, "Left");
-            var right = TutorialButton(root, "Right");
-            Set(tutorial, "_tutorialSounds", new[] { "Tutorial1", "Tutorial2" });
-            Set(tutorial, "_tutorialTarget", pointer);
-            Set(tutorial, "_tutorialButtonLeft", left);
-            Set(tutorial, "_tutorialButtonRight", right);
+            Engine.Sounds("SND_SNOWFALL_TUTOR_1", "SND_SNOWFALL_TUTOR_2");
+            // Nothing is caught: the flakes fall past the player.
+            root.GetComponentInChildren<BoxCollider2D>(true).size = Vector2.one;
+            var pointer = root.transform.Find("Pointer").gameObject;
+            var buttons = root.GetComponentsInChildren<TutorialObject>(true);
+            var (left, right) = (buttons[0], buttons[1]);
             root.SetActive(true);
 
             // Step 1 points at the first flake and waits, time frozen, for the button toward it.
