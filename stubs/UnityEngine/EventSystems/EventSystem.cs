@@ -60,8 +60,14 @@ namespace UnityEngine.EventSystems
         internal static GameObject ExecuteHierarchy<T>(GameObject go, System.Action<T> call) where T : class, IEventSystemHandler
         {
             var target = HandlerOf<T>(go);
-            if (target != null) foreach (var h in Handlers<T>(target)) call(h);
+            if (target != null) Execute(target, call);
             return target;
+        }
+
+        /// <summary>Calls the enabled handlers on the object itself, none on its parents.</summary>
+        internal static void Execute<T>(GameObject go, System.Action<T> call) where T : class, IEventSystemHandler
+        {
+            foreach (var h in Handlers<T>(go)) call(h);
         }
 
         internal static GameObject HandlerOf<T>(GameObject go) where T : class, IEventSystemHandler

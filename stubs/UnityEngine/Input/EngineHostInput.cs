@@ -30,7 +30,7 @@ namespace UnityEngine
             data.pointerPress = null;
         }
 
-        /// <summary>Pointer down on the object at from, begin drag, one drag step a frame to to, then up, drop on what is under to, end drag.</summary>
+        /// <summary>Pointer down on the object at from, begin drag, one drag step a frame to to, then up, drop on what is under to, end drag (the drag events go to the drag handler's object only).</summary>
         public static void Drag(GameObject go, Vector2 from, Vector2 to, int frames)
         {
             var target = PointerTarget(go, from);
@@ -51,9 +51,9 @@ namespace UnityEngine
                     if (i == 1)
                     {
                         data.dragging = true;
-                        EventSystem.ExecuteHierarchy<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+                        EventSystem.Execute<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
                     }
-                    EventSystem.ExecuteHierarchy<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+                    EventSystem.Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
                 }
                 RunFrames(1);
             }
@@ -63,7 +63,7 @@ namespace UnityEngine
             {
                 var under = UnderPoint(to);
                 if (under != null) EventSystem.ExecuteHierarchy<IDropHandler>(under, h => h.OnDrop(data));
-                EventSystem.ExecuteHierarchy<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+                EventSystem.Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
             }
             data.dragging = false;
             data.pointerDrag = null;
