@@ -46,15 +46,15 @@ namespace Host
 
         /// <summary>
         /// The album: a scroll of a title page ("AlbumsPage") and six pages of 19 slots (S001..S114,
-        /// the ids of AlbumSettings), the sticker panel, the chest button, the progress and the
-        /// prizes.
+        /// the ids of AlbumSettings) in a container of the page, the sticker panel, the chest
+        /// button, the progress and the prizes, and the prize view with its collect button.
         /// </summary>
         private static GameObject AlbumWindow()
         {
             return Make.Template("AlbumWindowNew_", go =>
             {
                 ((RectTransform)go.transform).sizeDelta = Vector2.zero;
-                go.AddComponent<Animator>();
+                Animated(go).behaviours.Add(ScriptableObject.CreateInstance<PrizeClips>());
                 var window = go.AddComponent<AlbumWindow>();
                 var scroll = Make.Ui("Pages", go.transform, true, 0).AddComponent<SnapScroll>();
                 var content = Make.Ui("Content", scroll.transform, true, 0);
@@ -63,10 +63,10 @@ namespace Host
                 var picture = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
                 for (var page = 0; page <= 6; page++)
                 {
-                    var pageView = Page(page == 0 ? "AlbumsPage" : "Page" + page, content.transform);
+                    var slots = Make.Ui("Slots", Page(page == 0 ? "AlbumsPage" : "Page" + page, content.transform).transform, true, 0);
                     for (var slot = 0; page > 0 && slot < 19; slot++)
                     {
-                        var slotGo = Make.Ui(string.Format("S{0:000}", (page - 1) * 19 + slot + 1), pageView.transform, true, 150);
+                        var slotGo = Make.Ui(string.Format("S{0:000}", (page - 1) * 19 + slot + 1), slots.transform, true, 150);
                         slotGo.transform.localPosition = new Vector3((slot % 5 - 2) * 250, 300 - slot / 5 * 200, 0);
                         var image = slotGo.AddComponent<Image>();
                         image.sprite = picture;
@@ -80,6 +80,8 @@ namespace Host
                 Make.Button("ChestButton", chestPanel.transform, window, "OnChestButtonClicked");
                 Make.Button("Close", go.transform, window, "Close");
                 Make.Button("Details", go.transform, window, "OnProgressDetailsButtonClicked");
+                var prize = Make.Ui("Prize", go.transform, false);
+                Make.Button("Get", prize.transform, window, "OnKubaGetClick");
                 var counter = Make.Ui("Counter", go.transform, true, 0);
                 Make.Add<AlbumWindow>(go,
                     ("_counter", counter),
@@ -88,9 +90,9 @@ namespace Host
                     ("_chestPanel", chestPanel.transform),
                     ("_premiumDecor", Grouped("PremiumDecor", go.transform)),
                     ("_progresDetails", Grouped("ProgressDetails", go.transform)),
-                    ("_awardReady", Objects("AwardReady", go.transform, 3)),
-                    ("_charImage", Objects("CharImage", go.transform, 3)),
-                    ("_charIcon", Objects("CharIcon", go.transform, 3)));
+                    ("_awardReady", Objects("AwardReady", prize.transform, 3)),
+                    ("_charImage", Objects("CharImage", prize.transform, 3)),
+                    ("_charIcon", Objects("CharIcon", prize.transform, 3)));
                 var stack = Make.Ui("Stack", go.transform, true, 0);
                 stack.AddComponent<Animator>();
                 stack.AddComponent<BaseAnimationController>();
@@ -229,6 +231,25 @@ namespace Host
             for (var i = 0; i < transform.childCount; i++)
             {
                 transform.GetChild(i).localPosition = new Vector3(AlbumJobs.PageStep * i, 0, 0);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The album window's prize clips: "kuba" shows the prize view, its collect button's "KubaGet"
+    /// or "ChestGet" hides it; each trigger is used up, as by the animator's transition.
+    /// </summary>
+    internal class PrizeClips : StateMachineBehaviour
+    {
+        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            foreach (var trigger in new[] { "KubaGet", "ChestGet", "kuba" })
+            {
+                if (animator.GetBool(trigger))
+                {
+                    animator.SetBool(trigger, false);
+                    animator.transform.Find("Prize").gameObject.SetActive(trigger == "kuba");
+                }
             }
         }
     }

@@ -57,8 +57,13 @@ namespace Game.Tests
 
             var sticker = album.StickersPanel.GetChild(album.StickersPanel.childCount - 1).GetComponent<StickerView>();
             var id = sticker.StickerDataModel.Data.Id;
-            Stick(sticker, album.GetSlot(id));
+            var slot = album.GetSlot(id);
+            Stick(sticker, slot);
             Assert.Equal(1, Engine.Resolve<AlbumState>().StikerCount);
+            // The slot was dropped on where it is shown, and the album stays on its page.
+            Assert.True(new Rect(0, 0, Screen.width, Screen.height).Contains(slot.transform.position));
+            Assert.Equal(slot.GetComponentInParent<PageView>(), album.CurrentPageView);
+            Assert.Equal(album.CurrentPageView, Object.FindObjectOfType<SnapScroll>().DetectPage());
             Assert.Contains("stickedCount: 1", Host.Program.Show());
             Host.Program.Run("tap AlbumWindowNew_/Close");
             Host.Program.Run("wait 5");
@@ -84,6 +89,12 @@ namespace Game.Tests
             Assert.Equal(count, Engine.Resolve<AlbumState>().StikerCount);
             Assert.Contains(prize, Engine.Resolve<AlbumState>().Data.AlbumPrizes);
             Assert.Equal(prize == AlbumPrizes.Chest30, Engine.Resolve<AlbumState>().Data.StickerPacksStack.Any(p => p.IsPremium));
+            // The prize view holds the progress until its collect button closes it.
+            Assert.Contains("stickedCount: " + (count - 1), Host.Program.Show());
+            Host.Program.Run("tap Prize/Get");
+            Host.Program.Run("wait 1");
+            Assert.DoesNotContain("Prize/Get", Host.Program.Show());
+            Assert.Contains("stickedCount: " + count, Host.Program.Show());
         }
 
         [Fact]
