@@ -47,7 +47,7 @@ namespace Host
                 Make.Button("MinigamesButton", go.transform, gameplay, "ShowDebugMinigameWin");
                 Make.Add<NpcWindow>(Make.Ui("NpcWindow", go.transform));
                 ShopJobs.Market(go.transform);
-                var offer = Make.Ui("DiscountOffer", go.transform);
+                var offer = Make.Ui("DiscountOffer", go.transform, false);
                 Make.Ui("Button", offer.transform).AddComponent<Button>();
                 Make.Ui("Timer", offer.transform).AddComponent<Text>();
                 Make.Add<GameplayInterface>(go,

@@ -70,8 +70,8 @@ namespace DRARITEC.DormeNo.UI
             if (iface.GetComponent<GameplayInterface>() != null)
             {
                 _discountOffer = FindObjectOfType<GameplayInterface>().DiscountOfferGo;
-                _discountOfferButton = _discountOffer.GetComponentInChildren<Button>();
-                _discoutOfferTimer = _discountOffer.GetComponentInChildren<Text>();
+                _discountOfferButton = _discountOffer.GetComponentInChildren<Button>(true);
+                _discoutOfferTimer = _discountOffer.GetComponentInChildren<Text>(true);
 
                 //назначение метода на кнопку
                 _discountOfferButton.onClick.AddListener(OpenDiscountOfferPage);
