@@ -1,6 +1,6 @@
 // Engine stand-in: the network. Only hosts mapped by GAME_HOST_MAP ("name=127.0.0.1:port,...") are
-// reached, rewritten to the local address; file:// URLs read local files; anything else fails at once
-// as offline. Fetches run on a background task; the player loop hands their results to the main
+// reached, rewritten to the local address; file:// URLs read local files; anything else fails as
+// offline. Fetches run on a background task; the player loop hands their results to the main
 // thread at the start of the next frame (waiting for them there, so runs are repeatable).
 using System;
 using System.Collections.Generic;
@@ -38,14 +38,14 @@ namespace UnityEngine.Networking
             return null;
         }
 
-        /// <summary>Starts the request; done runs on the main thread at the next frame start, or now when the host is not reachable.</summary>
+        /// <summary>Starts the request; done runs on the main thread at the next frame start.</summary>
         internal static void Fetch(string method, string url, byte[] body, Dictionary<string, string> headers, Action<NetResult> done)
         {
             Uri uri;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { done(new NetResult { Error = Offline }); return; }
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { Start(Failed(), done); return; }
             if (uri.IsFile) { Start(Task.Run(() => ReadFile(uri.LocalPath)), done); return; }
             var local = MapHost(uri.Host);
-            if (local == null) { done(new NetResult { Error = Offline }); return; }
+            if (local == null) { Start(Failed(), done); return; }
             var request = new HttpRequestMessage(new HttpMethod(method), "http://" + local + uri.PathAndQuery);
             if (body != null) request.Content = new ByteArrayContent(body);
             foreach (var h in headers ?? new Dictionary<string, string>())
@@ -55,6 +55,12 @@ namespace UnityEngine.Networking
                     request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
             }
             Start(Send(request), done);
+        }
+
+        /// <summary>The answer for a host that is not reachable.</summary>
+        internal static Task<NetResult> Failed()
+        {
+            return Task.FromResult(new NetResult { Error = Offline });
         }
 
         internal static void Start(Task<NetResult> task, Action<NetResult> done)
