@@ -231,15 +231,29 @@ namespace Game.Tests
         private const string Frequency = "{\"status\":true,\"frequence_banner_time\":0,\"frequence_banner_session\":1,\"frequence_video_time\":0," +
             "\"frequence_video_session\":0,\"frequence_other_time\":0,\"frequence_other_session\":0}";
 
+        /// <summary>The banner service's answers with one image banner linking to the shop.</summary>
+        internal static Dictionary<string, string> OneBanner => new Dictionary<string, string>
+        {
+            ["/api/v1/frequence"] = Frequency,
+            ["/api/v1/banners"] = "{\"status\":true,\"count\":1,\"campaigns\":[{\"id\":\"c1\",\"priority\":1}]," +
+                "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
+            ["/b7.png"] = "picture",
+        };
+
+        private QuaroLorMain StartQuaroLor(Dictionary<string, string> files)
+        {
+            Serve(files, "ads.example");
+            return StartQuaroLor();
+        }
+
         /// <summary>
         /// A second launch (not the first run) of the game with the banner service on a local
-        /// server; runs one second.
+        /// server (mapped before); runs one second.
         /// </summary>
-        private QuaroLorMain StartQuaroLor(Dictionary<string, string> files)
+        internal static QuaroLorMain StartQuaroLor()
         {
             Engine.Start();
             PlayerPrefs.SetInt("_Banner_afasfsdjfgsk_first_run", 0);
-            Serve(files, "ads.example");
             // An earlier boot in this process, reset mid-download, may have left the download flag set.
             typeof(QuaroLorMain).Assembly.GetType("QuaroLor.FrequencySettings").GetField("_updateInProgress", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Host.Program.Boot();
@@ -250,13 +264,7 @@ namespace Game.Tests
         [Fact]
         public void DownloadedBannerShowsOncePerSessionAndOpensItsLinkBehindTheParentalGate()
         {
-            var quaroLor = StartQuaroLor(new Dictionary<string, string>
-            {
-                ["/api/v1/frequence"] = Frequency,
-                ["/api/v1/banners"] = "{\"status\":true,\"count\":1,\"campaigns\":[{\"id\":\"c1\",\"priority\":1}]," +
-                    "\"banners\":{\"0\":{\"id\":\"7\",\"type\":\"image\",\"image\":\"//ads.example/b7.png\",\"link\":\"http://shop.example/app\",\"campaign_id\":\"c1\"}}}",
-                ["/b7.png"] = "picture",
-            });
+            var quaroLor = StartQuaroLor(OneBanner);
             var log = Engine.CaptureLog();
             var gate = new Gate();
             Assert.True(quaroLor.ShowBannerIfPossible(gate));

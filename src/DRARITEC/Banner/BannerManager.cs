@@ -9,13 +9,13 @@ namespace DRARITEC.Banner
 {
     /// <summary>
     /// The game's front of the cross-promotion banners (QuaroLorMain): shows one when allowed,
-    /// with a parental gate window ready for a tap on it, and tells whether one is on screen.
+    /// with itself as the banner's parental gate, and tells whether one is on screen.
     /// </summary>
-    public class BannerManager
+    public class BannerManager : IParentalControl
     {
         public event Action Closed;
 
-        private ParentControlWindow _parentControl;
+        public event Action AgeConfirmed;
 
         [Dependency]
         public BaseUiController UIController { get; set; }
@@ -31,30 +31,25 @@ namespace DRARITEC.Banner
             }
             quaroLor.BannerClosed -= OnBannerClosed;
             quaroLor.BannerClosed += OnBannerClosed;
-            BannerVisible = quaroLor.ShowBannerIfPossible(CreateParentControl());
+            BannerVisible = quaroLor.ShowBannerIfPossible(this);
         }
 
         /// <summary>
-        /// A hidden gate window under the UI, shown when the banner asks for it and destroyed when
-        /// it closes.
+        /// Each tap on the banner gets a new gate window over the UI (a gate answers once), whose
+        /// confirmation is passed on; the window is destroyed when it closes.
         /// </summary>
-        private ParentControlWindow CreateParentControl()
+        public void ShowParentalControl()
         {
-            if (_parentControl != null)
-            {
-                Object.Destroy(_parentControl.gameObject);
-            }
             var window = Object.Instantiate(UIController.BundleUi.LoadAsset<GameObject>("ParentControlWindow")).GetComponent<ParentControlWindow>();
             window.transform.SetParent(UIController.transform, false);
-            window.gameObject.SetActive(false);
-            window.Opening += () =>
+            window.transform.SetAsLastSibling();
+            window.AgeConfirmed += () =>
             {
-                window.gameObject.SetActive(true);
-                window.transform.SetAsLastSibling();
+                var handler = AgeConfirmed;
+                if (handler != null) handler();
             };
             window.Closed += closedWindow => Object.Destroy(closedWindow.gameObject);
-            _parentControl = window;
-            return window;
+            window.ShowParentalControl();
         }
 
         private void OnBannerClosed()
