@@ -66,13 +66,18 @@ public class LocationTests
         Assert.Equal(Locations.LOC_Glade, Model.GameState.LastOpenedLocation);
     }
 
-    [Fact]
-    public void TheForestsExitShowsItsCharacterAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    private static void BootAndWalkToTheForest()
     {
         StartTests.Boot();
         Walk(300, 0, 5);
         RunUntil(() => Loaded("LOC_Forest"));
         EngineHost.RunSeconds(2);
+    }
+
+    [Fact]
+    public void TheForestsExitShowsItsCharacterAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    {
+        BootAndWalkToTheForest();
         Walk(300, 0, 5);
         Assert.NotNull(Object.FindObjectOfType<BuddyPopUp>());
         Assert.NotNull(Object.FindObjectOfType<ChallengeWindow>());
@@ -147,6 +152,24 @@ public class LocationTests
         Assert.Equal(CharacterType.Yara, Model.GameState.LastActiveCharacter);
         Assert.Equal(CharacterType.Yara, Object.FindObjectOfType<DRARITEC.DormeNo.View.LocationView>().ActiveCharacterView.CharacterType);
         Assert.Null(Object.FindObjectOfType<SelectCharacterWindow>());
+    }
+
+    [Fact]
+    public void FiveHoursAfterTheForestsLineItsRandomQuestIsOfferedAndCompletes()
+    {
+        BootAndWalkToTheForest();
+        EngineHost.Tap(Find("Berry"));
+        EngineHost.RunSeconds(1);
+        Assert.True(PlayerPrefs.HasKey("LOC_ForestQuestsCompleted"));
+
+        const string loadTime = "LOC_ForestQuestsLastLoadTime";
+        PlayerPrefs.SetString(loadTime, DateTime.Parse(PlayerPrefs.GetString(loadTime)).AddHours(-5).ToString());
+        Restart();
+        Assert.True(PlayerPrefs.HasKey("LOC_ForestQuests"));
+        Host.Program.Run("tap Berry");
+        Host.Program.Run("drag Water 187 0");
+        EngineHost.RunSeconds(1);
+        Assert.False(PlayerPrefs.HasKey("LOC_ForestQuests"));
     }
 
     /// <summary>Quits (saving) and starts the program again over the same data.</summary>
