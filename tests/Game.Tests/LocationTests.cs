@@ -172,6 +172,29 @@ public class LocationTests
         Assert.False(PlayerPrefs.HasKey("LOC_ForestQuests"));
     }
 
+    /// <summary>
+    /// After a restart the active character's own rest zone is off: a drag from it walks it and a
+    /// tap on the resting character just behind it opens that one's window.
+    /// </summary>
+    [Fact]
+    public void AfterARestartTheActiveCharactersZoneLetsDragsAndTapsThrough()
+    {
+        StartTests.Boot();
+        PlayerPrefs.SetInt("TreeIsFallen", 1);
+        Restart();
+        EngineHost.RunSeconds(20);
+        var behind = Object.FindObjectsOfType<DRARITEC.DormeNo.View.CharacterView>().First(c => Mathf.Abs(c.transform.position.x) == 1.5f);
+        EngineHost.Tap(behind.gameObject);
+        EngineHost.RunSeconds(1);
+        Assert.Equal(1, Ui.OpenedWindowsCnt);
+
+        Ui.CloseAllWindows();
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("drag Leo -300 0");
+        EngineHost.RunSeconds(1);
+        Assert.True(Vector3.Distance(Vector3.zero, Find("Leo(Clone)").transform.position) > 1);
+    }
+
     /// <summary>Quits (saving) and starts the program again over the same data.</summary>
     private static void Restart()
     {

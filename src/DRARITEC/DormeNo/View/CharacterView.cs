@@ -112,6 +112,7 @@ namespace DRARITEC.DormeNo.View
             Model.WokeUp += OnCharacterWokeUp;
             Model.FallenAsleep += CharacterFallenAsleep;
             Model.ActiveStateChanged += ModelOnActiveStateChanged;
+            ModelOnActiveStateChanged(Model);
 
 
             transform.position = Model.Position;
