@@ -21,7 +21,7 @@ namespace Host
             return new Object[]
             {
                 Window<ConfimWindow>("ConfimCharacterWindow", "Confim", "Cancel"),
-                Window<MotherCallingWindow>("MotherCalling"),
+                MotherCalling(),
                 Window<DiscountOfferWindow>("DiscountOfferWindow", "TakeOfferClick", "Close"),
                 Window<AlbumOfferWindow>("AlbumOfferWindow", "OpenAlbum", "Close"),
                 Window<BuddyPopUp>("BuddyPopUp", "BuyCharacter", "Close"),
@@ -126,6 +126,15 @@ namespace Host
                 return offer.gameObject.AddComponent<Animator>();
             }).ToArray();
             Make.Add<AppsMultController>(apps, ("_btns", offers), ("_time", 60f));
+        }
+
+        /// <summary>The mother's call shows the sleeping character's picture: a sprite named after each character.</summary>
+        private static GameObject MotherCalling()
+        {
+            var window = Window<MotherCallingWindow>("MotherCalling");
+            Make.Set(window.GetComponent<MotherCallingWindow>(), "_characterSprites", System.Enum.GetNames(typeof(CharacterType))
+                .Select(type => Sprite.Create(new Texture2D(1, 1) { name = type }, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray());
+            return window;
         }
 
         private static GameObject Window<T>(string name, params string[] buttons) where T : Component

@@ -49,7 +49,7 @@ namespace Host
             var audio = new GameObject("MasterAudio");
             audio.transform.SetParent(ui.transform, false);
             audio.AddComponent<MasterAudio>();
-            foreach (var name in System.Enum.GetNames(typeof(Sound)).Append("Vo_GladeQuest1").Concat(Minigames.Voices))
+            foreach (var name in System.Enum.GetNames(typeof(Sound)).Append("Vo_GladeQuest1").Append("Vo_MotherCalling").Concat(Minigames.Voices))
             {
                 var group = new GameObject(name);
                 group.transform.SetParent(audio.transform, false);

@@ -139,6 +139,8 @@ public class LocationTests
         Model.ActiveCharacter.Energy.Amount = 0.02f;
         RunUntil(() => Object.FindObjectOfType<MotherCallingWindow>() != null);
         Assert.True(Model.GetCharacterModelByType(CharacterType.Leo).IsSleeping);
+        Assert.Equal("Leo", Find("characterUIIcon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.Contains(DarkTonic.MasterAudio.MasterAudio.GrabGroup("Vo_MotherCalling").groupVariations, v => v.IsPlaying);
         RunUntil(() => Object.FindObjectOfType<SelectCharacterWindow>() != null);
         EngineHost.RunSeconds(1);
         Assert.False(Object.FindObjectOfType<SelectCharacterWindow>().transform.Find("Close").gameObject.activeSelf);
