@@ -19,7 +19,7 @@ namespace Host
         {
             EngineHost.RegisterAssetBundle("ui.unity3d", [
                 GameplayInterface(),
-                Make.Template<Alert>("Alert").gameObject,
+                Make.Template("Alert", go => Make.Button("Close", go.transform, Make.Add<Alert>(go), "Close")),
                 MapWindow(),
                 ShopJobs.SettingsWindow(),
                 SelectCharacterWindow(),
@@ -85,12 +85,17 @@ namespace Host
                     Make.Button("Select", hud.transform, hud, "SelectCharacterClick");
                     return Make.Add<CharacterHUDInfo>(hud.gameObject);
                 }).ToArray();
+                // The sleep button holds the countdown; the code binds it to nothing.
+                var sleep = ShopJobs.Plain(Make.Button("Sleep", go.transform, window, null)).gameObject;
                 Make.Add<SelectCharacterWindow>(go,
                     ("_carousel", carousel),
                     ("_charactersInfo", characters),
                     ("_closeButton", Make.Button("Close", go.transform, window, "Close")),
                     ("_buyButton", Make.Button("Buy", go.transform, window, "BuyCharacter").gameObject),
-                    ("_confimButton", Make.Button("Choose", go.transform, window, "ChooseCharacter").gameObject));
+                    ("_confimButton", Make.Button("Choose", go.transform, window, "ChooseCharacter").gameObject),
+                    ("_collectButton", Make.Button("Collect", go.transform, window, "ChooseCharacter").gameObject),
+                    ("_sleepButton", sleep),
+                    ("_timer", Make.Child<Text>(sleep, "Timer")));
             });
         }
 

@@ -108,7 +108,7 @@ namespace Host
         /// <summary>
         /// A button the window wires itself (no persistent call).
         /// </summary>
-        private static Button Plain(Button button)
+        internal static Button Plain(Button button)
         {
             Object.DestroyImmediate(button.GetComponent<OnClick>());
             return button;

@@ -143,7 +143,16 @@ public class LocationTests
         Assert.Contains(DarkTonic.MasterAudio.MasterAudio.GrabGroup("Vo_MotherCalling").groupVariations, v => v.IsPlaying);
         RunUntil(() => Object.FindObjectOfType<SelectCharacterWindow>() != null);
         EngineHost.RunSeconds(1);
-        Assert.False(Object.FindObjectOfType<SelectCharacterWindow>().transform.Find("Close").gameObject.activeSelf);
+        var carousel = Object.FindObjectOfType<SelectCharacterWindow>().transform;
+        Assert.False(carousel.Find("Close").gameObject.activeSelf);
+        Assert.Matches(@"^00:59:\d\d$", carousel.Find("Sleep/Timer").GetComponent<UnityEngine.UI.Text>().text);
+
+        Host.Program.Run("tap Kino/Select");
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("tap Collect");
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("tap AlbumOfferWindow/Close");
+        EngineHost.RunSeconds(1);
 
         EngineHost.Tap(Find("Yara").transform.Find("Select").gameObject);
         EngineHost.RunSeconds(1);
