@@ -12,12 +12,12 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<Vector3>(null, getter, setter, endValue, duration, Vector3.Lerp));
+            return DOTweenComponent.Add(new ValueTweener<Vector3>(setter, getter, setter, endValue, duration, Vector3.Lerp));
         }
 
         public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
         {
-            return DOTweenComponent.Add(new ValueTweener<float>(null, () => startValue, setter, endValue, duration, Mathf.Lerp));
+            return DOTweenComponent.Add(new ValueTweener<float>(setter, () => startValue, setter, endValue, duration, Mathf.Lerp));
         }
     }
 

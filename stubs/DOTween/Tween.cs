@@ -75,7 +75,8 @@ namespace DG.Tweening
         /// <summary>Shows the state at fraction u (0..1) of a loop, which is time u * Duration into it.</summary>
         internal abstract void Render(float u);
 
-        internal virtual bool TargetGone => Target is UnityEngine.Object o && o == null;
+        /// <summary>The target is null or destroyed (a DOTween.To tween's target is its setter); the tween is dropped.</summary>
+        internal virtual bool TargetGone => Target == null || Target is UnityEngine.Object o && o == null;
 
         internal void Tick(float dt)
         {
@@ -288,6 +289,8 @@ namespace DG.Tweening
         private float _lastStart;
 
         internal override float Duration => _duration;
+
+        internal override bool TargetGone => false;
 
         internal void Insert(float at, Tween tween)
         {

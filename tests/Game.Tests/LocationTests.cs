@@ -52,8 +52,10 @@ public class LocationTests
     public void WalkingThroughTheGladeExitLoadsTheForestAndTheMapTakesThePlayerBack()
     {
         StartTests.Boot();
+        var log = Engine.CaptureLog();
         Walk(300, 0, 5);
         RunUntil(() => Loaded("LOC_Forest"));
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
         Assert.Equal(Locations.LOC_Forest, Model.GameState.LastOpenedLocation);
         Assert.Equal(Locations.LOC_Forest, Model.ActiveCharacter.Location);
 
