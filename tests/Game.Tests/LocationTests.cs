@@ -52,8 +52,10 @@ public class LocationTests
     public void WalkingThroughTheGladeExitLoadsTheForestAndTheMapTakesThePlayerBack()
     {
         StartTests.Boot();
+        var log = Engine.CaptureLog();
         Walk(300, 0, 5);
         RunUntil(() => Loaded("LOC_Forest"));
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
         Assert.Equal(Locations.LOC_Forest, Model.GameState.LastOpenedLocation);
         Assert.Equal(Locations.LOC_Forest, Model.ActiveCharacter.Location);
 
@@ -66,13 +68,18 @@ public class LocationTests
         Assert.Equal(Locations.LOC_Glade, Model.GameState.LastOpenedLocation);
     }
 
-    [Fact]
-    public void TheForestsExitShowsItsCharacterAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    private static void BootAndWalkToTheForest()
     {
         StartTests.Boot();
         Walk(300, 0, 5);
         RunUntil(() => Loaded("LOC_Forest"));
         EngineHost.RunSeconds(2);
+    }
+
+    [Fact]
+    public void TheForestsExitShowsItsCharacterAsksForTheMinigameAndCancelSendsTheCharacterBack()
+    {
+        BootAndWalkToTheForest();
         Walk(300, 0, 5);
         Assert.NotNull(Object.FindObjectOfType<BuddyPopUp>());
         Assert.NotNull(Object.FindObjectOfType<ChallengeWindow>());
@@ -134,9 +141,20 @@ public class LocationTests
         Model.ActiveCharacter.Energy.Amount = 0.02f;
         RunUntil(() => Object.FindObjectOfType<MotherCallingWindow>() != null);
         Assert.True(Model.GetCharacterModelByType(CharacterType.Leo).IsSleeping);
+        Assert.Equal("Leo", Find("characterUIIcon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.Contains(DarkTonic.MasterAudio.MasterAudio.GrabGroup("Vo_MotherCalling").groupVariations, v => v.IsPlaying);
         RunUntil(() => Object.FindObjectOfType<SelectCharacterWindow>() != null);
         EngineHost.RunSeconds(1);
-        Assert.False(Object.FindObjectOfType<SelectCharacterWindow>().transform.Find("Close").gameObject.activeSelf);
+        var carousel = Object.FindObjectOfType<SelectCharacterWindow>().transform;
+        Assert.False(carousel.Find("Close").gameObject.activeSelf);
+        Assert.Matches(@"^00:59:\d\d$", carousel.Find("Sleep/Timer").GetComponent<UnityEngine.UI.Text>().text);
+
+        Host.Program.Run("tap Kino/Select");
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("tap Collect");
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("tap AlbumOfferWindow/Close");
+        EngineHost.RunSeconds(1);
 
         EngineHost.Tap(Find("Yara").transform.Find("Select").gameObject);
         EngineHost.RunSeconds(1);
@@ -147,6 +165,47 @@ public class LocationTests
         Assert.Equal(CharacterType.Yara, Model.GameState.LastActiveCharacter);
         Assert.Equal(CharacterType.Yara, Object.FindObjectOfType<DRARITEC.DormeNo.View.LocationView>().ActiveCharacterView.CharacterType);
         Assert.Null(Object.FindObjectOfType<SelectCharacterWindow>());
+    }
+
+    [Fact]
+    public void FiveHoursAfterTheForestsLineItsRandomQuestIsOfferedAndCompletes()
+    {
+        BootAndWalkToTheForest();
+        EngineHost.Tap(Find("Berry"));
+        EngineHost.RunSeconds(1);
+        Assert.True(PlayerPrefs.HasKey("LOC_ForestQuestsCompleted"));
+
+        const string loadTime = "LOC_ForestQuestsLastLoadTime";
+        PlayerPrefs.SetString(loadTime, DateTime.Parse(PlayerPrefs.GetString(loadTime)).AddHours(-5).ToString());
+        Restart();
+        Assert.True(PlayerPrefs.HasKey("LOC_ForestQuests"));
+        Host.Program.Run("tap Berry");
+        Host.Program.Run("drag Water 187 0");
+        EngineHost.RunSeconds(1);
+        Assert.False(PlayerPrefs.HasKey("LOC_ForestQuests"));
+    }
+
+    /// <summary>
+    /// After a restart the active character's own rest zone is off: a drag from it walks it and a
+    /// tap on the resting character just behind it opens that one's window.
+    /// </summary>
+    [Fact]
+    public void AfterARestartTheActiveCharactersZoneLetsDragsAndTapsThrough()
+    {
+        StartTests.Boot();
+        PlayerPrefs.SetInt("TreeIsFallen", 1);
+        Restart();
+        EngineHost.RunSeconds(20);
+        var behind = Object.FindObjectsOfType<DRARITEC.DormeNo.View.CharacterView>().First(c => Mathf.Abs(c.transform.position.x) == 1.5f);
+        EngineHost.Tap(behind.gameObject);
+        EngineHost.RunSeconds(1);
+        Assert.Equal(1, Ui.OpenedWindowsCnt);
+
+        Ui.CloseAllWindows();
+        EngineHost.RunSeconds(1);
+        Host.Program.Run("drag Leo -300 0");
+        EngineHost.RunSeconds(1);
+        Assert.True(Vector3.Distance(Vector3.zero, Find("Leo(Clone)").transform.position) > 1);
     }
 
     /// <summary>Quits (saving) and starts the program again over the same data.</summary>
