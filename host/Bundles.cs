@@ -82,7 +82,8 @@ namespace Host
                 {
                     var hud = Make.Ui(type.ToString(), carousel.transform).AddComponent<CharacterHUDInfo>();
                     hud.CharacterType = type;
-                    Make.Button("Select", hud.transform, hud, "SelectCharacterClick");
+                    // Its Awake binds the button to SelectCharacterClick itself.
+                    ShopJobs.Plain(Make.Button("Select", hud.transform, hud, null));
                     return Make.Add<CharacterHUDInfo>(hud.gameObject);
                 }).ToArray();
                 // The sleep button holds the countdown; the code binds it to nothing.

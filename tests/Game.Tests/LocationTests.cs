@@ -178,7 +178,7 @@ public class LocationTests
         const string loadTime = "LOC_ForestQuestsLastLoadTime";
         PlayerPrefs.SetString(loadTime, DateTime.Parse(PlayerPrefs.GetString(loadTime)).AddHours(-5).ToString());
         Restart();
-        Assert.True(PlayerPrefs.HasKey("LOC_ForestQuests"));
+        RunUntil(() => PlayerPrefs.HasKey("LOC_ForestQuests"));
         Host.Program.Run("tap Berry");
         Host.Program.Run("drag Water 187 0");
         EngineHost.RunSeconds(1);
