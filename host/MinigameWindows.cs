@@ -37,9 +37,7 @@ namespace Host
                 var window = go.AddComponent<PauseWindow>();
                 Make.Button("Play", go.transform, window, "Play");
                 var animator = Animator(go, 0);
-                var transition = go.AddComponent<AnimatorTransition>();
-                transition.Parameter = "Play";
-                transition.State = "Play";
+                AnimatorTransition.Add(go, "Play", "Play");
                 Make.Add<PauseWindow>(go, ("_animator", animator));
             });
         }
@@ -120,6 +118,13 @@ namespace Host
         public string Parameter;
         public string State;
         private bool _on;
+
+        public static void Add(GameObject go, string parameter, string state)
+        {
+            var transition = go.AddComponent<AnimatorTransition>();
+            transition.Parameter = parameter;
+            transition.State = state;
+        }
 
         public void Update()
         {

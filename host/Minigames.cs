@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DRARITEC.Animation;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.Minigames;
 using DRARITEC.DormeNo.Minigames.FallingObjects;
@@ -11,6 +12,7 @@ using DRARITEC.DormeNo.Minigames.Snakes.Control;
 using DRARITEC.DormeNo.Minigames.Snakes.View;
 using DRARITEC.DormeNo.Minigames.Snowfall;
 using DRARITEC.DormeNo.Minigames.TRC;
+using DRARITEC.Unity;
 using DRARITEC.UserInput;
 using UnityEngine;
 using UnityEngine.UI;
@@ -115,6 +117,14 @@ namespace Host
                 go.AddComponent<RectTransform>();
                 go.AddComponent<Animator>();
                 go.AddComponent<BoxCollider2D>();
+                // The card's controller: "open" enters Open (its flip sound), "true" enters Pair (its
+                // stars, from the card's FXContainer, at FxPoint), as the card's saved settings name them.
+                AnimatorTransition.Add(go, "open", "Open");
+                AnimatorTransition.Add(go, "true", "Pair");
+                Make.Add<FXContainer>(Child<RectTransform>(go, "FxPoint").gameObject, ("_containerEntries", new List<FXContainerEntry>
+                {
+                    new FXContainerEntry { EntryName = "Stars", PrefabFX = EngineHost.BuildPrefab("Stars", fx => fx.AddComponent<PrefabFX>()).GetComponent<PrefabFX>() },
+                }));
                 var c = go.AddComponent<MemoryCard>();
                 Set(c, "cardBack", Child<RectTransform>(go, "Back").gameObject);
                 Set(c, "card", Child<RectTransform>(go, "Front").gameObject);

@@ -1,5 +1,6 @@
-// Stand-in for the Master Audio sound device (DarkTonic.MasterAudio): plays nothing, but keeps its sound
-// groups, buses and volumes, and ends each played sound after its length (see SoundGroupVariation).
+// Stand-in for the Master Audio sound device (DarkTonic.MasterAudio): plays nothing but logs each sound group it
+// starts and each fade; keeps its sound groups, buses and volumes, and ends each played sound after its length
+// (see SoundGroupVariation). While the sound mute flag is on (PersistentAudioSettings.MixerMuted), sounds run silent and unlogged.
 // The host makes the groups: one child GameObject per group name under the MasterAudio object, each with a
 // MasterAudioGroup (optionally busName, and SoundGroupVariation children; one is made when there is none).
 using System;
@@ -87,6 +88,7 @@ namespace DarkTonic.MasterAudio
             var variation = variations.FirstOrDefault(v => !v.IsPlaying) ?? variations.FirstOrDefault();
             if (variation == null) return new PlaySoundResult();
             variation.Play(delay, follow);
+            if (PersistentAudioSettings.MixerMuted != true) Debug.Log("[MasterAudio stand-in] plays " + sType);
             return new PlaySoundResult { SoundPlayed = true, ActingVariation = variation };
         }
 
@@ -127,6 +129,7 @@ namespace DarkTonic.MasterAudio
         {
             var group = GrabGroup(sType);
             if (group == null) return;
+            Faded("group " + sType, newVolume, fadeTime);
             var start = group.groupMasterVolume;
             SafeInstance._fades.Start(group, () => group.groupMasterVolume, v => group.groupMasterVolume = v, newVolume, fadeTime, () =>
             {
@@ -141,6 +144,7 @@ namespace DarkTonic.MasterAudio
         {
             var ma = SafeInstance;
             if (ma == null) return;
+            Faded("bus " + busName, newVolume, fadeTime);
             var start = ma.BusVolume(busName);
             ma._fades.Start("bus " + busName, () => ma.BusVolume(busName), v => ma._busVolumes[busName] = v, newVolume, fadeTime, () =>
             {
@@ -149,6 +153,9 @@ namespace DarkTonic.MasterAudio
                 completionCallback?.Invoke();
             });
         }
+
+        internal static void Faded(string what, float volume, float time) =>
+            Debug.Log("[MasterAudio stand-in] fades " + what + " to " + volume + " in " + time + " s");
 
         private float BusVolume(string busName) => _busVolumes.TryGetValue(busName, out var v) ? v : 1f;
 

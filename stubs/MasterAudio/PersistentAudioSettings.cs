@@ -1,4 +1,5 @@
-// Stand-in for Master Audio's PersistentAudioSettings (DarkTonic.MasterAudio): the mute flags, kept in PlayerPrefs.
+// Stand-in for Master Audio's PersistentAudioSettings (DarkTonic.MasterAudio): the mute flags, kept in PlayerPrefs;
+// the sound device and the playlist read them (a muted one starts nothing audible) and each change is logged.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -25,6 +26,7 @@ namespace DarkTonic.MasterAudio
 
         private static void Set(string key, bool? value)
         {
+            Debug.Log("[MasterAudio stand-in] " + key + " = " + value);
             if (value.HasValue) PlayerPrefs.SetInt(key, value.Value ? 1 : 0);
             else PlayerPrefs.DeleteKey(key);
         }

@@ -121,6 +121,8 @@ namespace Game.Tests
         public void Memory_PairsScoreUntilTheStepsRunOut()
         {
             Services(MiniGame.Memory_Leo);
+            var log = Engine.CaptureLog();
+            Engine.Sounds("CardUpend");
             _builder.RegisterInstance(Resources.Load<MemoryConfig>("MemoryConfig"));
             var memory = Build<MemoryController>(MiniGame.Memory_Leo);
             memory.gameObject.SetActive(true);
@@ -137,6 +139,11 @@ namespace Game.Tests
             }
             EngineHost.RunSeconds(2);
             Assert.Equal(9, memory.MemoryCards.Count);
+            // The card's saved settings: a flip plays its sound, each pair pops the stars from the
+            // pool and returns them, so two instances serve all three pairs.
+            Assert.Contains("[MasterAudio stand-in] plays CardUpend", log);
+            Assert.Equal(log.Count(l => l == "Play Stars"), log.Count(l => l == "Stop Stars"));
+            Assert.Equal(2, GameObject.Find("PoolHeap").transform.childCount);
 
             // Level 2: wrong pairs only, until its twelve steps are spent.
             for (int i = 0; i < 12 && _done == 0; i++)

@@ -381,6 +381,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGladeLogsItsMusicAndBriefingVoiceAndMusicSwitchedOffStartsNoneAfterARestart()
+        {
+            Engine.Start();
+            var log = Engine.CaptureLog();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            Assert.Contains("[MasterAudio stand-in] playlist LOC_Glade", log);
+            Assert.Contains("[MasterAudio stand-in] plays Vo_GladeQuest1", log);
+
+            Host.Program.Run("tap SettingsButton");
+            Host.Program.Run("tap SettingsWindow/Music");
+            PlayerPrefs.Save();
+            EngineHost.Reset();
+            log = Engine.CaptureLog();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            Assert.DoesNotContain(log, l => l.Contains("playlist"));
+            Assert.Contains("[MasterAudio stand-in] plays Vo_GladeQuest1", log);
+        }
+
+        [Fact]
         public void AnimatorStatesPlayTheirSoundAndPooledEffectFromSavedSettings()
         {
             Engine.Start();
