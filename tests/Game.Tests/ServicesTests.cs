@@ -332,8 +332,9 @@ namespace Game.Tests
             Host.Program.Boot();
             EngineHost.Pause(true);
             var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
-            Assert.Contains("PUSH_RETENTION", first);
-            Assert.Contains("PUSH_DAILY_REWARD", first);
+            Assert.Contains("Your friends in the forest miss you. Come and play!", first);
+            var daily = LocalNotificationService.Scheduled.Single(n => n.Message == "Your daily reward is waiting!");
+            Assert.Equal(("Forest Game", "09:00"), (daily.Title, DateTimeOffset.FromUnixTimeMilliseconds(daily.Time).LocalDateTime.ToString("HH:mm")));
             Assert.All(LocalNotificationService.Scheduled, n => Assert.InRange(DateTimeOffset.FromUnixTimeMilliseconds(n.Time).LocalDateTime.Hour, 9, 20));
 
             EngineHost.Pause(false);

@@ -110,9 +110,10 @@ namespace DRARITEC.DormeNo.Notifications
             // Следующий день в 00:00
             var nextDate = now.AddDays(1).Date;
 
-            // Minutes until midnight. For example, 22:30 gives 90 minutes. The night window then
+            // Minutes until half a minute past midnight (the float loses milliseconds, which could
+            // land it before midnight). For example, 22:30 gives 90.5 minutes. The night window then
             // moves the notification to 09:00.
-            double timeDifference = (nextDate - now).TotalMinutes;
+            double timeDifference = (nextDate - now).TotalMinutes + 0.5;
 
             CreateNotification(new NotificationItem(_appMsgKey, _dailyRewardMsgKey, (float)timeDifference));
         }
