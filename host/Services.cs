@@ -1,5 +1,6 @@
 using DarkTonic.MasterAudio;
 using DRARITEC.DormeNo.Audio;
+using DRARITEC.NetLog;
 using DRARITEC.Unity.Platform;
 using QuaroLor;
 using UnityEngine;
@@ -9,7 +10,8 @@ namespace Host
 {
     /// <summary>
     /// The first scene (the storage permission, which then loads the boot scene) and the boot
-    /// scene's services: quality, music, cross-promotion banners, AppsFlyer, the debug HUD.
+    /// scene's services: quality, the log sender, music,
+    /// cross-promotion banners, AppsFlyer, the debug HUD.
     /// </summary>
     internal static class Services
     {
@@ -23,6 +25,7 @@ namespace Host
         public static void Build(GameObject ui)
         {
             new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            new GameObject("NetLogger").AddComponent<NetLogger>();
             // Under the UI, so it outlives the boot scene; the playlist is a root object it keeps.
             var music = new GameObject("Music");
             music.transform.SetParent(ui.transform, false);

@@ -135,6 +135,10 @@ namespace Game.Tests
         public void NetLoggerGreetsTheLogServerThenForwardsEachLogLine()
         {
             Engine.Start();
+            var log = Engine.CaptureLog();
+            Host.Program.Boot();
+            // The boot scene's logger finds no log server at localhost:9000: it warns once and stays off.
+            Assert.Single(log, l => l.StartsWith("Can't connect to localhost:9000"));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var received = Task.Run(() =>
@@ -151,13 +155,11 @@ namespace Game.Tests
             });
             try
             {
-                var go = new GameObject("NetLogger");
-                go.SetActive(false);
-                var logger = go.AddComponent<NetLogger>();
-                Host.Make.Set(logger, "_host", "127.0.0.1");
+                // Pointed at the test's server, it wakes again.
+                var logger = UnityEngine.Object.FindObjectOfType<NetLogger>();
                 Host.Make.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
                 Host.Make.Set(logger, "_sendCallStack", false);
-                go.SetActive(true);
+                logger.Awake();
 
                 Debug.LogWarning("tree fell");
                 EngineHost.RunFrames(1);
