@@ -14,9 +14,10 @@ namespace Host
     /// </summary>
     public static class Program
     {
-        public static void Main()
+        /// <summary>Starts the game, or the scene named by the first argument (MRGS: the SDK's test screen).</summary>
+        public static void Main(string[] args)
         {
-            Start();
+            Start(args.Length > 0 ? args[0] : Services.Preload);
             string line;
             while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
             {
@@ -32,20 +33,20 @@ namespace Host
             EngineHost.Quit();
         }
 
-        public static void Start()
+        public static void Start(string scene = Services.Preload)
         {
             EngineHost.Reset();
-            Boot();
+            Boot(scene);
         }
 
         /// <summary>
-        /// Registers what the game loads by name, loads the first scene and runs two frames (the
-        /// first scene loads the boot scene).
+        /// Registers what the game loads by name, loads the first scene (or the one named) and runs
+        /// two frames (the first scene loads the boot scene).
         /// </summary>
-        public static void Boot()
+        public static void Boot(string scene = Services.Preload)
         {
             Scenes.Register();
-            SceneManager.LoadScene(Services.Preload);
+            SceneManager.LoadScene(scene);
             EngineHost.RunFrames(2);
         }
 
@@ -98,6 +99,7 @@ namespace Host
             var screens = new Component[] { ui == null ? null : ui.OpenedInterface }
                 .Concat(UnityEngine.Object.FindObjectsOfType<Window>())
                 .Concat(UnityEngine.Object.FindObjectsOfType<DRARITEC.DormeNo.MinigameBase>())
+                .Concat(UnityEngine.Object.FindObjectsOfType<MasterController>())
                 .Where(c => c != null && c.gameObject.activeInHierarchy);
             foreach (var screen in screens)
             {

@@ -4,6 +4,7 @@ using DRARITEC.NetLog;
 using DRARITEC.Unity.Platform;
 using QuaroLor;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -16,10 +17,39 @@ namespace Host
     internal static class Services
     {
         public const string Preload = "Preload";
+        public const string Mrgs = "MRGS";
 
         public static void Register()
         {
             EngineHost.RegisterScene(Preload, () => new GameObject("PreloadPermission").AddComponent<PreloadPermission>());
+            EngineHost.RegisterScene(Mrgs, BuildMrgs);
+        }
+
+        /// <summary>
+        /// The MRGS SDK's test screen: MasterController with a button per handler it offers (the
+        /// banner, video and notification buttons are the three it binds).
+        /// </summary>
+        private static void BuildMrgs()
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var screen = Make.Ui("MRGS", null, false);
+            screen.AddComponent<Canvas>();
+            var controller = screen.AddComponent<MasterController>();
+            foreach (var (name, method) in new[]
+            {
+                ("DeviceInfo", "onGetDeviceInfo"), ("Metric", "OnAddMetricClick"), ("Products", "onGetProductsInfo"),
+                ("Purchase", "onPurchaseProduct"), ("Restore", "onRestorePurchase"), ("BillingAvailable", "onIsBillingAvailable"),
+                ("Notification", "onAddNewNotification"), ("SupportDialog", "onShowMyComSupportDialog"),
+                ("Banner", "onShowAdvertisingBanner"), ("Video", "onShowAdvertisingVideo"), ("MyTarget", "onShowMyTarget"),
+            })
+            {
+                Make.Button(name, screen.transform, controller, method);
+            }
+            controller.advertisingBannerButton = screen.transform.Find("Banner").GetComponent<Button>();
+            controller.advertisingVideoButton = screen.transform.Find("Video").GetComponent<Button>();
+            controller.notificationButton = screen.transform.Find("Notification").GetComponent<Button>();
+            Make.Ui("Text", controller.notificationButton.transform, true, 0).AddComponent<Text>();
+            screen.SetActive(true);
         }
 
         public static void Build(GameObject ui)

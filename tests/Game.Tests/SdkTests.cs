@@ -1,6 +1,5 @@
 using AndroidJavaPlugins;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -28,23 +27,13 @@ namespace Game.Tests
         {
             Engine.Start();
             var log = Engine.CaptureLog();
-            var template = EngineHost.BuildPrefab("MRGS", go =>
-            {
-                var controller = go.AddComponent<MasterController>();
-                foreach (var field in new[] { "advertisingBannerButton", "advertisingVideoButton", "notificationButton" })
-                {
-                    var button = new GameObject(field);
-                    button.transform.SetParent(go.transform);
-                    Host.Make.Set(controller, field, button.AddComponent<Button>());
-                }
-            });
-
-            var screen = UnityEngine.Object.Instantiate(template).GetComponent<MasterController>();
+            Host.Program.Boot("MRGS");
+            var screen = UnityEngine.Object.FindObjectOfType<MasterController>();
             // The agreement was shown and accepted, so the kit started and no ad could load.
             Assert.False(screen.advertisingBannerButton.interactable);
             Assert.Contains(log, l => l.StartsWith("[MRGS] MRGS onAdvertisingLoadingError"));
 
-            screen.onPurchaseProduct();
+            Host.Program.Run("tap Purchase");
             Assert.Contains(log, l => l.StartsWith("[MRGS] onBankPurchaseFailed: ru.mail.games.mrgservisetest.purchase1"));
             Assert.DoesNotContain(log, l => l.Contains("onBankPurchaseSuccess"));
         }
