@@ -1,28 +1,61 @@
 using DarkTonic.MasterAudio;
 using DRARITEC.DormeNo.Audio;
+using DRARITEC.NetLog;
 using DRARITEC.Unity.Platform;
 using QuaroLor;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
 {
     /// <summary>
     /// The first scene (the storage permission, which then loads the boot scene) and the boot
-    /// scene's services: quality, music, cross-promotion banners, AppsFlyer, the debug HUD.
+    /// scene's services: quality, the log sender, music,
+    /// cross-promotion banners, AppsFlyer, the debug HUD.
     /// </summary>
     internal static class Services
     {
         public const string Preload = "Preload";
+        public const string Mrgs = "MRGS";
 
         public static void Register()
         {
             EngineHost.RegisterScene(Preload, () => new GameObject("PreloadPermission").AddComponent<PreloadPermission>());
+            EngineHost.RegisterScene(Mrgs, BuildMrgs);
+        }
+
+        /// <summary>
+        /// The MRGS SDK's test screen: MasterController with a button per handler it offers (the
+        /// banner, video and notification buttons are the three it binds).
+        /// </summary>
+        private static void BuildMrgs()
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var screen = Make.Ui("MRGS", null, false);
+            screen.AddComponent<Canvas>();
+            var controller = screen.AddComponent<MasterController>();
+            foreach (var (name, method) in new[]
+            {
+                ("DeviceInfo", "onGetDeviceInfo"), ("Metric", "OnAddMetricClick"), ("Products", "onGetProductsInfo"),
+                ("Purchase", "onPurchaseProduct"), ("Restore", "onRestorePurchase"), ("BillingAvailable", "onIsBillingAvailable"),
+                ("Notification", "onAddNewNotification"), ("SupportDialog", "onShowMyComSupportDialog"),
+                ("Banner", "onShowAdvertisingBanner"), ("Video", "onShowAdvertisingVideo"), ("MyTarget", "onShowMyTarget"),
+            })
+            {
+                Make.Button(name, screen.transform, controller, method);
+            }
+            controller.advertisingBannerButton = screen.transform.Find("Banner").GetComponent<Button>();
+            controller.advertisingVideoButton = screen.transform.Find("Video").GetComponent<Button>();
+            controller.notificationButton = screen.transform.Find("Notification").GetComponent<Button>();
+            Make.Ui("Text", controller.notificationButton.transform, true, 0).AddComponent<Text>();
+            screen.SetActive(true);
         }
 
         public static void Build(GameObject ui)
         {
             new GameObject("PlatformInitializer").AddComponent<PlatformInitializer>();
+            new GameObject("NetLogger").AddComponent<NetLogger>();
             // Under the UI, so it outlives the boot scene; the playlist is a root object it keeps.
             var music = new GameObject("Music");
             music.transform.SetParent(ui.transform, false);

@@ -135,6 +135,10 @@ namespace Game.Tests
         public void NetLoggerGreetsTheLogServerThenForwardsEachLogLine()
         {
             Engine.Start();
+            var log = Engine.CaptureLog();
+            Host.Program.Boot();
+            // The boot scene's logger finds no log server at localhost:9000: it warns once and stays off.
+            Assert.Single(log, l => l.StartsWith("Can't connect to localhost:9000"));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var received = Task.Run(() =>
@@ -151,13 +155,11 @@ namespace Game.Tests
             });
             try
             {
-                var go = new GameObject("NetLogger");
-                go.SetActive(false);
-                var logger = go.AddComponent<NetLogger>();
-                Host.Make.Set(logger, "_host", "127.0.0.1");
+                // Pointed at the test's server, it wakes again.
+                var logger = UnityEngine.Object.FindObjectOfType<NetLogger>();
                 Host.Make.Set(logger, "_port", ((IPEndPoint) listener.LocalEndpoint).Port);
                 Host.Make.Set(logger, "_sendCallStack", false);
-                go.SetActive(true);
+                logger.Awake();
 
                 Debug.LogWarning("tree fell");
                 EngineHost.RunFrames(1);
@@ -340,8 +342,9 @@ namespace Game.Tests
             Host.Program.Boot();
             EngineHost.Pause(true);
             var first = LocalNotificationService.Scheduled.Select(n => n.Message).ToList();
-            Assert.Contains("PUSH_RETENTION", first);
-            Assert.Contains("PUSH_DAILY_REWARD", first);
+            Assert.Contains("Your friends in the forest miss you. Come and play!", first);
+            var daily = LocalNotificationService.Scheduled.Single(n => n.Message == "Your daily reward is waiting!");
+            Assert.Equal(("Forest Game", "09:00"), (daily.Title, DateTimeOffset.FromUnixTimeMilliseconds(daily.Time).LocalDateTime.ToString("HH:mm")));
             Assert.All(LocalNotificationService.Scheduled, n => Assert.InRange(DateTimeOffset.FromUnixTimeMilliseconds(n.Time).LocalDateTime.Hour, 9, 20));
 
             EngineHost.Pause(false);
@@ -386,6 +389,27 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("MasterAudio(Clone)"));
             Assert.True(playlist);
             Assert.Equal("LOC_Glade", playlist.PlaylistName);
+        }
+
+        [Fact]
+        public void TheGladeLogsItsMusicAndBriefingVoiceAndMusicSwitchedOffStartsNoneAfterARestart()
+        {
+            Engine.Start();
+            var log = Engine.CaptureLog();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            Assert.Contains("[MasterAudio stand-in] playlist LOC_Glade", log);
+            Assert.Contains("[MasterAudio stand-in] plays Vo_GladeQuest1", log);
+
+            Host.Program.Run("tap SettingsButton");
+            Host.Program.Run("tap SettingsWindow/Music");
+            PlayerPrefs.Save();
+            EngineHost.Reset();
+            log = Engine.CaptureLog();
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+            Assert.DoesNotContain(log, l => l.Contains("playlist"));
+            Assert.Contains("[MasterAudio stand-in] plays Vo_GladeQuest1", log);
         }
 
         [Fact]
