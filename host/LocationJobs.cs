@@ -132,8 +132,7 @@ namespace Host
         private static GameObject MotherCalling()
         {
             var window = Window<MotherCallingWindow>("MotherCalling");
-            Make.Set(window.GetComponent<MotherCallingWindow>(), "_characterSprites", System.Enum.GetNames(typeof(CharacterType))
-                .Select(type => Sprite.Create(new Texture2D(1, 1) { name = type }, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray());
+            Make.Set(window.GetComponent<MotherCallingWindow>(), "_characterSprites", System.Enum.GetNames(typeof(CharacterType)).Select(Make.Sprite).ToArray());
             return window;
         }
 

@@ -96,7 +96,7 @@ namespace Host
         /// <summary>Blank pictures named name1, name2... (show names a revealed card's face).</summary>
         private static Sprite[] Sprites(string name, int count)
         {
-            return Enumerable.Range(1, count).Select(i => Sprite.Create(new Texture2D(1, 1) { name = name + i }, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+            return Enumerable.Range(1, count).Select(i => Make.Sprite(name + i)).ToArray();
         }
 
         /// <summary>A picture the tutorials place (an arrow, a target).</summary>
