@@ -72,16 +72,17 @@ namespace Game.Tests
 
         private static T Get<T>(object target, string field) => (T)Host.Make.Get(target, field);
 
-        /// <summary>A new player (or, with its tutorial done, a returning one) opens the game from the glade's debug minigame window.</summary>
-        private static T Open<T>(MiniGame game, bool tutorialDone = false) where T : MinigameBase
+        /// <summary>A new player opens the game from the glade's debug minigame window.</summary>
+        private static T Open<T>(MiniGame game) where T : MinigameBase
         {
             Engine.Start();
-            if (tutorialDone)
-            {
-                PlayerPrefs.SetInt(game + "TutorialComplete", 1);
-            }
             Host.Program.Boot();
             EngineHost.RunSeconds(21);
+            return Enter<T>(game);
+        }
+
+        private static T Enter<T>(MiniGame game) where T : MinigameBase
+        {
             Host.Program.Run("tap MinigamesButton");
             EngineHost.RunSeconds(2);
             Host.Program.Run("tap DebugMiniGameWin/" + game);
@@ -136,9 +137,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Memory_AWrongPairTurnsBackAndCostsAStep()
+        public void Memory_TheTutorialGuidesTheFirstGameOnlyThenAWrongPairTurnsBackAndCostsAStep()
         {
-            var memory = Open<MemoryController>(MiniGame.Memory_Leo, true);
+            var memory = Open<MemoryController>(MiniGame.Memory_Leo);
+            Assert.True(memory.GetComponent<MemoryTutorial>().Active());
+            Host.Program.Run("back");
+            EngineHost.RunSeconds(12);
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, PlayerPrefs.GetInt("Memory_LeoTutorialComplete"));
+            Assert.False(PlayerPrefs.HasKey("Memory_YaraTutorialComplete"));
+
+            var log = Engine.CaptureLog();
+            memory = Enter<MemoryController>(MiniGame.Memory_Leo);
+            Assert.DoesNotContain(log, line => line.Contains("SND_MEMORY_TUTOR"));
             var cards = memory.MemoryCards;
             int Other(MemoryCard card, bool same) => cards.FindIndex(c => c != card && c.IsActive && (c.Id == card.Id) == same) + 1;
 

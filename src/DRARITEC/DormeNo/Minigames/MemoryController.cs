@@ -397,6 +397,12 @@ namespace DRARITEC.DormeNo.Minigames
             Done();
         }
 
+        public override void Done()
+        {
+            base.Done();
+            _tutorial.CompleteTutorial();
+        }
+
         private bool CheckLastSpecialCard()
         {
             // True when one or three active cards remain and the first special card is among them.
