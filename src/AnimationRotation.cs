@@ -42,6 +42,6 @@ public class AnimationRotation : MonoBehaviour, IEffect
     public void Play(Action onAnimationEnd)
     {
         // Each call starts a new half-second tween.
-        _component.transform.DORotate(_currentTween, 0.5f, RotateMode.Fast).OnComplete(() => { if (onAnimationEnd != null) onAnimationEnd(); });
+        _component.transform.DOLocalRotate(_currentTween, 0.5f, RotateMode.Fast).OnComplete(() => { if (onAnimationEnd != null) onAnimationEnd(); });
     }
 }
