@@ -25,8 +25,9 @@ namespace Assets.Scripts.View
 
         public void HideAndShow()
         {
-            StartCoroutine(WaitAndShow());
             Hide();
+            _isVisible = true;
+            StartCoroutine(WaitAndShow());
         }
 
         /// <summary>
