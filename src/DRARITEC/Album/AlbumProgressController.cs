@@ -65,6 +65,7 @@ namespace DRARITEC.Album
         private int _prizeStage;
         private int _currentStickedStickers;
         private bool _isStackFirstStart = true;
+        private string _stickersToNextCharTemplate;
 
         [Dependency]
         public AlbumState AlbumState { get; set; }
@@ -191,17 +192,22 @@ namespace DRARITEC.Album
                 }
 
                 // скрытие двух персонажей и подбор описания
+                if (_stickersToNextCharTemplate == null)
+                {
+                    _stickersToNextCharTemplate = _stickersToNextChar.text;
+                }
+
                 if (IsKinoOrKuba())
                 {
-                    // The placeholder is replaced inside the text itself, so after the first
-                    // replacement later calls find no "{0}" and the number stays as it was.
-                    _stickersToNextChar.text = _stickersToNextChar.text.Replace("{0}", 60.ToString());
+                    // The placeholder is replaced in a copy of the original text, so every call
+                    // finds "{0}" again.
+                    _stickersToNextChar.text = _stickersToNextCharTemplate.Replace("{0}", 60.ToString());
                     _kino.SetActive(true);
                     _kuba.SetActive(false);
                 }
                 else
                 {
-                    _stickersToNextChar.text = _stickersToNextChar.text.Replace("{0}", 114.ToString());
+                    _stickersToNextChar.text = _stickersToNextCharTemplate.Replace("{0}", 114.ToString());
                     _kino.SetActive(false);
                     _kuba.SetActive(true);
                 }
