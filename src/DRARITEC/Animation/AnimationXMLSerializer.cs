@@ -192,7 +192,7 @@ namespace DRARITEC.Animation
         {
             foreach (SoundAnimationEvent eventAE in events)
             {
-                if (eventAE.SubStateName == null)
+                if (eventAE.SubStateName == null || animationStateInfos == null)
                 {
                     AudioEvents.Add(new AudioEventProxy(eventAE));
                 }
@@ -235,7 +235,7 @@ namespace DRARITEC.Animation
         {
             foreach (CompositeFXEvent eventFX in events)
             {
-                if (eventFX.SubStateName == null)
+                if (eventFX.SubStateName == null || animationStateInfos == null)
                 {
                     CompositeFXEvents.Add(new CompositeFXProxy(eventFX));
                 }
