@@ -20,6 +20,10 @@ namespace DRARITEC.Audio
 
         [SerializeField] private string _animationName = string.Empty;
 
+        // True from this event's smooth fade-in until its fade-out, so the shared toggle in
+        // VolumeController is flipped back once per fade-in.
+        private bool _fadedIn;
+
         public string SubStateName
         {
             get { return _subStateName; }
@@ -88,6 +92,7 @@ namespace DRARITEC.Audio
             if (IsSmooth)
             {
                 VolumeController.Instance.ChangeSoundVolume(_sound.ToString(), Smooth, null);
+                _fadedIn = true;
             }
             _sound.Play(TargetGameObject.transform);
         }
@@ -102,6 +107,7 @@ namespace DRARITEC.Audio
             // on the target transform.
             if (IsSmooth)
             {
+                _fadedIn = false;
                 VolumeController.Instance.ChangeSoundVolume(_sound.ToString(), Smooth, () => _sound.Stop(TargetGameObject.transform));
             }
             else
@@ -111,12 +117,14 @@ namespace DRARITEC.Audio
         }
 
         /// <summary>
-        /// Unlike Stop this runs even when nothing plays, and it can flip the shared fade toggle.
+        /// Unlike Stop this runs even when nothing plays; the shared fade toggle is flipped back only
+        /// while this event's fade-in is unmatched, also when the sound has already ended.
         /// </summary>
         public void Leave()
         {
-            if (IsSmooth)
+            if (_fadedIn)
             {
+                _fadedIn = false;
                 VolumeController.Instance.ChangeSoundVolume(_sound.ToString(), Smooth, () => _sound.Stop(TargetGameObject.transform));
             }
             else
