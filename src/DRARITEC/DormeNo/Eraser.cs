@@ -95,10 +95,10 @@ namespace DRARITEC.DormeNo
             var mPositionDeltaNormX = (posX - leftLimit) / (rightLimit - leftLimit);
             var mPositionDeltaNormY = (posY - bottomLimit) / (topLimit - bottomLimit);
 
-            // Scaled by count minus one, so the last row or column is hit only at the very edge;
-            // for 3 columns positions 0..0.49 give 0 and 0.5..0.99 give 1.
-            var cellX = (int)(mPositionDeltaNormX * (ColumnsCount - 1));
-            var cellY = (int)(mPositionDeltaNormY * (RowsCount - 1));
+            // Scaled by the count and capped at the last index, so each row or column covers an
+            // equal share; for 3 columns positions 0..0.33 give 0, 0.33..0.66 give 1 and the rest 2.
+            var cellX = Mathf.Min((int)(mPositionDeltaNormX * ColumnsCount), ColumnsCount - 1);
+            var cellY = Mathf.Min((int)(mPositionDeltaNormY * RowsCount), RowsCount - 1);
             // The index is row plus rows times column, which is column-major order.
             var cellIndex = cellY + RowsCount * cellX;
 
