@@ -60,7 +60,7 @@ namespace DRARITEC.DormeNo.Minigames
             // rotation; an unrotated one just uses its bottom.
             float cornerDistanceY = ob.transform.eulerAngles.z == 0 
                 ? ob.bounds.min.y 
-                : ((ob.bounds.size.x * Mathf.Sin(ob.transform.eulerAngles.z * Mathf.Deg2Rad)) - ob.bounds.max.y);
+                : (ob.bounds.max.y - (ob.bounds.size.x * Mathf.Sin(ob.transform.eulerAngles.z * Mathf.Deg2Rad)));
 
             float z = ob.bounds.max.y;
 
