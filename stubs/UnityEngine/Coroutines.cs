@@ -43,6 +43,13 @@ namespace UnityEngine
         public override bool keepWaiting => Time.realtimeSinceStartup < _until;
     }
 
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+        public WaitUntil(Func<bool> predicate) => _predicate = predicate;
+        public override bool keepWaiting => !_predicate();
+    }
+
     internal static class Coroutines
     {
         internal static List<Coroutine> All = new List<Coroutine>();

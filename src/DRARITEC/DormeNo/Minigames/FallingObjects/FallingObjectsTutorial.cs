@@ -152,7 +152,8 @@ namespace DRARITEC.DormeNo.Minigames.FallingObjects
         {
             _minigame.LevelUpped -= MinigameOnLevelUpped;
 
-            // Waits the same delay as the first step before showing the second.
+            // Waits the same delay as the first step, then for a bad object, before showing the
+            // second; a round that ends meanwhile shows nothing.
             StartCoroutine(WaitAndPlayNextStep());
         }
 
@@ -189,6 +190,11 @@ namespace DRARITEC.DormeNo.Minigames.FallingObjects
         private IEnumerator WaitAndPlayNextStep()
         {
             yield return new WaitForSeconds(_minigame.WaitToTutorial);
+            yield return new WaitUntil(() => _isMinigameDone || _minigame.SpawnedFallingObjects.Any((o) => !o.IsGood));
+            if (_isMinigameDone)
+            {
+                yield break;
+            }
             PlayNextStep(); 
         }
 
