@@ -105,7 +105,8 @@ namespace DRARITEC.DormeNo.Minigames
             gameObject.transform.localPosition = new Vector3(_startPosX, _startPosY, 0);
 
             // Init is called again to restore grid coordinates and set the hero flag on the start
-            // cell; the flag on the cell where the hit happened is not cleared here.
+            // cell; the flag on the cell where the hit happened is cleared first.
+            Labyrinth.LabLevelData[_arrayPosX, _arrayPosY].isHeroCurrentCell = false;
             Init(_startArrayPosX, _startArrayPosY);
             _amin.SetBool("fight", false);
             _isStopped = false;
