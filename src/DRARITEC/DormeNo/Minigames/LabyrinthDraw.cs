@@ -262,9 +262,9 @@ namespace DRARITEC.DormeNo.Minigames
                     if (childRt != null)
                     {
                         // Children turned 90 or 270 degrees get width and height swapped so they
-                        // still fill the cell after rotation. Euler angles are floats, so only
-                        // exact values match.
-                        var rotation = Mathf.Abs(childRt.localRotation.eulerAngles.z);
+                        // still fill the cell after rotation. Euler angles are floats, so they are
+                        // rounded to whole degrees before matching.
+                        var rotation = Mathf.Round(Mathf.Abs(childRt.localRotation.eulerAngles.z));
                         if (rotation == 90 || rotation == 270)
                         {
                             childRt.sizeDelta = new Vector2(_stepRow, _stepColumn);
