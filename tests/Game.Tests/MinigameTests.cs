@@ -228,8 +228,23 @@ namespace Game.Tests
             Assert.Equal(log.Count(l => l == "Play Stars"), log.Count(l => l == "Stop Stars"));
             Assert.Equal(2, GameObject.Find("PoolHeap").transform.childCount);
 
-            // Level 2: wrong pairs only, until its twelve steps are spent.
-            for (int i = 0; i < 12 && _done == 0; i++)
+            // Level 2: seven wrong pairs, the four pairs, then the special card on the last step
+            // ends the level once, so level 3 is dealt once.
+            var board = memory.MemoryCards.Where(c => !c.IsSpecialCard).OrderBy(c => c.Id).ToList();
+            void Tap(MemoryCard card) => Host.Program.Run("tap Card#" + (memory.MemoryCards.IndexOf(card) + 1));
+            for (int i = 0; i < 11; i++)
+            {
+                var k = i < 7 ? 1 : 2 * (i - 7);
+                Tap(board[k]);
+                Tap(board[k + 1]);
+                EngineHost.RunSeconds(1);
+            }
+            Tap(memory.MemoryCards.First(c => c.IsSpecialCard));
+            EngineHost.RunSeconds(3);
+            Assert.Single(log, l => l == "Current lvl: 3");
+
+            // Level 3: wrong pairs only, until its fourteen steps are spent.
+            for (int i = 0; i < 14 && _done == 0; i++)
             {
                 var cards = memory.MemoryCards.Where(c => c.IsActive && !c.IsSpecialCard).ToList();
                 cards.First().OnMouseDown();
@@ -239,7 +254,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(1);
 
             Assert.Equal(1, _done);
-            Assert.Equal(3, SavedScore(MiniGame.Memory_Leo));
+            Assert.Equal(7, SavedScore(MiniGame.Memory_Leo));
         }
 
         /// <summary>Holds the pointer down on the pad and moves it toward direction for seconds.</summary>

@@ -378,6 +378,10 @@ namespace DRARITEC.DormeNo.Minigames
         private IEnumerator SpecialMatchCard(MemoryCard card)
         {
             yield return new WaitForSeconds(0.5f);
+            if (!card.IsActive)
+            {
+                yield break;
+            }
             card.SetNonActive();
             CheckGameEnd();
 
