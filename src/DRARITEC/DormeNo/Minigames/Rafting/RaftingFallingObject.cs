@@ -22,7 +22,7 @@ namespace DRARITEC.DormeNo.Minigames.Rafting
             var rect = GetComponent<RectTransform>();
             Animator animator = GetComponent<Animator>();
             if (animator != null)
-                animator.speed = timeToReachTheGround;
+                animator.speed = 1f / timeToReachTheGround;
 
             if (!IsGood)
             {
