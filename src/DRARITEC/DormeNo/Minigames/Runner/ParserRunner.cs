@@ -138,21 +138,22 @@ namespace DRARITEC.DormeNo.Minigames.Runner
 
                 seg.Length = int.Parse(j["Length"].ToString());
                 seg.Decor = j["Décor"].ToString();
+                seg.Difficulty = difficulty;
 
-                // The decor array is recreated for each block, so only the last block's variants
-                // end up managed by the controller.
-                for (int i = 0; i < seg.Length / 12; i++)
+                // Each decor variant gets one holder with a copy of the variant for every block,
+                // so the controller shows or hides a variant along the whole segment.
+                List<GameObject> decors = _segmentsGO.FindAll(s => s.name.StartsWith(seg.Decor));
+                seg.decorController.CreateDecors(decors.Count);
+                for (int j1 = 0; j1 < decors.Count; j1++)
                 {
-                    List<GameObject> decors = _segmentsGO.FindAll(s => s.name.StartsWith(seg.Decor));
-                    seg.decorController.CreateDecors(decors.Count);
-                    int j1 = 0;
-                    foreach (GameObject decor in decors)
+                    GameObject variant = new GameObject(decors[j1].name);
+                    variant.transform.SetParent(seg.decorController.transform, false);
+                    for (int i = 0; i < seg.Length / 12; i++)
                     {
-                        GameObject item = Instantiate(decor, seg.decorController.transform);
+                        GameObject item = Instantiate(decors[j1], variant.transform);
                         item.transform.localPosition = new Vector3(i * LenghtSegment, 0, 0);
-                        seg.decorController.AddDecor(j1, item);
-                        j1++;
                     }
+                    seg.decorController.AddDecor(j1, variant);
                 }
 
                 // Creates new height map object for segment
@@ -446,18 +447,30 @@ namespace DRARITEC.DormeNo.Minigames.Runner
                 }
             }
 
+            GameObject go;
             if (decors.Count == 0)
             {
-                // When every segment is in use a copy of a random track segment is spawned, but
-                // the pick below still needs a candidate.
-                string seg1 = _segments[Random.Range(0, _segments.Count - 1)].name;
-                Instantiate(_segmentsScene[seg1], transform);
+                // When every segment is in use a copy of a random track segment is spawned and
+                // loaded instead. Instantiate copies only serialized fields, so the copy gets the
+                // source's path and its own decor variants set again.
+                Segment source = _segments[Random.Range(0, _segments.Count - 1)];
+                go = Instantiate(source.gameObject, transform);
+                Segment copy = go.GetComponent<Segment>();
+                copy.SetPath(source.GetPath());
+                Transform decorRoot = copy.decorController.transform;
+                copy.decorController.CreateDecors(decorRoot.childCount);
+                for (int k = 0; k < decorRoot.childCount; k++)
+                {
+                    copy.decorController.AddDecor(k, decorRoot.GetChild(k).gameObject);
+                }
             }
+            else
+            {
+                string path = decors[Random.Range(0, decors.Count)];
+                d.segments[path] = true;
 
-            string path = decors[Random.Range(0, decors.Count)];
-            d.segments[path] = true;
-
-            GameObject go = _segmentsScene[path];
+                go = _segmentsScene[path];
+            }
             go.SetActive(true);
 
             go.transform.localPosition = new Vector3(_segmentPosX, 0f, 0f);
@@ -518,7 +531,7 @@ namespace DRARITEC.DormeNo.Minigames.Runner
 
             _segmentPosX += segment.Length * _runnerController.SizeCell.x;
             segment.PositonX = _segmentPosX;
-            segment.Difficulty = _difficultyRunner.IndexDifficulty;
+            segment.Difficulty = 0;
 
             if (_difficultyRunner.IndexDifficulty == 0)
             {
