@@ -30,12 +30,14 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
         public List<SnakeDirectionWithColor> SnakeDirections => _snakeDirectionsStack;
 
         /// <summary>
-        /// Shallow copy: the copy shares the same direction list object and snake references as
-        /// this cell.
+        /// Shallow copy: the copy gets its own direction list, but shares the list entries and
+        /// snake references with this cell.
         /// </summary>
         public SnakesCellController Clone()
         {
-            return (SnakesCellController) MemberwiseClone();
+            var clone = (SnakesCellController) MemberwiseClone();
+            clone._snakeDirectionsStack = new List<SnakeDirectionWithColor>(_snakeDirectionsStack);
+            return clone;
         }
 
         public event Action RollToStart;
