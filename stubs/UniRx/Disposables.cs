@@ -1,4 +1,4 @@
-// Replacement for UniRx's disposables: Disposable.Empty, CompositeDisposable and AddTo.
+// Replacement for UniRx's disposables: Disposable.Empty and Create, CompositeDisposable and AddTo.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +10,8 @@ namespace UniRx
     public static class Disposable
     {
         public static readonly IDisposable Empty = System.Reactive.Disposables.Disposable.Empty;
+
+        public static IDisposable Create(Action dispose) => System.Reactive.Disposables.Disposable.Create(dispose);
     }
 
     /// <summary>Disposes everything it holds on Dispose or Clear; what is added after Dispose is disposed at once.</summary>

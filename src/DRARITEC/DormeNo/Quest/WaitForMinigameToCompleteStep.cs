@@ -19,6 +19,7 @@ namespace DRARITEC.DormeNo.Quest
 	{
 		private IObserver<Unit> _observer;
 		private WaitForMinigameToCompleteStep _data;
+		private bool _stopped;
 
 		#region DI
 
@@ -52,16 +53,23 @@ namespace DRARITEC.DormeNo.Quest
 				else
 				{
 					_observer = obs;
+					_stopped = false;
 					UiController.MinigameLoaded += MinigameLoadedEventRaised;
 				}
 
-				return Disposable.Empty;
+				// The quest system disposes the sequence when it reloads the location's quests; the
+				// step then stops watching, and the reloaded step watches instead.
+				return Disposable.Create(() =>
+				{
+					_stopped = true;
+					UiController.MinigameLoaded -= MinigameLoadedEventRaised;
+				});
 			});
 		}
 
 		private void MinigameLoadedEventRaised()
 		{
-			// Handles only the first mini-game load after the step starts.
+			// Handles one mini-game load at a time; loads are watched again after another mini-game finishes.
 			UiController.MinigameLoaded -= MinigameLoadedEventRaised;
 
 			// The mini-game is looked up by type in the scene; if none is found the step stays
@@ -84,6 +92,10 @@ namespace DRARITEC.DormeNo.Quest
 			{
 				CompleteStep();
 			}
+			else if (!_stopped)
+			{
+				UiController.MinigameLoaded += MinigameLoadedEventRaised;
+			}
 		}
 
 		private void Minigame_MinigameCompleted(MinigameBase mg)
@@ -94,6 +106,10 @@ namespace DRARITEC.DormeNo.Quest
 			if (mg.CurrentGame == _data.Minigame)
 			{
 				CompleteStep();
+			}
+			else if (!_stopped)
+			{
+				UiController.MinigameLoaded += MinigameLoadedEventRaised;
 			}
 		}
 
