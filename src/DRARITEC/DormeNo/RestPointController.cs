@@ -145,6 +145,8 @@ namespace DRARITEC.DormeNo
                     break;
                 
                 var coord = _freePoints.ElementAt(i).Key;
+                if (!_freePoints[coord])
+                    continue;
                 
                 var rndCharacters = excludedCharacters[UnityEngine.Random.Range(0, excludedCharacters.Count)];
                 excludedCharacters.Remove(rndCharacters);
