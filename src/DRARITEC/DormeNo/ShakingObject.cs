@@ -65,12 +65,16 @@ namespace DRARITEC.DormeNo
         }
 
         /// <summary>
-        /// Starts a shake; the current local position is stored and restored at the end. Defaults
+        /// Starts a shake; the resting local position is stored and restored at the end. Defaults
         /// of zero give no movement on that axis.
         /// </summary>
         public void IsShakingCamera(float koeffScaleX = 0, float koeffScaleY = 0, float koeffScaleZ = 0)
         {
-            _defaultPos = transform.localPosition;
+            if (!_isShakingCamera)
+            {
+                _defaultPos = transform.localPosition;
+            }
+            _timeShakingCamera = 0f;
             _isShakingCamera = true;
             _koeffScaleX = koeffScaleX;
             _koeffScaleY = koeffScaleY;
