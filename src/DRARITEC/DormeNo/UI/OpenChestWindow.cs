@@ -99,6 +99,8 @@ namespace DRARITEC.DormeNo.UI
         public override void Show(bool isInvercedDirection = false)
         {
             base.Show();
+            _animator.speed = 1;
+            _animator.enabled = true;
             _fader.gameObject.SetActive(true);
             _duplicatesSlider.value = AlbumState.DuplicatesProgress;
             // Each Show opens a new pack, so the window must not be shown again until every
