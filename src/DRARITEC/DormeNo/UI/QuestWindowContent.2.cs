@@ -63,6 +63,11 @@ namespace DRARITEC.DormeNo.UI
                         {
                             _playSoundResult.ActingVariation.SoundFinished += OnSoundFinished;
                         }
+                        else
+                        {
+                            _isPlaying = false;
+                            obs.OnCompleted();
+                        }
                     }
                     // Counts every started call, even when no sound name was found.
                     _playedCounter++;
