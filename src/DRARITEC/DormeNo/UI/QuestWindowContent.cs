@@ -33,7 +33,7 @@ namespace DRARITEC.DormeNo.UI
             DarkTonic.MasterAudio.MasterAudio.PlaySound2DAndForget("Vo_Missiya", 1, 1, 0, null, null, false, false);
             // The second line starts half a second after the first.
             DarkTonic.MasterAudio.MasterAudio.PlaySound2DAndForget("Vo_Norvezhcy_Missiya", 1, 1, .5f, null, null, false, false);
-            var disp = Observable.Timer(TimeSpan.FromSeconds(10)).Subscribe(_ => { subj.OnCompleted(); });
+            var disp = Observable.Timer(TimeSpan.FromSeconds(10)).Subscribe(_ => { subj.OnCompleted(); }).AddTo(this);
 
             return subj;
         }
