@@ -149,6 +149,13 @@ public class LocationTests
         Assert.False(carousel.Find("Close").gameObject.activeSelf);
         Assert.Matches(@"^00:59:\d\d$", carousel.Find("Sleep/Timer").GetComponent<UnityEngine.UI.Text>().text);
 
+        Host.Program.Run("tap Tig/Select");
+        EngineHost.RunSeconds(1);
+        Model.GetCharacterModelByType(CharacterType.Leo).Energy.Add(1f);
+        EngineHost.RunSeconds(1);
+        Assert.False(carousel.Find("Choose").gameObject.activeSelf);
+        Assert.True(carousel.Find("Buy").gameObject.activeSelf);
+
         Host.Program.Run("tap Kino/Select");
         EngineHost.RunSeconds(1);
         Host.Program.Run("tap Collect");

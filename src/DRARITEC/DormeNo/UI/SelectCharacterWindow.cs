@@ -159,7 +159,10 @@ namespace DRARITEC.DormeNo.UI
             if (GameModel.GameState.LastActiveCharacter == characterModel.CharacterType)
             {
                 _wokeUpWhileWindowIsOpen = characterModel;
-                UpdateUiState(UIState.IsReadyToSelect, GetHudbyModel(characterModel).ChoosenSprite);
+                if (_selectedCharacterModel == characterModel)
+                {
+                    UpdateUiState(UIState.IsReadyToSelect, GetHudbyModel(characterModel).ChoosenSprite);
+                }
             }
         }
 
