@@ -166,6 +166,7 @@ namespace Game.Tests
             PlayAfterBerry(glade);
 
             Assert.Equal(1, glade.Completed);
+            Assert.False(glade.Berry.GetComponent<Collider>().enabled);
             Assert.True(glade.WakeFlower.transform.Find("Graphics").gameObject.activeSelf);
             Assert.False(glade.ExitZone.GetComponent<Collider>().enabled);
             Assert.Equal(new Vector3(3, 0, 0), glade.Pandiga.transform.position);

@@ -64,8 +64,8 @@ namespace DRARITEC.DormeNo
         }
 
         /// <summary>
-        /// Takes effect at once, but a pending EnableInteractionCoroutine from an earlier call is
-        /// not stopped and can turn the collider back on.
+        /// Takes effect at once; a pending EnableInteractionCoroutine from an earlier call leaves
+        /// the collider off.
         /// </summary>
         public void DisableInteraction() {
             IsInteractionEnabled = false;
@@ -95,7 +95,9 @@ namespace DRARITEC.DormeNo
 
         private IEnumerator EnableInteractionCoroutine() {
             yield return new WaitForSeconds(0.8f);
-            _collider.enabled = true;
+            if (IsInteractionEnabled) {
+                _collider.enabled = true;
+            }
         }
 
         public virtual void DisableInteractionAndReset() {
