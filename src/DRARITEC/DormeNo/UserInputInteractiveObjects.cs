@@ -49,12 +49,15 @@ namespace DRARITEC.DormeNo
         private Slider _slider;
         protected float Progress { get; private set; }        
 
+        private Coroutine _regressionCoroutine;
+
         public override void Enable()
         {
             base.Enable();
             _slider = GetComponentInChildren<Slider>(true);
-            // Each Enable starts another coroutine. Draining stops once Progress reaches 1.
-            StartCoroutine(RegressionCoroutine());
+            // Each Enable restarts the coroutine. Draining stops once Progress reaches 1.
+            if (_regressionCoroutine != null) StopCoroutine(_regressionCoroutine);
+            _regressionCoroutine = StartCoroutine(RegressionCoroutine());
         }
 
         IEnumerator RegressionCoroutine()
