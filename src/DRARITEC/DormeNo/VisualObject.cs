@@ -84,7 +84,7 @@ namespace DRARITEC.DormeNo
                     if (values.Length < 4)
                         return;
                     
-                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float), float.Parse(values[2], NumberStyles.Float), float.Parse(values[3], NumberStyles.Float));
+                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
                     
                     transform.position = key;
                 }
@@ -96,7 +96,7 @@ namespace DRARITEC.DormeNo
                     if (values.Length < 4)
                         return;
 
-                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float), float.Parse(values[2], NumberStyles.Float), float.Parse(values[3], NumberStyles.Float));
+                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
 
                     transform.eulerAngles = key;
                 }
