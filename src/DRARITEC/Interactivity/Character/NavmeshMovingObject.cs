@@ -35,8 +35,11 @@ namespace DRARITEC.Interactivity.Character
         {
             NawMeshAgent.SetDestination(position);
 
-            // A disabled or inactive agent reads as distance 0. Each call replaces the stored
-            // subscription, and only the latest one is disposed on arrival.
+            if (_subscription != null) _subscription.Dispose();
+            _isStarted = false;
+
+            // A disabled or inactive agent reads as distance 0. Each call disposes the previous
+            // subscription before storing the new one, which is disposed on arrival.
             _subscription = NawMeshAgent.ObserveEveryValueChanged(v => NawMeshAgent.isActiveAndEnabled ? v.remainingDistance : 0f)
                 .Subscribe(dist =>
                 {
