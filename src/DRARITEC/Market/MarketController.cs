@@ -73,6 +73,10 @@ namespace DRARITEC.Market
         private void Create(string file)
         {
             _marketLoader.Done -= Create;
+            if (!_webView)
+            {
+                _webView = CreateWebView();
+            }
 
             string marketFile = file;
             string language = Application.systemLanguage == SystemLanguage.Russian ? "ru" : "en";
