@@ -149,6 +149,8 @@ namespace UniRx
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => source.Subscribe(System.Reactive.Observer.Create(onNext, onError));
 
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => source.Subscribe(System.Reactive.Observer.Create(onNext, Throw, onCompleted));
+
         /// <summary>An error nobody handles is thrown where it arises, as UniRx does.</summary>
         private static void Throw(Exception e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
     }

@@ -421,7 +421,8 @@ namespace DRARITEC.UI
                 {
                     foreach (var item in _openedWindows)
                     {
-                        item.Closing += AllWindowsClosed;
+                        var window = item;
+                        item.Closing += () => AllWindowsClosed(window);
                     }
                 }
                 else 
@@ -449,12 +450,12 @@ namespace DRARITEC.UI
         }
 
         /// <summary>
-        /// Runs from a Closing event, so the count still includes a window that has not been
-        /// removed yet.
+        /// Runs from a Closing event: a window with an appearing part is still in the stack then,
+        /// one without it has already been removed, so the closing window itself is not counted.
         /// </summary>
-        private void AllWindowsClosed()
+        private void AllWindowsClosed(Window closing)
         {
-            if (OpenedWindowsCnt == 0)
+            if (_openedWindows.All(w => w == closing))
                 BlockInput(false);
         }
 
@@ -520,7 +521,7 @@ namespace DRARITEC.UI
             _faderAnimals = Instantiate(_faderAnimalsPrefab);
             Init();
             // Concat runs the steps in order, and the flag is set on the last step's completion.
-            InitializationSequence.Concat().Subscribe(_ => { IsInitialized = true; });
+            InitializationSequence.Concat().Subscribe(_ => { }, () => { IsInitialized = true; });
         }
 
         private void Start()
