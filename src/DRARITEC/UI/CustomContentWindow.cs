@@ -22,7 +22,8 @@ namespace DRARITEC.UI
         {
             base.Close();
             // Stops the pending content load so a late result is not placed in a closed window.
-            _disposable.Dispose();
+            if (_disposable != null)
+                _disposable.Dispose();
         }
 
         protected virtual void ContentResourceLoaded()
