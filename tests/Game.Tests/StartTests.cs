@@ -1,9 +1,11 @@
 using System.IO;
+using System.Text;
 using DRARITEC.DormeNo;
 using DRARITEC.DormeNo.UI;
 using Game.Tests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityUi.Localization;
 using Xunit;
 
 public class StartTests
@@ -31,6 +33,15 @@ public class StartTests
         Assert.Equal("LOC_Glade", ui.QuestSystem.CurrentLocationName);
         Assert.True(gameplay.NpcWindow.IsBriefingVisible);
         Assert.Contains("berries", Host.Program.Show());
+
+        // A downloaded table naming a voice-over this build lacks: after a restart the briefing still hides.
+        Localization.UpdateLocalizationFile(Encoding.UTF8.GetBytes(Resources.Load<TextAsset>("Localization/Localization").text.Replace("Vo_GladeQuest1", "Vo_NoSuch")));
+        EngineHost.Reset();
+        Host.Program.Boot();
+        ui = Object.FindObjectOfType<UIController>();
+        Engine.RunUntil(() => ui.OpenedInterface is GameplayInterface g && g.NpcWindow.IsBriefingVisible, 1800);
+        EngineHost.RunSeconds(15);
+        Assert.False(((GameplayInterface)ui.OpenedInterface).NpcWindow.IsBriefingVisible);
     }
 
     [Fact]

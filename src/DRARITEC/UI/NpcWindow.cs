@@ -244,8 +244,10 @@ namespace DRARITEC.UI
         {
             base.Open();
             GameModel.Play();
-            // Open adds these handlers on every call, and OnDestroy removes only InterfaceOpened,
-            // so repeated opens stack MinigameLoaded handlers.
+            // Open removes these handlers before adding them, so repeated opens never stack them;
+            // OnDestroy removes both.
+            UIController.MinigameLoaded -= Hide;
+            UIController.InterfaceOpened -= UiControllerOnInterfaceOpened;
             UIController.MinigameLoaded += Hide;
             UIController.InterfaceOpened += UiControllerOnInterfaceOpened;
         }
@@ -253,6 +255,7 @@ namespace DRARITEC.UI
         public void OnDestroy()
         {
             UIController.InterfaceOpened -= UiControllerOnInterfaceOpened;
+            UIController.MinigameLoaded -= Hide;
             if (_subscription != null)
                 _subscription.Dispose();
         }
@@ -340,13 +343,14 @@ namespace DRARITEC.UI
 
         public void HideBriefing()
         {
-            // Returns early when no sound subscription exists, which covers the coroutine path in
-            // which _subsctiptionToSound is never set.
-            if (!IsBriefingVisible || _subsctiptionToSound == null)
+            // Only a shown briefing is hidden; a voice-over that ends while it is being subscribed
+            // (no sound found) hides it as well.
+            if (!IsBriefingVisible)
                 return;
             if (this._waitAndHideBriefingCoroutine != null)
             {
                 StopCoroutine(_waitAndHideBriefingCoroutine);
+                _waitAndHideBriefingCoroutine = null;
             }
             
             DarkTonic.MasterAudio.MasterAudio.FadeBusToVolume("Quests", 0, 0, () =>
