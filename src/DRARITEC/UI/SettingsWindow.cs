@@ -156,9 +156,9 @@ namespace DRARITEC.UI
             yield return new WaitForSeconds(0.1f);
             string email = "mailto:support@kidsstudio.example";
             string subject = Localization.Get("SETTINGS_SUPPORT");
-            // The subject is appended without URL encoding, so spaces or symbols in the localised
-            // text go into the link as they are.
-            string url = email + "?subject=" + subject;
+            // The subject is URL encoded, so spaces or symbols in the localised text stay valid in
+            // the link.
+            string url = email + "?subject=" + Uri.EscapeDataString(subject);
             Application.OpenURL(url);
         }
     }
