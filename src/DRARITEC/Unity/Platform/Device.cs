@@ -25,7 +25,7 @@ namespace DRARITEC.Unity.Platform
 
 		public DeviceSettings Settings { get; private set; }
 		
-		private const string DefaultDeviceDatabasePath = "Config/Generated/DeviceDatabase.csv";
+		private const string DefaultDeviceDatabasePath = "Config/Generated/DeviceDatabase";
 
 		public static Device Instance { get; private set; }
 
@@ -63,7 +63,11 @@ namespace DRARITEC.Unity.Platform
 			// Defaults to the first quality level when no level matches or antialiasing is off.
 			Settings.QualityProfile = QualitySettings.names[0];
 			QualityLevelData quality = QualityLevelData.Load();
-			// Load returns null when the asset is missing, and this loop then throws.
+			// Load returns null when the asset is missing; the default profile is then kept.
+			if (quality == null)
+			{
+				return;
+			}
 			foreach (var l in quality.Levels)
 			{
 				if (Settings.EnableAntialiasing && l.AntiAliasing != 0)
