@@ -118,9 +118,9 @@ namespace DRARITEC.Unity
 				{
 					animator.enabled = false;
 				}
-				foreach (var animator in _cachedAnimators)
+				foreach (var anim in _cachedAnimations)
 				{
-					animator.enabled = false;
+					anim.Stop();
 				}
 				foreach (var fx in _cachedFXs)
 				{

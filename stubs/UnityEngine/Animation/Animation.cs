@@ -37,6 +37,8 @@ namespace UnityEngine
             return true;
         }
 
+        public void Stop() { _played = false; }
+
         public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
     }
 }
