@@ -83,7 +83,8 @@ namespace DRARITEC.UserInput
                     ObjectRelease(_currentlySelectedInteractiveObject);
             }
 
-            // The selection is kept here. Only OnEndDrag clears it.
+            // The selection is kept here during a drag so OnEndDrag can drop it and clear it.
+            if (!eventData.dragging) _currentlySelectedInteractiveObject = null;
             _isHoldingWorldObject = false;
 
             if (OnPressUp != null)
@@ -181,7 +182,7 @@ namespace DRARITEC.UserInput
                 // guaranteed order.
                 var hits = Physics.RaycastAll(_currentlySelectedInteractiveObject.transform.position,
                     (_currentlySelectedInteractiveObject.transform.position - Camera.transform.position));
-                var firstOrDefault = hits.FirstOrDefault(hit => hit.collider.GetComponent<UserInputInteractiveObject>() != null);
+                var firstOrDefault = hits.OrderBy(hit => hit.distance).FirstOrDefault(hit => hit.collider.GetComponent<UserInputInteractiveObject>() != null);
                 // With no matching hit, FirstOrDefault gives a default RaycastHit whose collider
                 // is null, so no drop is raised.
                 var itr = firstOrDefault.collider;
