@@ -7,6 +7,8 @@ namespace DRARITEC.Zalravio.Animation
     public class SingleAnimationEffect : SceneObject, IEffect
     {
         private SingleActionAnimationController _anim;
+        private Action _onAnimationEnd;
+        private bool _leaveHandlerAdded;
 
         /// <summary>
         /// Without the controller on the same object, Play does nothing and onAnimationEnd is never
@@ -28,9 +30,21 @@ namespace DRARITEC.Zalravio.Animation
         {
             if (_anim != null)
             {
-                _anim.Handler.AddLeaveHandler("Base Layer.Action", onAnimationEnd);
+                _onAnimationEnd += onAnimationEnd;
+                if (!_leaveHandlerAdded)
+                {
+                    _anim.Handler.AddLeaveHandler("Base Layer.Action", OnActionLeave);
+                    _leaveHandlerAdded = true;
+                }
                 _anim.Play();
             }
+        }
+
+        private void OnActionLeave()
+        {
+            var callback = _onAnimationEnd;
+            _onAnimationEnd = null;
+            if (callback != null) callback();
         }
     }
 }
