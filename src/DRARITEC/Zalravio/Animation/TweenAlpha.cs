@@ -14,6 +14,7 @@ namespace DRARITEC.Zalravio.Animation
         [Range(0, 1)]
         private float _toAlpha;
         private float _fromAlpha;
+        private float _playAlpha;
         [SerializeField]
         [Range(0.3f, 2.0f)]
         private float _tweenTime;
@@ -31,6 +32,7 @@ namespace DRARITEC.Zalravio.Animation
             // Disabled so FixedUpdate does nothing until Play or PlayReverse.
             enabled = false;
             _initialСolor = _image.color;
+            _playAlpha = _toAlpha;
             _fromAlpha = _toAlpha;
             // Progress per fixed step. With a 0.02 s step and _tweenTime 0.5, _time reaches 1
             // after 25 steps.
@@ -46,6 +48,7 @@ namespace DRARITEC.Zalravio.Animation
         {
             yield return new WaitForSeconds(_tweenDelay);
             _fromAlpha = _initialСolor.a;
+            _toAlpha = _playAlpha;
             enabled = true;
             _time = 0;
         }
