@@ -292,7 +292,7 @@ namespace QuaroLor
                 {
                     storedCounter.Append(",");
                 }
-                storedCounter.Append(banners[i].Id).Append(":").Append(banners[i].ShowTimestamp);
+                storedCounter.Append(JsonConvert.ToString(banners[i].Id)).Append(":").Append(banners[i].ShowTimestamp);
             }
             storedCounter.Append("}");
 
