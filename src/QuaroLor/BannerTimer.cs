@@ -20,7 +20,8 @@ namespace QuaroLor
 
         public void Reset()
         {
-            _nextShowTime = DateTime.Now + Timeout;
+            DateTime now = DateTime.Now;
+            _nextShowTime = Timeout >= DateTime.MaxValue - now ? DateTime.MaxValue : now + Timeout;
         }
     }
 }
