@@ -47,8 +47,19 @@ namespace QuaroLor
 				else
 				{
 					Debug.Log("[Banner] Got responce: " + request.text);
-					var frequencySettings = ParseFrequencySettings(request.text);
-					callback(frequencySettings);
+					FrequencySettings frequencySettings = null;
+					try
+					{
+						frequencySettings = ParseFrequencySettings(request.text);
+					}
+					catch (Exception e)
+					{
+						Debug.LogWarning("[Banner] Can't parse frequence request: " + e.Message);
+					}
+					if (frequencySettings != null)
+					{
+						callback(frequencySettings);
+					}
 				}
 
 				_updateInProgress = false;

@@ -290,7 +290,14 @@ namespace Game.Tests
         [Fact]
         public void NoBannerShowsWhileTheBannerListHasNotArrived()
         {
-            var quaroLor = StartQuaroLor(new Dictionary<string, string> { ["/api/v1/frequence"] = Frequency });
+            // The first frequency answer is an error page; the fetch on resume still asks again.
+            var asked = 0;
+            _server = new Engine.LocalServer(path => path != "/api/v1/frequence" ? null : asked++ == 0 ? "<html>oops</html>" : Frequency, "ads.example");
+            var quaroLor = StartQuaroLor();
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            EngineHost.RunSeconds(1);
+            Assert.Equal(2, asked);
 
             Assert.False(quaroLor.ShowBannerIfPossible(new Gate()));
             Assert.False(quaroLor.CanShowAnything());
