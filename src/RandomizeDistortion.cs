@@ -71,5 +71,6 @@ public class RandomizeDistortion : MonoBehaviour {
     {
         Shader.DisableKeyword("DISTORTION_ON");
         Shader.EnableKeyword("DISTORTION_OFF");
+        _TransitionFinished = true;
     }
 }
