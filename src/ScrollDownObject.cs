@@ -68,9 +68,9 @@ public class ScrollDownObject : MonoBehaviour
     {
         if (_isScrolling)
         {
-            // Moves in world units per second scaled by ScrollSpeed; smoothDeltaTime evens out
-            // frame-to-frame jitter in the step.
-            transform.position += Vector3.down * (Time.smoothDeltaTime * ScrollSpeed);
+            // Moves in world units per second scaled by ScrollSpeed, stepped by the fixed
+            // time step.
+            transform.position += Vector3.down * (Time.fixedDeltaTime * ScrollSpeed);
         }
     }
 
