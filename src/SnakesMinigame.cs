@@ -188,7 +188,7 @@ public class SnakesMinigame : CellularGame
                 
                 var snakeController = new SnakeController(color,cellWithColor,
                     finishCell,snakeGhostController,snakeHeadController, 
-                    _cellsOnGamefield.AdjacentElements(cellWithColor.Xpos,cellWithColor.Ypos).ToList());
+                    _cellsOnGamefield.AdjacentElements(cellWithColor.Ypos,cellWithColor.Xpos).ToList());
                 _snakes.Add(snakeController);
                 snakeController.SnakeFinished += OnSnakeFinished;
             }
