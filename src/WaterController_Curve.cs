@@ -18,17 +18,16 @@ public class WaterController_Curve : MonoBehaviour {
 
     void FixedUpdate()
     {
-        // The wrapped timer below is not the one passed to the curves.
+        // The wrapped timer below is the one passed to the curves.
         _timer += 0.01f;
         if(_timer >= _Clamp)
         {
             _timer %= _Clamp;
         }
 
-        // The curves are evaluated with the time accumulated from Time.deltaTime, which grows
-        // without wrapping.
-        rend.material.SetFloat("_RippleOpacity", _Opacity.Evaluate(timer));
-        rend.material.SetTextureOffset("_BumpMap", new Vector2(_OffsetX.Evaluate(timer), _OffsetY.Evaluate(timer)));
+        // The curves are evaluated with the wrapped timer, which stays within the curve length.
+        rend.material.SetFloat("_RippleOpacity", _Opacity.Evaluate(_timer));
+        rend.material.SetTextureOffset("_BumpMap", new Vector2(_OffsetX.Evaluate(_timer), _OffsetY.Evaluate(_timer)));
 
         timer += Time.deltaTime;
     }
