@@ -25,8 +25,8 @@ public class WaterControllerSimple : MonoBehaviour {
         _timer += 0.01f;
         // The offset wraps at the tile size of the bump map, e.g. tile 2 wraps every 2 units. The
         // X speed feeds the first component and the Y speed the second.
-        float tempY = _timer * _speedX % (_Clamp * _uv_tile.x);
-        float tempX = _timer * _speedY % (_Clamp * _uv_tile.y);
-        rend.material.SetTextureOffset("_BumpMap", new Vector2(tempY, tempX));
+        float x = _timer * _speedX % (_Clamp * _uv_tile.x);
+        float y = _timer * _speedY % (_Clamp * _uv_tile.y);
+        rend.material.SetTextureOffset("_BumpMap", new Vector2(x, y));
 	}
 }

@@ -74,31 +74,31 @@ namespace DRARITEC.DormeNo
 
                 if (PlayerPrefs.HasKey(_positionKey))
                 {
-                    var valuess = PlayerPrefs.GetString(_positionKey);
+                    var stored = PlayerPrefs.GetString(_positionKey);
                     // "(1.0, 2.0, 3.0)" splits into "", "1.0", " 2.0", " 3.0", "", so the
                     // components sit at indexes 1 to 3. NumberStyles.Float allows the leading
                     // space.
-                    var values = valuess.Split(new[] { ',', '(', ')' });
+                    var values = stored.Split(new[] { ',', '(', ')' });
                     // An unreadable value returns from Start entirely, so the rotation, Enable and
                     // the minigame subscription are skipped too.
                     if (values.Length < 4)
                         return;
                     
-                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
+                    var position = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
                     
-                    transform.position = key;
+                    transform.position = position;
                 }
 
                 if (PlayerPrefs.HasKey(_rotationKey))
                 {
-                    var valuess = PlayerPrefs.GetString(_rotationKey);
-                    var values = valuess.Split(new[] { ',', '(', ')' });
+                    var stored = PlayerPrefs.GetString(_rotationKey);
+                    var values = stored.Split(new[] { ',', '(', ')' });
                     if (values.Length < 4)
                         return;
 
-                    var key = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
+                    var eulerAngles = new Vector3(float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(values[3], NumberStyles.Float, CultureInfo.InvariantCulture));
 
-                    transform.eulerAngles = key;
+                    transform.eulerAngles = eulerAngles;
                 }
             }
 

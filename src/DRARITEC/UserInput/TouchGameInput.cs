@@ -176,19 +176,19 @@ namespace DRARITEC.UserInput
             _isHoldingWorldObject = false;
             if (_currentlySelectedInteractiveObject != null)
             {
-                var smartobject = ObjectDropped;
+                var handler = ObjectDropped;
                 // Cast from the held object away from the camera to find the drop target.
                 // Colliders the ray starts inside are not hit, and RaycastAll hits come in no
                 // guaranteed order.
                 var hits = Physics.RaycastAll(_currentlySelectedInteractiveObject.transform.position,
                     (_currentlySelectedInteractiveObject.transform.position - Camera.transform.position));
-                var firstOrDefault = hits.OrderBy(hit => hit.distance).FirstOrDefault(hit => hit.collider.GetComponent<UserInputInteractiveObject>() != null);
+                var nearestHit = hits.OrderBy(hit => hit.distance).FirstOrDefault(hit => hit.collider.GetComponent<UserInputInteractiveObject>() != null);
                 // With no matching hit, FirstOrDefault gives a default RaycastHit whose collider
                 // is null, so no drop is raised.
-                var itr = firstOrDefault.collider;
-                if (smartobject != null && itr != null && _currentlySelectedInteractiveObject is UserInputDragInteractiveObject)
+                var dropCollider = nearestHit.collider;
+                if (handler != null && dropCollider != null && _currentlySelectedInteractiveObject is UserInputDragInteractiveObject)
                 {
-                    smartobject(_currentlySelectedInteractiveObject as UserInputDragInteractiveObject, itr.GetComponent<UserInputInteractiveObject>());
+                    handler(_currentlySelectedInteractiveObject as UserInputDragInteractiveObject, dropCollider.GetComponent<UserInputInteractiveObject>());
 
                 }
                 _currentlySelectedInteractiveObject = null;

@@ -101,11 +101,11 @@ namespace DRARITEC.DormeNo.Minigames
         }
         public void DrawTutorialTarget(int row, int col)
         {
-            var arrow = Instantiate(_targetPrefab);
-            arrow.transform.SetParent(transform);
-            arrow.transform.localScale = Vector2.one;
+            var target = Instantiate(_targetPrefab);
+            target.transform.SetParent(transform);
+            target.transform.localScale = Vector2.one;
 
-            var rt = arrow.GetComponent<RectTransform>();
+            var rt = target.GetComponent<RectTransform>();
             // Here col drives x and row drives y, the reverse of ChangeSize, which takes its row
             // argument as the x index.
             rt.anchoredPosition = new Vector3(_stepColumn * col, -1f * _stepRow * row, 0);

@@ -28,9 +28,9 @@ namespace DRARITEC.DormeNo.UI
 
         public void Init(string locKey)
         {
-            var btn = gameObject.GetComponent<Text>();
+            var text = gameObject.GetComponent<Text>();
             // Prefers a Text on this object, then the first one among its children.
-            _textField = btn == null ? gameObject.GetComponentInChildren<Text>() : btn;
+            _textField = text == null ? gameObject.GetComponentInChildren<Text>() : text;
             
             // With no key passed, the key comes from the child localizer, trimmed of spaces.
             if (locKey.IsNullOrEmpty() && GetComponentInChildren<UiTextLocalizer>() != null)

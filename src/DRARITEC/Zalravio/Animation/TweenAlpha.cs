@@ -21,7 +21,7 @@ namespace DRARITEC.Zalravio.Animation
         [SerializeField]
         private float _tweenDelay;
         private Image _image;
-        private Color _initialСolor;
+        private Color _initialColor;
         private Action _callback;
         private float _time;
         private float _deltaTime = 1;
@@ -31,7 +31,7 @@ namespace DRARITEC.Zalravio.Animation
             _image = GetComponent<Image>();
             // Disabled so FixedUpdate does nothing until Play or PlayReverse.
             enabled = false;
-            _initialСolor = _image.color;
+            _initialColor = _image.color;
             _playAlpha = _toAlpha;
             _fromAlpha = _toAlpha;
             // Progress per fixed step. With a 0.02 s step and _tweenTime 0.5, _time reaches 1
@@ -47,7 +47,7 @@ namespace DRARITEC.Zalravio.Animation
         private IEnumerator PlayInvoke()
         {
             yield return new WaitForSeconds(_tweenDelay);
-            _fromAlpha = _initialСolor.a;
+            _fromAlpha = _initialColor.a;
             _toAlpha = _playAlpha;
             enabled = true;
             _time = 0;
@@ -63,7 +63,7 @@ namespace DRARITEC.Zalravio.Animation
             yield return new WaitForSeconds(_tweenDelay);
             _fromAlpha = _image.color.a;
             // Reverse targets the alpha the Image had at Start.
-            _toAlpha = _initialСolor.a;
+            _toAlpha = _initialColor.a;
             enabled = true;
             _time = 0;
         }
@@ -83,7 +83,7 @@ namespace DRARITEC.Zalravio.Animation
             // The current alpha is fed back each step, so the fade eases out. At _time 1 it lands
             // exactly on _toAlpha.
             _fromAlpha = Mathf.Lerp(_fromAlpha, _toAlpha, _time);
-            _image.color = new Color(_initialСolor.r, _initialСolor.g, _initialСolor.b, _fromAlpha);
+            _image.color = new Color(_initialColor.r, _initialColor.g, _initialColor.b, _fromAlpha);
             if (_time >= 1)
             {
                 enabled = false;

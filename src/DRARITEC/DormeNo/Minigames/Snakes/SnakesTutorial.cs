@@ -74,10 +74,10 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
 
         public void Initialize(MinigameControllerBase controller)
         {
-            var _ = (SnakesMinigame) controller;
-            var cs = _.CurrentMinigameSettings;
-            _repeatTutorial = cs.RepeatTutorial;
-            _minigameType = cs.MiniGameType;
+            var snakesMinigame = (SnakesMinigame) controller;
+            var settings = snakesMinigame.CurrentMinigameSettings;
+            _repeatTutorial = settings.RepeatTutorial;
+            _minigameType = settings.MiniGameType;
             _gameCotroller = GetComponent<SnakesMinigame>();
         }
 
@@ -91,11 +91,11 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
 
         private Tweener FadeObject(GameObject go, bool isFade, float time = 0f)
         {
-            var _ = go.GetComponentInChildren<Image>();
+            var image = go.GetComponentInChildren<Image>();
             // When isFade is true the alpha goes to 0, otherwise to 1. With time 0 the change is
             // immediate.
             int finishValue = isFade ? 0 : 1;
-            return _.DOFade(finishValue, time);
+            return image.DOFade(finishValue, time);
         }
 
         public void PlayNextStep()
@@ -307,10 +307,10 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
         private void PlayTutorSound(string localizationKey, Action onSoundEnds)
         {
             string path = Localization.Get(localizationKey);
-            var _ = MasterAudio.PlaySound(path);
+            var sound = MasterAudio.PlaySound(path);
             // A null result means the sound did not play. The callback still runs, so the step is
             // never left waiting on a sound.
-            if (_ == null)
+            if (sound == null)
             {
                 Debug.LogError("Отсутсвует локализация звука тутора в миниигре Змейки");
                 onSoundEnds?.Invoke();
@@ -318,7 +318,7 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
             }
 
             // The callback fires when the playing variation finishes.
-            _.ActingVariation.SoundFinished += () => { onSoundEnds?.Invoke(); };
+            sound.ActingVariation.SoundFinished += () => { onSoundEnds?.Invoke(); };
         }
     }
 }
