@@ -201,7 +201,7 @@ namespace DRARITEC.Album
                 {
                     // The placeholder is replaced in a copy of the original text, so every call
                     // finds "{0}" again.
-                    _stickersToNextChar.text = _stickersToNextCharTemplate.Replace("{0}", 60.ToString());
+                    _stickersToNextChar.text = _stickersToNextCharTemplate.Replace("{0}", AlbumState.StickersToGetKino.ToString());
                     _kino.SetActive(true);
                     _kuba.SetActive(false);
                 }

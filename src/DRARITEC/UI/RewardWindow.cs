@@ -8,7 +8,7 @@ namespace DRARITEC.UI
     public class RewardWindow : CustomContentWindow
     {
         /// <summary>
-        /// Not read; the timers use their own literals.
+        /// Seconds before an ordinary reward closes itself.
         /// </summary>
         private const float TimeForCloseEasy = 3;
 
@@ -72,7 +72,7 @@ namespace DRARITEC.UI
             }
             else
             {
-                _closeTimer = UniRx.Observable.Timer(TimeSpan.FromSeconds(3)).Subscribe(_ => Autoscore()).AddTo(gameObject);
+                _closeTimer = UniRx.Observable.Timer(TimeSpan.FromSeconds(TimeForCloseEasy)).Subscribe(_ => Autoscore()).AddTo(gameObject);
             }
 
         }

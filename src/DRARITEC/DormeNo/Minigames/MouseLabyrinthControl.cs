@@ -39,7 +39,7 @@ namespace DRARITEC.DormeNo.Minigames {
                 
                 // Once the drag passes 100 pixels, the start point moves up to the current finger,
                 // so direction follows recent motion rather than the first press.
-                if (magnitude > 10000) // 100*100 
+                if (magnitude > MaxSlideLength) // 100*100 
                 {
                     _startDragPosition += delta;
                 }
@@ -51,12 +51,12 @@ namespace DRARITEC.DormeNo.Minigames {
 
             // Axis offsets under 6 pixels count as zero; a drag of (40, 4) gives (1, 0), a pure
             // horizontal step.
-            if (Mathf.Abs(vector.x) < 6)
+            if (Mathf.Abs(vector.x) < VectorDelta)
             {
                 vector.x = 0;
             }
 
-            if (Mathf.Abs(vector.y) < 6)
+            if (Mathf.Abs(vector.y) < VectorDelta)
             {
                 vector.y = 0;
             }

@@ -46,7 +46,7 @@ namespace DRARITEC.DormeNo.Minigames {
                 
                 // A drag longer than 100 pixels pulls the start up to the finger, keeping the
                 // direction tied to recent movement.
-                if (magnitude > 10000) // 100*100 
+                if (magnitude > MaxSlideLength) // 100*100 
                 {
                     _startDragPosition += delta;
                 }
@@ -56,12 +56,12 @@ namespace DRARITEC.DormeNo.Minigames {
 
             // Axis components under 6 pixels are dropped to remove jitter; (3, 50) becomes
             // straight up.
-            if (Mathf.Abs(vector.x) < 6)
+            if (Mathf.Abs(vector.x) < VectorDelta)
             {
                 vector.x = 0;
             }
 
-            if (Mathf.Abs(vector.y) < 6)
+            if (Mathf.Abs(vector.y) < VectorDelta)
             {
                 vector.y = 0;
             }
