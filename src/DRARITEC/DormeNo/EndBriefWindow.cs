@@ -211,7 +211,6 @@ namespace DRARITEC.DormeNo
         {
             var step = _minigameModel.ChestStep;
             var lastStep = step;
-            var tempScore = _currentScore;
 
             // Начисляем сундуки
             for (int i = step; i < _chestList.Count; i++)
@@ -245,8 +244,6 @@ namespace DRARITEC.DormeNo
             // Freezes gameplay behind the window; Replay, Cancel, Skip and OnDestroy set it back
             // to 1.
             Time.timeScale = 0;
-
-            var tempScore = _currentScore;
 
             // No chest earned selects the fail path, any chest selects the reward path.
             if (_chestsCount < 1)

@@ -395,7 +395,7 @@ namespace DRARITEC.UI
             if (_loadingInterfacePrefab == null)
                 return;
             CloseLastInterface();
-            var i = Instantiate(_loadingInterfacePrefab) as Interface;
+            var i = Instantiate(_loadingInterfacePrefab);
             // The game logo interface always goes under this controller, never under the root
             // transform.
             if (i.name.ToLower().Contains("gamelogo"))

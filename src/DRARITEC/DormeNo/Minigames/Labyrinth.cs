@@ -195,17 +195,16 @@ namespace DRARITEC.DormeNo.Minigames
                 return;
             }
 
-            var text = string.Empty;
+            var soundName = string.Empty;
             if (CurrentGame == MiniGame.Labyrinth_Leo)
             {
-                text = UnityUi.Localization.Localization.Get("SND_LAB_LEO_TUTOR_" + LevelIndex);
+                soundName = UnityUi.Localization.Localization.Get("SND_LAB_LEO_TUTOR_" + LevelIndex);
             }
             else
             {
-                text = UnityUi.Localization.Localization.Get("SND_LAB_MILA_TUTOR_" + LevelIndex);
+                soundName = UnityUi.Localization.Localization.Get("SND_LAB_MILA_TUTOR_" + LevelIndex);
             }
             _tutorialStep++;
-            var soundName = text;
             SoundExtensions.Play(DRARITEC.Audio.Sound.ActionBar);
             MasterAudio.PlaySound(soundName);
             _labyrinthDraw.DrawTutorialTarget(_exitCellRow, _exitCellCol);
@@ -319,16 +318,15 @@ namespace DRARITEC.DormeNo.Minigames
             {
                 if (change < 0 && _tutorialStep <= 5)
                 {
-                    var text2 = string.Empty;
+                    var soundName = string.Empty;
                     if (CurrentGame == MiniGame.Labyrinth_Leo)
                     {
-                        text2 = UnityUi.Localization.Localization.Get("SND_LAB_LEO_TUTOR_" + LevelIndex);
+                        soundName = UnityUi.Localization.Localization.Get("SND_LAB_LEO_TUTOR_" + LevelIndex);
                     }
                     else
                     {
-                        text2 = UnityUi.Localization.Localization.Get("SND_LAB_MILA_TUTOR_" + LevelIndex);
+                        soundName = UnityUi.Localization.Localization.Get("SND_LAB_MILA_TUTOR_" + LevelIndex);
                     }
-                    var soundName = text2;
                     MasterAudio.PlaySound(soundName);
                 }
             }

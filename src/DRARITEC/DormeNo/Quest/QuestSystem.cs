@@ -419,8 +419,7 @@ namespace DRARITEC.DormeNo.Quest
 
     public bool IsAllQuestsCompleted(Locations location)
     {
-      string s = location + "QuestsCompleted";
-      return PlayerPrefs.HasKey(s);
+      return PlayerPrefs.HasKey(location + "QuestsCompleted");
     }
 
     public bool HasActiveQuest()
@@ -430,16 +429,13 @@ namespace DRARITEC.DormeNo.Quest
 
     public bool IsLocationVisited(Locations location)
     {
-      string s = location + "QuestsCompleted";
-      bool b = PlayerPrefs.HasKey(location + "Quests") || PlayerPrefs.HasKey(s);
-      return b;
+      return PlayerPrefs.HasKey(location + "Quests") || PlayerPrefs.HasKey(location + "QuestsCompleted");
     }
 
     public void SaveQuests(string questsName)
     {
-      var save = questsName;
       var data = JsonUtils.GetJsonString(_questsData, TypeNameHandling.Objects, new DictionaryFriendlyContractResolver());
-      PlayerPrefs.SetString(save, data);
+      PlayerPrefs.SetString(questsName, data);
       PlayerPrefs.Save();
     }
   }

@@ -100,7 +100,7 @@ namespace DRARITEC.Unity.PrefabUtils
 
 		protected virtual GameObject CreateInstance()
 		{
-			var result = (GameObject) UnityEngine.Object.Instantiate(prefab, transform.position, transform.rotation);
+			var result = UnityEngine.Object.Instantiate(prefab, transform.position, transform.rotation);
 			if (result == null)
 			{
 				Debug.LogError(gameObject.GetPath() + " : can't create instance!");

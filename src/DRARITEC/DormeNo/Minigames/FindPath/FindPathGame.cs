@@ -391,10 +391,10 @@ namespace DRARITEC.DormeNo.Minigames.FindPath
 
             if (emptyCells.Count >= 2)
             {
-                var c1 = (FindPathCell)emptyCells.ElementAt(UnityEngine.Random.Range(0, emptyCells.Count));
+                var c1 = emptyCells.ElementAt(UnityEngine.Random.Range(0, emptyCells.Count));
                 emptyCells.Remove(c1);
 
-                var c2 = (FindPathCell)emptyCells.ElementAt(UnityEngine.Random.Range(0, emptyCells.Count));
+                var c2 = emptyCells.ElementAt(UnityEngine.Random.Range(0, emptyCells.Count));
 
                 // A difference of 1 or Width between cell numbers means the two cells may be
                 // adjacent, so only one object is placed. A difference of 1 can also occur across
