@@ -91,18 +91,18 @@ namespace DRARITEC.Audio
 
             // Only CRLF line breaks are removed; spaces are dropped next, so each entry reads
             // name=value.
-            string cleanNNString = enumeration.Replace("\r\n",string.Empty);
+            string withoutLineBreaks = enumeration.Replace("\r\n",string.Empty);
 
-            string cleanString = cleanNNString.Replace(" ",string.Empty);
+            string cleanString = withoutLineBreaks.Replace(" ",string.Empty);
 
             string[] splitedArr = cleanString.Split(new char[]{','});
             _baseSound.Clear();
 
-            foreach (var spl in splitedArr)
+            foreach (var entry in splitedArr)
             {
-                string[] splitSS = spl.Split(new char[] { '='});
+                string[] nameAndValue = entry.Split(new char[] { '='});
                 // An entry without '=' such as a trailing comma would throw here.
-                _baseSound.Add(new EnumSound(){key = splitSS[0], value = int.Parse(splitSS[1])});
+                _baseSound.Add(new EnumSound(){key = nameAndValue[0], value = int.Parse(nameAndValue[1])});
             }
         }
 

@@ -37,15 +37,15 @@ namespace DRARITEC.Config
                 Debug.Log(p);
             });
             
-            var result1 = ObservableWWW.Get(WebRecourcePatch + path, null, myProgress).Timeout(TimeSpan.FromMilliseconds(timeOut)).ToYieldInstruction(false);
+            var request = ObservableWWW.Get(WebRecourcePatch + path, null, myProgress).Timeout(TimeSpan.FromMilliseconds(timeOut)).ToYieldInstruction(false);
         
-            if (result1.HasError)
+            if (request.HasError)
             {
-                Debug.Log(result1.Error);
+                Debug.Log(request.Error);
                 return null;
             }
             
-            return result1;
+            return request;
         }
         
         ObservableYieldInstruction<byte[]> GetDataBytesFromRemote(string path, int timeOut = 500)
@@ -55,15 +55,15 @@ namespace DRARITEC.Config
                 Debug.Log(p);
             });
             
-            var result1 = ObservableWWW.GetAndGetBytes(WebRecourcePatch + path, null, myProgress).Timeout(TimeSpan.FromMilliseconds(timeOut)).ToYieldInstruction(false);
+            var request = ObservableWWW.GetAndGetBytes(WebRecourcePatch + path, null, myProgress).Timeout(TimeSpan.FromMilliseconds(timeOut)).ToYieldInstruction(false);
         
-            if (result1.HasError)
+            if (request.HasError)
             {
-                Debug.Log(result1.Error);
+                Debug.Log(request.Error);
                 return null;
             }
             
-            return result1;
+            return request;
         }
 
         public IEnumerator LoadLocalization()
@@ -147,20 +147,20 @@ namespace DRARITEC.Config
             
             #region CharacterEnergySettings
 
-            var result = GetDataFromRemote("CharactersEnergySettings.xml");
-            yield return result;
+            var energySettings = GetDataFromRemote("CharactersEnergySettings.xml");
+            yield return energySettings;
 
-            var result2 = GetDataFromRemote("OfferSettings.xml");
-            yield return result2;
+            var offerSettings = GetDataFromRemote("OfferSettings.xml");
+            yield return offerSettings;
             
-            var result3 = GetDataFromRemote("ChestOfferSettings.xml");
-            yield return result3;
+            var chestOfferSettings = GetDataFromRemote("ChestOfferSettings.xml");
+            yield return chestOfferSettings;
             try
             {
                 Debug.Log("[RemoteConfig] Downloading CharactersEnergySettings");
-                gameModel.OnEnergySettingsLoaded(result.Result);
+                gameModel.OnEnergySettingsLoaded(energySettings.Result);
                 Debug.Log("[RemoteConfig] Downloading OfferSettings");
-                gameModel.OnOfferSettingsLoaded(result2.Result);
+                gameModel.OnOfferSettingsLoaded(offerSettings.Result);
             }
             catch
             {
@@ -169,7 +169,7 @@ namespace DRARITEC.Config
             try
             {
                 Debug.Log("[RemoteConfig] Downloading ChestOfferSettings");
-                ChestOfferTools.SetChestOfferSettings(result3.Result);
+                ChestOfferTools.SetChestOfferSettings(chestOfferSettings.Result);
             }
             catch
             {

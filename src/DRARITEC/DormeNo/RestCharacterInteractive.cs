@@ -73,8 +73,8 @@ namespace DRARITEC.DormeNo
             }
             else
             {
-                var val = UIController.OpenWindow("BuyMeWindow").GetComponent<BuyCharacter>();
-                val.Init(_character, FromInAppChar.OnLocationChar);
+                var buyWindow = UIController.OpenWindow("BuyMeWindow").GetComponent<BuyCharacter>();
+                buyWindow.Init(_character, FromInAppChar.OnLocationChar);
             }
         }
     }

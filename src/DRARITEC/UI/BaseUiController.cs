@@ -67,17 +67,17 @@ namespace DRARITEC.UI
 
         private void OnUiAssetBundlesLoaded()
         {
-            var temp = UiAssetBundlesLoaded;
-            if (temp != null)
-                temp();
+            var handler = UiAssetBundlesLoaded;
+            if (handler != null)
+                handler();
         }
         
         protected void OnMinigameLoaded()
         {
             BlockInput(false);
-            var temp = MinigameLoaded;
-            if (temp != null)
-                temp();
+            var handler = MinigameLoaded;
+            if (handler != null)
+                handler();
         }
         
         public bool IsSceneLoading { get; set; } 
@@ -85,9 +85,9 @@ namespace DRARITEC.UI
         public void OnInterfaceLoadingStarted(Interface iface)
         {
             IsSceneLoading = true;
-            var temp = InterfaceLoadingStarted;
-            if (temp != null)
-                temp(iface);
+            var handler = InterfaceLoadingStarted;
+            if (handler != null)
+                handler(iface);
         }
 
         /// <summary>
@@ -185,9 +185,9 @@ namespace DRARITEC.UI
         {
             foreach (var item in _openedWindows.Where(w => w is CustomContentWindow))
             {
-                var tempWnd = item as CustomContentWindow;
-                if (tempWnd.ContentName.Contains(contentName))
-                    return tempWnd;
+                var window = item as CustomContentWindow;
+                if (window.ContentName.Contains(contentName))
+                    return window;
             }
 
             return null;

@@ -36,11 +36,11 @@ namespace DRARITEC.DormeNo.Quest
 				else
 				{
 					//здесь ищем объект по его id
-					var triggerj = GameObject.FindObjectsOfType<SceneInteractiveZone>().FirstOrDefault(w => w.InteractiveObjectId == _data.InteractiveObjectId);
+					var zone = GameObject.FindObjectsOfType<SceneInteractiveZone>().FirstOrDefault(w => w.InteractiveObjectId == _data.InteractiveObjectId);
 					// If no zone with this id is in the scene, the step stays pending.
-					if (triggerj != null)
+					if (zone != null)
 					{
-						var col = triggerj.GetComponent<Collider>();
+						var col = zone.GetComponent<Collider>();
 						col.OnTriggerEnterAsObservable().Subscribe(collider =>
 						{
 							_data.IsCompleted = true;

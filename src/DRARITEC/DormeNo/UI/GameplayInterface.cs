@@ -432,24 +432,24 @@ namespace DRARITEC.DormeNo.UI
         /// </summary>
         public void ClearPersistent()
         {
-            var pump = UnityEngine.Application.persistentDataPath;
+            var dataPath = UnityEngine.Application.persistentDataPath;
             
-            if(string.IsNullOrEmpty(pump))
+            if(string.IsNullOrEmpty(dataPath))
             {
-                Debug.LogError("Path " + pump + " is empty");
+                Debug.LogError("Path " + dataPath + " is empty");
                 return;
             }
 
-            var dir = new DirectoryInfo(pump);
+            var dir = new DirectoryInfo(dataPath);
 
             if(dir.Exists)
             {
-                System.IO.Directory.Delete(pump, true);
+                System.IO.Directory.Delete(dataPath, true);
                 UnityEngine.Application.Quit();
             }
             else
             {
-                Debug.LogError("Data storage " + pump + " doesn't exists!");
+                Debug.LogError("Data storage " + dataPath + " doesn't exists!");
             }
         }
 

@@ -72,9 +72,9 @@ namespace DRARITEC.DormeNo.UI
             }
             _characterUIIcon.sprite = icon;
             // The localised text under this key is used as the sound name.
-            var tmp = Localization.Get(string.Format("SND_MOTHERCALLING_{0}", character.CharacterType.ToString().ToUpper()));
-            Debug.Log("Sound play = " + tmp);
-            MasterAudio.PlaySound(tmp, 1f);
+            var soundName = Localization.Get(string.Format("SND_MOTHERCALLING_{0}", character.CharacterType.ToString().ToUpper()));
+            Debug.Log("Sound play = " + soundName);
+            MasterAudio.PlaySound(soundName, 1f);
         }
     }
 }

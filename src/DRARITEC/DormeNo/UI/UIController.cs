@@ -81,9 +81,9 @@ namespace DRARITEC.DormeNo.UI
             {
                 CloseLastInterface();
                 var albumInterfacePrefab = BundleUi.LoadAsset<GameObject>("AlbumInterface");
-                var tmpAlbumInterface = albumInterfacePrefab.GetComponent<Interface>();
-                OnInterfaceLoadingStarted(tmpAlbumInterface);
-                _loadingInterfacePrefab = tmpAlbumInterface;
+                var albumInterface = albumInterfacePrefab.GetComponent<Interface>();
+                OnInterfaceLoadingStarted(albumInterface);
+                _loadingInterfacePrefab = albumInterface;
                 ShowFader(true).OnComplete(() =>
                 {
                     SceneManager.LoadSceneAsync(sceneName).AsObservable().DoOnCompleted(() =>
@@ -104,9 +104,9 @@ namespace DRARITEC.DormeNo.UI
             {
                 CloseLastInterface();
                 var minigameInterfacePrefab = BundleUi.LoadAsset<GameObject>(interfaceName);
-                var tmpMinigameInterface = minigameInterfacePrefab.GetComponent<Interface>();
-                OnInterfaceLoadingStarted(tmpMinigameInterface);
-                _loadingInterfacePrefab = tmpMinigameInterface;
+                var minigameInterface = minigameInterfacePrefab.GetComponent<Interface>();
+                OnInterfaceLoadingStarted(minigameInterface);
+                _loadingInterfacePrefab = minigameInterface;
                 ShowFader(true).OnComplete(() =>
                 {
                     SceneManager.LoadSceneAsync(sceneName).AsObservable().DoOnCompleted(() =>

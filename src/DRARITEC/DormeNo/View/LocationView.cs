@@ -309,8 +309,8 @@ namespace DRARITEC.DormeNo.View
                 var planes = GeometryUtility.CalculateFrustumPlanes(Camera);
                 var path = new NavMeshPath();
                 NavMeshHit closestPoint;
-                var isChForIsEnabled = NavMesh.SamplePosition(ch.transform.position, out closestPoint, 3, NavMesh.AllAreas);
-                var isApplySetPath = isChForIsEnabled && NavMesh.CalculatePath(closestPoint.position, _previousCharacterPositon, NavMesh.AllAreas, path);
+                var isOnNavMesh = NavMesh.SamplePosition(ch.transform.position, out closestPoint, 3, NavMesh.AllAreas);
+                var isApplySetPath = isOnNavMesh && NavMesh.CalculatePath(closestPoint.position, _previousCharacterPositon, NavMesh.AllAreas, path);
                 // A 1-unit box around the character is tested against the camera frustum.
                 if (!GeometryUtility.TestPlanesAABB(planes, new Bounds(ch.transform.position, Vector3.one)) || !isApplySetPath || path.status != NavMeshPathStatus.PathComplete)
                 {

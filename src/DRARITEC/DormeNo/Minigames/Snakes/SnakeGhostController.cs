@@ -46,7 +46,7 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
         private Vector3 _cellDownOnScreen;
         private Vector3 _currentCellOnScreen;
         private float _delta;
-        private readonly Vector3 _incredibleVal = new Vector3(-999,-999,-999);
+        private readonly Vector3 _noPosition = new Vector3(-999,-999,-999);
         private bool _isMovementEnabled = true;
         private float _horizontalDot;
         private float _verticalDot;
@@ -124,7 +124,7 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
             Vector3 finalOnScreen = GetHeadPosition(moveOnScreen, out _delta);
         
             Debug.Log("Delta " + _delta);
-            if (finalOnScreen != _incredibleVal)
+            if (finalOnScreen != _noPosition)
             {
                 transform.position = (finalOnScreen);   
             }
@@ -199,7 +199,7 @@ namespace DRARITEC.DormeNo.Minigames.Snakes
              }
 
              delta = 0;
-             return _incredibleVal;
+             return _noPosition;
 
         }
 
