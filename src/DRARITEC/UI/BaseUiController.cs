@@ -421,8 +421,7 @@ namespace DRARITEC.UI
                 {
                     foreach (var item in _openedWindows)
                     {
-                        var window = item;
-                        item.Closing += () => AllWindowsClosed(window);
+                        item.Closing += () => AllWindowsClosed(item);
                     }
                 }
                 else 

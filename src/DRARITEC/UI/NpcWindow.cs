@@ -350,7 +350,6 @@ namespace DRARITEC.UI
             if (this._waitAndHideBriefingCoroutine != null)
             {
                 StopCoroutine(_waitAndHideBriefingCoroutine);
-                _waitAndHideBriefingCoroutine = null;
             }
             
             DarkTonic.MasterAudio.MasterAudio.FadeBusToVolume("Quests", 0, 0, () =>
