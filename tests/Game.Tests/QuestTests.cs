@@ -37,8 +37,10 @@ namespace Game.Tests
   {""$type"":""DRARITEC.DormeNo.Quest.MoveNavmeshObjectStep, Game"",""objectToMove"":""Pandiga"",""targetPosition"":{""x"":3.0,""y"":0.0,""z"":0.0}}
 ]";
 
-        // A random quest, offered four hours after the main line is done.
+        // A random quest, offered four hours after the main line is done; its first step moves an
+        // object that this location doesn't hold.
         private const string RandomLine = @"[
+  {""$type"":""DRARITEC.DormeNo.Quest.ChangeObjectTransformStep, Game"",""objectToChange"":""FallenTree""},
   {""$type"":""DRARITEC.DormeNo.Quest.ClickInteractableStep, Game"",""interactableObjectId"":""Treasure""}
 ]";
 
@@ -221,6 +223,12 @@ namespace Game.Tests
             glade.QuestSystem.Init("LOC_Glade");
             glade.Treasure.ClickInteractiveObject();
             Assert.Equal(2, glade.Completed);
+
+            // The location's only random quest is offered again.
+            glade.Clock.CurrentTimeUtc += TimeSpan.FromHours(5);
+            glade.QuestSystem.Init("LOC_Glade");
+            glade.Treasure.ClickInteractiveObject();
+            Assert.Equal(3, glade.Completed);
         }
     }
 }

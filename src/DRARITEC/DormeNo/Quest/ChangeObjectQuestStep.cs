@@ -64,10 +64,9 @@ namespace DRARITEC.DormeNo.Quest
                         _data.IsCompleted = true;
                         vo.SaveState();
                     }
-                    // Completion is signalled inside the loop, so when nothing matches the id the
-                    // observable never completes.
-                    obs.OnCompleted();
                 }
+                // Completes also when no scene object carries the id.
+                obs.OnCompleted();
 
                 return Disposable.Empty;
             });

@@ -332,7 +332,8 @@ namespace DRARITEC.DormeNo.Quest
 
     private string GetRandomQuest(string randomQuest)
     {
-      if (_currentRandomQuest.Equals(randomQuest))
+      // With a single random quest (the main line is index 0) there is nothing else to pick.
+      if (_currentRandomQuest.Equals(randomQuest) && _currentLocationQuests.Count > 2)
       {
         return GetRandomQuest(LoadLocalQuestConfig(true));
       }
