@@ -67,16 +67,14 @@ namespace DRARITEC.DormeNo.Quest
 
 		private void UiControllerOnWindowClosed(Window w)
 		{
-			// Unsubscribes on the first closed window of any kind, so only that one close is
-			// checked against the content name.
-			UiController.WindowClosed -= UiControllerOnWindowClosed;
-
 			var window = w as CustomContentWindow;
 
 			if (window != null)
 			{
+				// Other windows closing first keep the step waiting for the one with its content.
 				if (window.ContentName.Contains(_data.WindowContentName))
 				{
+					UiController.WindowClosed -= UiControllerOnWindowClosed;
 					_data.IsCompleted = true;
 					_observer.OnCompleted();
 				}
