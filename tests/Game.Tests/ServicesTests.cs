@@ -451,6 +451,15 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             Assert.Same(fx, GameObject.Find("Hand").GetComponentInChildren<StretchFX>());
             Assert.NotSame(sparks, fx.gameObject);
+
+            // Backed up and restored, a mount point whose name holds a space keeps its place.
+            GameObject.Find("Foot").name = "Left Foot";
+            var controller = animator.GetComponent<BaseAnimationController>();
+            var serializer = new XmlSerializer(typeof(CharacterAnimationControllerXmlProxy));
+            var backup = new StringWriter();
+            serializer.Serialize(backup, new CharacterAnimationControllerXmlProxy("Leo", controller));
+            ((CharacterAnimationControllerXmlProxy) serializer.Deserialize(new StringReader(backup.ToString()))).LoadSettings(ref controller);
+            Assert.Equal("Left Foot", controller.AnimationEvents.OfType<CompositeFXEvent>().Single().GetMountPoint(1).name);
         }
 
         /// <summary>Boots the game with the CDN (and the address it pings) on a local server holding these files; returns the data folder.</summary>
@@ -486,6 +495,21 @@ namespace Game.Tests
             Assert.Equal((5, 7), (days, n));
             Assert.Equal(quest, File.ReadAllText(Path.Combine(folder, "persistent/Quests/LOC_Glade/Main.txt")));
             Assert.Contains("\"LOC_Glade/Main\":2", File.ReadAllText(Path.Combine(folder, "persistent/Quests/QuestsVersion.txt")));
+        }
+
+        [Fact]
+        public void APingThatGetsNoAnswerKeepsTheBootFromTheCdn()
+        {
+            Engine.Start();
+            var cdn = new Engine.LocalServer(new Dictionary<string, string>(), "cdn.gamestudio.example");
+            _server = cdn;
+            // Nothing listens where the pinged address leads.
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", Environment.GetEnvironmentVariable("GAME_HOST_MAP") + ",8.8.8.8=127.0.0.1:1");
+            Host.Program.Boot();
+            EngineHost.RunSeconds(21);
+
+            Assert.Equal("LOC_Glade", SceneManager.GetActiveScene().name);
+            Assert.Empty(cdn.Asked);
         }
 
         [Fact]

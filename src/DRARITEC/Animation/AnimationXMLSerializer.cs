@@ -368,7 +368,8 @@ namespace DRARITEC.Animation
             MountPoints = new string[parent.MountPointsCount];
             for (int i = 0; i < parent.MountPointsCount; ++i)
             {
-                MountPoints[i] = parent.GetMountPoint(i).name;
+                // The attribute is a space-separated list, so spaces in a name are encoded.
+                MountPoints[i] = XmlConvert.EncodeName(parent.GetMountPoint(i).name);
             }
         }
 
@@ -384,7 +385,7 @@ namespace DRARITEC.Animation
             int idx = 0;
             foreach (string mountPoint in MountPoints)
             {
-                target.SetMountPoint(idx++, controllerTransform.gameObject.FindChildRecoursively(mountPoint));
+                target.SetMountPoint(idx++, controllerTransform.gameObject.FindChildRecoursively(XmlConvert.DecodeName(mountPoint)));
             }
         }
     }

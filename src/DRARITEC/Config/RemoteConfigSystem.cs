@@ -131,10 +131,10 @@ namespace DRARITEC.Config
                     Debug.Log("Ping reply - false");
                     return false;
                 }
-                Debug.Log("Ping true");
-                return true;
+                System.Threading.Thread.Sleep((int)(Time.fixedDeltaTime * 1000));
             }
-            return false;
+            Debug.Log("Ping reply - " + (ping.time >= 0));
+            return ping.time >= 0;
 
         }
 

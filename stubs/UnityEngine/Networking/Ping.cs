@@ -8,26 +8,22 @@ namespace UnityEngine
 {
     public sealed class Ping
     {
+        private readonly Task<NetResult> _connect;
+
         public Ping(string address)
         {
             ip = address;
             var local = Net.MapHost(address);
             if (local == null)
-            {
-                isDone = true;
                 return;
-            }
             var parts = local.Split(':');
-            Net.Start(Task.Run(() => Connect(parts[0], int.Parse(parts[1]))), r =>
-            {
-                time = r.Error == null ? (int)r.Code : -1;
-                isDone = true;
-            });
+            _connect = Task.Run(() => Connect(parts[0], int.Parse(parts[1])));
         }
 
         public string ip { get; private set; }
-        public bool isDone { get; private set; }
-        public int time { get; private set; } = -1;
+        // Like the engine's native ping, the result is there as soon as the connect ends, between frames too.
+        public bool isDone => _connect == null || _connect.IsCompleted;
+        public int time => isDone && _connect != null && _connect.Result.Error == null ? (int)_connect.Result.Code : -1;
 
         private static NetResult Connect(string host, int port)
         {
