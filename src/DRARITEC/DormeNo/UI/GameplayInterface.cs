@@ -169,6 +169,11 @@ namespace DRARITEC.DormeNo.UI
             _locationView = FindObjectOfType<LocationView>();
             NpcWindow = GetComponentInChildren<NpcWindow>();
             
+            // Found through the icon's parent so that hiding affects the whole button while the
+            // image keeps its own active state.
+            _npcButton =
+                _npcBriefingIconImage.GetComponentInParent<Button>(); //We don't want to hide NpcIcon itself.
+
             // The hint icon is hidden now if the location's quests are already done, otherwise
             // once the sequence completes.
             if (QuestSystem.IsAllQuestsCompleted(GameModel.CurrentLocation))
@@ -179,11 +184,6 @@ namespace DRARITEC.DormeNo.UI
             {
                 QuestSystem.QuestSequenceCompleted += QuestSystemOnQuestSequenceCompleted;
             }
-
-            // Found through the icon's parent so that hiding affects the whole button while the
-            // image keeps its own active state.
-            _npcButton =
-                _npcBriefingIconImage.GetComponentInParent<Button>(); //We don't want to hide NpcIcon itself.
 
             GameModel.GameState.Characters.ForEach(_char => { _char.FallenAsleep += CharacterModelFallenAsleep; });
 
