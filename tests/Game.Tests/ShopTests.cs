@@ -167,12 +167,14 @@ namespace Game.Tests
 
             var files = new Dictionary<string, string>
             {
-                ["/com.example.game/MarketV2/en/android_files.json"] = "{\"index.html\":1,\"logo.png\":1}",
                 ["/com.example.game/MarketV2/en/index.html"] = "<html>shop</html>",
             };
             using (new Engine.LocalServer(files, "cdn.studio.example"))
             {
                 StartTests.Boot();
+                // Without its manifest the shop doesn't open, and the next tap tries again.
+                Run("tap ShopButton", "wait 1");
+                files["/com.example.game/MarketV2/en/android_files.json"] = "{\"index.html\":1,\"logo.png\":1}";
                 Run("tap ShopButton", "wait 1");
 
                 var folder = Path.Combine(Application.persistentDataPath, "MarketV2", "en");
@@ -181,6 +183,7 @@ namespace Game.Tests
                 var webView = UnityEngine.Object.FindObjectOfType<UniWebView>();
                 Assert.Equal("file://" + Application.persistentDataPath + "/MarketV2/en/index.html", webView.url);
                 Assert.Contains("index.html", PlayerPrefs.GetString("marketFiles_en"));
+                Assert.DoesNotContain("logo.png", PlayerPrefs.GetString("marketFiles_en"));
             }
         }
     }

@@ -54,6 +54,11 @@ namespace DRARITEC.Market
             if (!string.IsNullOrEmpty(manifestWww.error))
             {
                 Debug.LogError(string.Format("[Market] Manifest {0} not found", manifestUrl));
+                // Done without a page, so the listener can drop what it prepared and try again later.
+                if (Done != null)
+                {
+                    Done(null);
+                }
                 yield break;
             }
 
@@ -116,9 +121,11 @@ namespace DRARITEC.Market
                 fileStream.Write(fileBytes, 0, fileBytes.Length);
                 fileStream.Close();
                 Debug.Log("[Market] File " + filename + " was saved to " + pathSave);
+                marketFiles[filename] = files[filename];
             }
 
-            PlayerPrefs.SetString(string.Format("marketFiles_{0}", Language), manifestJson);
+            // Only the saved files' versions are kept, so a file that failed is downloaded next time.
+            PlayerPrefs.SetString(string.Format("marketFiles_{0}", Language), JsonConvert.SerializeObject(marketFiles));
             PlayerPrefs.Save();
 
             if (Done != null)

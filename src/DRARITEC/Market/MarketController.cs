@@ -73,6 +73,11 @@ namespace DRARITEC.Market
         private void Create(string file)
         {
             _marketLoader.Done -= Create;
+            if (file == null)
+            {
+                CloseWebView();
+                return;
+            }
             if (!_webView)
             {
                 _webView = CreateWebView();
